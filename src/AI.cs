@@ -1,0 +1,42 @@
+using UnityEngine;
+using Sirenix.OdinInspector;
+
+public class Ai : SerializedMonoBehaviour
+{
+    public enum State
+    {
+        Idle,
+        Wander,
+        Patrol,
+
+        Engage,
+        Attack,
+        RunAway,
+
+        RangeAttack,
+        MeleeAttack,
+
+        Waiting,
+    }
+
+    public State state;
+
+    public virtual void OnGameStateChanged(GameManager.State _state) { }
+
+
+    public virtual SlotItemS GetWeakerWeapon(WeaponBase _weapon)
+    {
+        return null;
+    }
+
+    public virtual SlotItemS GetBestWeapon()
+    {
+        return null;
+    }
+
+    public virtual void OnAttacked(Actor _from) { }
+
+    public virtual void OnTargetDetected(Actor _target) { }
+
+    public virtual void OnTargetLost(Actor _target) { }
+}

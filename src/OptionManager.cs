@@ -1,0 +1,7 @@
+using UnityEngine;
+using UnityEngine.Events;
+using TMPro;
+
+public class OptionManager : MonoBehaviour {
+
+}

@@ -1,0 +1,7 @@
+[System.Serializable]
+public class Resistance {
+  public float fire;
+  public float cold;
+  public float electric;
+  public float poison;
+}
