@@ -1,0 +1,60 @@
+using System;
+using System.Globalization;
+using UnityEngine;
+
+namespace Example
+{
+    // The start: builds the scenes as the Unity player would, loads the title scene and plays it by the player's
+    // commands on standard input (one a line), printing what the screen shows.
+    public static class Program
+    {
+        public static int Main(string[] args)
+        {
+            if (args.Length > 1 && args[0] == "--prefs") PlayerPrefs.path = args[1];
+            Scenes.Register();
+            Host.sceneLoaded += n => Console.WriteLine("== scene " + n + " ==");
+            Host.LoadScene(Scenes.Start);
+            Frames(1);
+            string line;
+            while (!Host.quitRequested && (line = Console.In.ReadLine()) != null)
+            {
+                line = line.Trim();
+                if (line.Length == 0 || line.StartsWith("#")) continue;
+                Console.WriteLine("> " + line);
+                Run(line.Split(' ', StringSplitOptions.RemoveEmptyEntries));
+            }
+            if (!Host.quitRequested) Frames(Mathf.CeilToInt(2f / Host.frameTime));
+            return 0;
+        }
+
+        static void Frames(int n) { for (int i = 0; i < n && !Host.quitRequested; i++) Host.Step(); }
+        static float F(string s) => float.Parse(s, CultureInfo.InvariantCulture);
+
+        static void Run(string[] c)
+        {
+            try
+            {
+                switch (c[0])
+                {
+                    case "frames": Frames(int.Parse(c[1])); break;
+                    case "wait": Frames(Mathf.CeilToInt(F(c[1]) / Host.frameTime)); break;
+                    case "key": Input.SetKey(Key(c[1]), true); Frames(1); Input.SetKey(Key(c[1]), false); Frames(1); break;
+                    case "hold": Input.SetKey(Key(c[1]), true); Frames(int.Parse(c[2])); Input.SetKey(Key(c[1]), false); Frames(1); break;
+                    case "axis": Input.SetAxis(c[1], F(c[2])); Frames(1); break;
+                    case "mouse":
+                        Input.SetMousePosition(new Vector3(F(c[1]), F(c[2])));
+                        if (c.Length > 3) Input.SetMouseButton(0, c[3] == "down");
+                        Frames(1);
+                        break;
+                    default: Console.WriteLine("? unknown command: " + c[0]); break;
+                }
+            }
+            catch (Exception e) when (e is FormatException || e is IndexOutOfRangeException || e is ArgumentException)
+            {
+                Console.WriteLine("? bad command: " + string.Join(" ", c));
+            }
+        }
+
+        static KeyCode Key(string name) => (KeyCode)Enum.Parse(typeof(KeyCode), name, true);
+    }
+}
