@@ -62,6 +62,7 @@ namespace UnityEngine
                 ReplaceTransform(rt);
                 return rt;
             }
+            if (type.Namespace == "UnityEngine.UI" && !(transform is RectTransform)) AddComponent(typeof(RectTransform));
             var c = (Component)Activator.CreateInstance(type, true);
             c.gameObject = this;
             components.Add(c);

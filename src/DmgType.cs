@@ -1,0 +1,5 @@
+//피해 종류
+public enum DmgType {
+    Normal,
+    SaftyZone
+}

@@ -1,0 +1,23 @@
+using UnityEngine;
+
+//설치할 수 있는 아이템. 놓을 때까지 폰 앞에 들고 있다.
+public class Installable : SlotItem
+{
+    bool isHeld;
+
+    public void Hold()
+    {
+        isHeld = true;
+        tr.SetParent(s.owner.tr);
+    }
+
+    public override SlotItem Use(Controllable _ctrl, bool _isOn, Actor _to = null, int _idx = 0)
+    {
+        if (isHeld && _isOn)
+        {
+            isHeld = false;
+            tr.SetParent(null);
+        }
+        return this;
+    }
+}

@@ -1,0 +1,4 @@
+//숙련 종류
+public enum Mastery {
+    None
+}

@@ -1,0 +1,26 @@
+//스탯 종류
+public enum StatType {
+    Hp,
+    Mp,
+    Stamina,
+    HpRegen,
+    StaminaRegen,
+    StaminaConsume,
+    Condition,
+    CoolTime,
+    Mass,
+    Power,
+    Defense,
+    KnockBack,
+    AtkRange,
+    Speed,
+    Price,
+    MagCapa,
+    ReloadTime,
+    HeatDelay,
+    HeatCapa,
+    AtkInterval,
+    AccuracyFactor,
+    CrtChance,
+    CrtRate
+}
