@@ -1,6 +1,10 @@
 using System;
+using System.Collections.Generic;
 using System.Globalization;
+using System.Linq;
 using UnityEngine;
+using UnityEngine.UI;
+using Object = UnityEngine.Object;
 
 namespace Example
 {
@@ -27,7 +31,42 @@ namespace Example
             return 0;
         }
 
-        static void Frames(int n) { for (int i = 0; i < n && !Host.quitRequested; i++) Host.Step(); }
+        static readonly Dictionary<Text, string> shown = new Dictionary<Text, string>();
+
+        static void Frames(int n) { for (int i = 0; i < n && !Host.quitRequested; i++) { Host.Step(); PrintScreen(); } }
+
+        // Each active UI text whose text changed since the last frame.
+        static void PrintScreen()
+        {
+            foreach (var t in Object.FindObjectsOfType<Text>())
+            {
+                if (!t.enabled || (shown.TryGetValue(t, out var old) && old == t.text)) continue;
+                shown[t] = t.text;
+                if (t.text.Length > 0) Console.WriteLine("[" + t.name + "] " + t.text);
+            }
+            foreach (var t in shown.Keys.ToArray()) if (!t || !t.gameObject.activeInHierarchy) shown.Remove(t);
+        }
+
+        static string Label(Component c) { var t = c.GetComponentInChildren<Text>(); return t ? t.text : ""; }
+
+        static void Click(string what)
+        {
+            foreach (var b in Object.FindObjectsOfType<Button>())
+                if (string.Equals(b.name, what, StringComparison.OrdinalIgnoreCase) || string.Equals(Label(b), what, StringComparison.OrdinalIgnoreCase))
+                { if (!b.Press()) Console.WriteLine("? button not interactable: " + what); Frames(1); return; }
+            foreach (var t in Object.FindObjectsOfType<Toggle>())
+                if (string.Equals(t.name, what, StringComparison.OrdinalIgnoreCase) || string.Equals(Label(t), what, StringComparison.OrdinalIgnoreCase))
+                { t.Press(); Frames(1); return; }
+            Console.WriteLine("? no button on screen: " + what);
+        }
+
+        static void Type(string text)
+        {
+            var field = Object.FindObjectsOfType<InputField>().FirstOrDefault();
+            if (field == null) Console.WriteLine("? no input field on screen");
+            else field.Submit(text);
+            Frames(1);
+        }
         static float F(string s) => float.Parse(s, CultureInfo.InvariantCulture);
 
         static void Run(string[] c)
@@ -36,6 +75,8 @@ namespace Example
             {
                 switch (c[0])
                 {
+                    case "click": Click(string.Join(" ", c.Skip(1))); break;
+                    case "type": Type(string.Join(" ", c.Skip(1))); break;
                     case "frames": Frames(int.Parse(c[1])); break;
                     case "wait": Frames(Mathf.CeilToInt(F(c[1]) / Host.frameTime)); break;
                     case "key": Input.SetKey(Key(c[1]), true); Frames(1); Input.SetKey(Key(c[1]), false); Frames(1); break;

@@ -144,7 +144,7 @@ public class GameManager : SerializedMonoBehaviour
             if (SceneControl.ins.photonRoomName == string.Empty)
             {
                 SceneControl.ins.ToggleLodingUiMini(true, JLang.Get("Creating a game room", "게임룸을 생성중입니다."));
-                ExitGames.Client.Photon.Hashtable customRoomProperites = new ExitGames.Client.Photon.Hashtable() { { "stage", SceneControl.ins.stage.name }, { "mode", SceneControl.ins.stage.mode }, {"version",App.ins.version } };
+                ExitGames.Client.Photon.Hashtable customRoomProperites = new ExitGames.Client.Photon.Hashtable() { { "stage", SceneControl.ins.stage.name }, { "mode", (int)SceneControl.ins.stage.mode }, {"version",App.ins.version } };
 
                 RoomOptions roomOptions = new RoomOptions()
                 {

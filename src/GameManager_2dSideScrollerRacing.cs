@@ -24,7 +24,7 @@ public class GameManager_2dSideScrollerRacing : GameManager {
       if(SceneControl.ins.photonRoomName == string.Empty) {
         SceneControl.ins.ToggleLodingUiMini(true, JLang.Get("Creating a game room...", "게임룸을 생성중입니다."));
         RoomOptions roomOptions =
-          new RoomOptions () { MaxPlayers = 10, CustomRoomProperties = new ExitGames.Client.Photon.Hashtable { { "stage", SceneControl.ins.stage.name }, { "mode", SceneControl.ins.stage.mode },  { "version", App.ins.version } }, CustomRoomPropertiesForLobby = new string[3] { "stage", "mode", "version" }, IsVisible = true, IsOpen = true };
+          new RoomOptions () { MaxPlayers = 10, CustomRoomProperties = new ExitGames.Client.Photon.Hashtable { { "stage", SceneControl.ins.stage.name }, { "mode", (int)SceneControl.ins.stage.mode },  { "version", App.ins.version } }, CustomRoomPropertiesForLobby = new string[3] { "stage", "mode", "version" }, IsVisible = true, IsOpen = true };
         PhotonNetwork.CreateRoom(Random.Range(0f, 9999999f).ToString(), roomOptions, TypedLobby.Default);
       } else {
         print(SceneControl.ins.photonRoomName);

@@ -81,6 +81,7 @@ public class Stage : SerializedMonoBehaviour {
 		Race,
 		FlightTest,
 		Tutorial,
+		Domination,
 	}
 
 	[System.Serializable]

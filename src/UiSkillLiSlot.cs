@@ -81,7 +81,7 @@ public class UiSkillLiSlot : MonoBehaviour, IDropHandler, IBeginDragHandler, IDr
 			Skill s = (Skill)usi.siS.p;
 			if (uiSkillLi.si)
 			{
-				Thing th = uiSkillLi.si;
+				Thing th = (Thing)uiSkillLi.si;
 				bool matchesType = s.requiredThingTypes.Exists( x => x == th.type);
 				
 				if (matchesType)
