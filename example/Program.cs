@@ -45,28 +45,16 @@ namespace Example
                 if (t.text.Length > 0) Console.WriteLine("[" + t.name + "] " + t.text);
             }
             foreach (var t in shown.Keys.ToArray()) if (!t || !t.gameObject.activeInHierarchy) shown.Remove(t);
+            foreach (var a in Object.FindObjectsOfType<AudioSource>())
+            {
+                bool on = a.isPlaying && a.clip != null;
+                if (playing.TryGetValue(a, out var was) && was == on) continue;
+                playing[a] = on;
+                if (on) Console.WriteLine("(" + a.name + " plays " + a.clip.name + ")");
+            }
         }
+        static readonly Dictionary<AudioSource, bool> playing = new Dictionary<AudioSource, bool>();
 
-        static string Label(Component c) { var t = c.GetComponentInChildren<Text>(); return t ? t.text : ""; }
-
-        static void Click(string what)
-        {
-            foreach (var b in Object.FindObjectsOfType<Button>())
-                if (string.Equals(b.name, what, StringComparison.OrdinalIgnoreCase) || string.Equals(Label(b), what, StringComparison.OrdinalIgnoreCase))
-                { if (!b.Press()) Console.WriteLine("? button not interactable: " + what); Frames(1); return; }
-            foreach (var t in Object.FindObjectsOfType<Toggle>())
-                if (string.Equals(t.name, what, StringComparison.OrdinalIgnoreCase) || string.Equals(Label(t), what, StringComparison.OrdinalIgnoreCase))
-                { t.Press(); Frames(1); return; }
-            Console.WriteLine("? no button on screen: " + what);
-        }
-
-        static void Type(string text)
-        {
-            var field = Object.FindObjectsOfType<InputField>().FirstOrDefault();
-            if (field == null) Console.WriteLine("? no input field on screen");
-            else field.Submit(text);
-            Frames(1);
-        }
         static float F(string s) => float.Parse(s, CultureInfo.InvariantCulture);
 
         static void Run(string[] c)
@@ -75,8 +63,8 @@ namespace Example
             {
                 switch (c[0])
                 {
-                    case "click": Click(string.Join(" ", c.Skip(1))); break;
-                    case "type": Type(string.Join(" ", c.Skip(1))); break;
+                    case "click": if (!Player.Click(string.Join(" ", c.Skip(1)))) Console.WriteLine("? no button on screen: " + string.Join(" ", c.Skip(1))); Frames(1); break;
+                    case "type": if (!Player.Type(string.Join(" ", c.Skip(1)))) Console.WriteLine("? no input field on screen"); Frames(1); break;
                     case "frames": Frames(int.Parse(c[1])); break;
                     case "wait": Frames(Mathf.CeilToInt(F(c[1]) / Host.frameTime)); break;
                     case "key": Input.SetKey(Key(c[1]), true); Frames(1); Input.SetKey(Key(c[1]), false); Frames(1); break;

@@ -6,20 +6,11 @@ namespace Example
     // as the Unity editor would have saved them. Tests use the same builders.
     public static class Scenes
     {
-        public const string Start = "0_title";
+        public const string Start = TitleScene.Name;
 
         public static void Register()
         {
-            Host.RegisterScene(Start, BuildTitle);
-        }
-
-        // For now the title scene holds what already builds: a logo that JAniSimple turns.
-        static void BuildTitle()
-        {
-            var logo = new GameObject("Logo");
-            var ani = logo.AddComponent<JAniSimple>();
-            Inspector.Set(ani, "target", logo.transform);
-            ani.rotateBy = new Vector3(0, 90, 0);
+            Host.RegisterScene(TitleScene.Name, TitleScene.Build);
         }
     }
 }
