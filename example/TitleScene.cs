@@ -33,6 +33,9 @@ namespace Example
             var autoConnect = Group("rt_autoConnectPopup", canvas, true);
             Set(title, "rt_autoConnectPopup", autoConnect.GetComponent<RectTransform>());
             Set(title, "ac_bgm", Clip("bgm_title"));
+            Set(title, "tutoStage", Resources.Load<Stage>(MatchScene.Tutorial));
+            Button("btn_quickStart", canvas, "Quick start", title, "OnClick_quickStart");
+            Button("btn_tutorial", canvas, "Tutorial", title, "OnClick_tutorial");
         }
 
         // App, User and SceneControl live on one object that outlives the scene (User.Awake keeps it).
@@ -42,10 +45,12 @@ namespace Example
             var app = root.AddComponent<App>();
             app.gameName = "Battle Royale";
             app.version = 1.0f;
-            app.stagePaths = new string[0];
+            app.stagePaths = new[] { MatchScene.DeathMatch, MatchScene.TeamDeathMatch };
             root.AddComponent<User>().locale = Locale.en;
 
             var sc = root.AddComponent<SceneControl>();
+            foreach (var st in MatchScene.Stages)
+                sc.stageInfos.Add(new SceneControl.StageInfo { path = st.path, name = st.name, sceneName = st.sceneName, mode = st.mode });
             sc.r.aSources_bgm = new[] { Audio("bgm", root.transform) };
             sc.r.aSources_ambient = new[] { Audio("ambient", root.transform) };
             var ui = Ui("SceneControlCanvas", root.transform).transform;
@@ -55,7 +60,7 @@ namespace Example
         }
 
         // Jui's toast, yes/no, OK, input and select popups, with the names Jui looks up.
-        static void JuiCanvas()
+        public static Jui JuiCanvas()
         {
             var jui = Add<Jui>("Jui");
             jui.gameObject.AddComponent<AudioSource>();
@@ -96,6 +101,7 @@ namespace Example
             u.txt_mainMsg = Text("txt_mainMsg", u.root_mainMsg);
             u.txt_subMsg = Text("txt_subMsg", t);
             u.txt_gameMsg = Text("txt_gameMsg", t);
+            return jui;
         }
     }
 }

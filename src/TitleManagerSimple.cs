@@ -323,7 +323,7 @@ public class TitleManagerSimple : MonoBehaviour {
         yield return new WaitForSeconds(1);
 
 
-        SceneControl.StageInfo _stage = SceneControl.ins.stageInfos.Find(x => x.path == _stagePath);
+        SceneControl.StageInfo _stage = SceneControl.ins.stageInfos.Find(x => _stagePath == null ? x.mode == _mode : x.path == _stagePath);
 
         switch (_stage.mode) {
             case Stage.Mode.Tutorial:

@@ -13,6 +13,9 @@ public class TitleTests : System.IDisposable
     public void Dispose() => File.Delete(prefs);
 
     static void Start() { Host.LoadScene(Scenes.Start); Host.RunSeconds(2); }
+    static void SavedNick() => PlayerPrefs.SetString("csd", "{\"lv\":1,\"nick\":\"Jay\"}");
+    static bool InMatchRoom(Stage.Mode mode) => Host.RunUntil(() => PhotonNetwork.inRoom && Stage.ins != null && Stage.ins.mode == mode, 20)
+        && Host.activeScene == MatchScene.Name && (int)PhotonNetwork.room.CustomProperties["mode"] == (int)mode;
     static bool Shows(string text) => Player.Texts().Contains(text);
     static void Do(bool done) { Assert.True(done); Host.Step(); }
 
@@ -54,5 +57,45 @@ public class TitleTests : System.IDisposable
         Assert.True(Shows("Kim") && Shows("Lv.3") && Shows("250G"));
         Assert.False(Shows("Nickname please"));
         Assert.True(Shows("Select a game mode."));
+    }
+
+    [Fact]
+    public void AGameModeGoesToItsStageSceneWhoseGameManagerMakesTheOfflineRoom()
+    {
+        SavedNick();
+        Start();
+        Do(Player.Click("Death match"));
+        Assert.True(InMatchRoom(Stage.Mode.DeathMatch));
+        Assert.True(PhotonNetwork.offlineMode);
+        Assert.Equal(MatchScene.DeathMatch, Stage.ins.path);
+        Assert.Equal("bgm_DeathMatch", SceneControl.ins.aSources[0].clip.name);
+    }
+
+    [Fact]
+    public void TheTutorialDisconnectsAndPlaysItsStageOffline()
+    {
+        SavedNick();
+        Start();
+        Do(Player.Click("Tutorial"));
+        Assert.True(InMatchRoom(Stage.Mode.Tutorial));
+        Assert.True(PhotonNetwork.offlineMode);
+        Assert.Equal("Tutorial", (string)PhotonNetwork.room.CustomProperties["stage"]);
+    }
+
+    [Fact]
+    public void OnlineTheLobbyIsJoinedAndWithNoRoomFoundOneIsCreated()
+    {
+        Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+        SavedNick();
+        Start();
+        Assert.False(PhotonNetwork.offlineMode);
+        Assert.True(PhotonNetwork.insideLobby);
+        Assert.Contains(Player.Texts(), t => t.StartsWith("Connected : "));
+        Do(Player.Click("Team death match"));
+        Host.RunSeconds(4);
+        Assert.Equal(TitleScene.Name, Host.activeScene);
+        Assert.True(InMatchRoom(Stage.Mode.TeamDeathMatch));
+        Assert.False(PhotonNetwork.offlineMode);
+        Assert.Contains(PhotonNetwork.GetRoomList(), r => (string)r.CustomProperties["stage"] == "TeamDeathMatch");
     }
 }

@@ -7,7 +7,8 @@ namespace UnityEngine
     public static class Application
     {
         public static RuntimePlatform platform => RuntimePlatform.LinuxPlayer;
-        public static NetworkReachability internetReachability => NetworkReachability.NotReachable;
+        /// <summary>There is no internet here: NotReachable, unless a test's own call sets it (not Unity API).</summary>
+        public static NetworkReachability internetReachability { get; set; } = NetworkReachability.NotReachable;
         public static void OpenURL(string url) => Debug.Log("OpenURL " + url);
         public static void Quit() => Host.quitRequested = true;
     }

@@ -114,6 +114,7 @@ namespace UnityEngine
             pendingScene = null; activeScene = ""; fixedAcc = 0; errorCount = 0; quitRequested = false; sceneLoaded = null;
             Time.time = 0; Time.frameCount = 0; Time.deltaTime = frameTime;
             Input.Reset();
+            Application.internetReachability = NetworkReachability.NotReachable;
             resetHooks?.Invoke();
         }
         internal static event Action resetHooks;

@@ -1,0 +1,57 @@
+using System.Collections.Generic;
+using UnityEngine;
+using static Example.Build;
+
+namespace Example
+{
+    // "1_match": the 3D match scene (GameManager, SceneBase, Jui) and the stage prefabs it instantiates from Resources.
+    public static class MatchScene
+    {
+        public const string Name = "1_match";
+        public const string DeathMatch = "Stages/DeathMatch", TeamDeathMatch = "Stages/TeamDeathMatch", Tutorial = "Stages/Tutorial";
+        public static readonly List<Stage> Stages = new List<Stage>();
+
+        public static void Register()
+        {
+            Host.RegisterScene(Name, Build);
+            Stages.Clear();
+            Stages.Add(StagePrefab(DeathMatch, "Death match", Stage.Mode.DeathMatch));
+            Stages.Add(StagePrefab(TeamDeathMatch, "Team death match", Stage.Mode.TeamDeathMatch));
+            Stages.Add(StagePrefab(Tutorial, "Tutorial", Stage.Mode.Tutorial));
+        }
+
+        static void Build()
+        {
+            TitleScene.JuiCanvas();
+            var cam = Add<Camera>("SceneCam");
+            EventSystem();
+            Go("GameManager").AddComponent<PhotonView>().gameObject.AddComponent<GameManager>();
+            var sb = Go("SceneBase").AddComponent<PhotonView>().gameObject.AddComponent<SceneBase>();
+            sb.sceneCam = cam;
+            sb.sound_bgm = new Stage.Sound { aClip = Clip("bgm_match"), vol = 0.5f };
+            sb.sound_ambient = new Stage.Sound { aClip = Clip("ambient_wind"), vol = 0.3f };
+        }
+
+        // A stage prefab with its spawn roots per faction, registered at its Resources path.
+        static Stage StagePrefab(string path, string title, Stage.Mode mode) => Asset(() =>
+        {
+            var st = Add<Stage>(path.Substring(path.IndexOf('/') + 1));
+            st.name = st.gameObject.name;
+            st.mode = mode;
+            st.path = path;
+            st.sceneName = Name;
+            st.title = new JLang.Data(title, title);
+            st.sound_bgm = new Stage.Sound { aClip = Clip("bgm_" + st.name), vol = 0.5f };
+            st.sound_ambient = new Stage.Sound { aClip = Clip("ambient_" + st.name), vol = 0.3f };
+            st.allowedFactions = new List<Faction> { Faction.A, Faction.R };
+            foreach (var f in new[] { Faction.A, Faction.R, Faction.H })
+            {
+                var root = Go("spawn_" + f, st.transform).transform;
+                root.localPosition = new Vector3((int)f * 10, 0, 0);
+                st.spawnRoots[f] = new[] { root };
+            }
+            Host.AddResource(path, st.gameObject);
+            return st;
+        });
+    }
+}
