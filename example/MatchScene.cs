@@ -25,7 +25,8 @@ namespace Example
             TitleScene.JuiCanvas();
             var cam = Add<Camera>("SceneCam");
             EventSystem();
-            Go("GameManager").AddComponent<PhotonView>().gameObject.AddComponent<GameManager>();
+            var gm = Go("GameManager").AddComponent<PhotonView>().gameObject.AddComponent<GameManager>();
+            MatchHud.Build(gm);
             var sb = Go("SceneBase").AddComponent<PhotonView>().gameObject.AddComponent<SceneBase>();
             sb.sceneCam = cam;
             sb.sound_bgm = new Stage.Sound { aClip = Clip("bgm_match"), vol = 0.5f };

@@ -1,0 +1,189 @@
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.UI;
+using static Example.Build;
+
+namespace Example
+{
+    // The match scene's managers and HUD: factions, slot types, the local input driver (UiControl with its
+    // keyboard/mouse input), crosshair, scoreboard, chat, inventory, shortcut bar, marks, compass, quests, pools.
+    public static class MatchHud
+    {
+        public static void Build(GameManager gm)
+        {
+            var fm = Add<FactionManager>("FactionManager");
+            foreach (var f in new[] { Faction.A, Faction.R, Faction.H, Faction.None })
+                fm.factionInfos.Add(new FactionInfo { faction = f, color = f == Faction.R ? Color.red : Color.green, title = new JLang.Data("Team " + f, f + "팀") });
+            var sim = Add<SlotItemManager>("SlotItemManager");
+            var slotTypes = new List<SlotItemManager.SlotTypeInfo>();
+            foreach (global::Slot.Type t in System.Enum.GetValues(typeof(Slot.Type)))
+                slotTypes.Add(new SlotItemManager.SlotTypeInfo { type = t, isShortcutAvailable = t != global::Slot.Type.Amor && t != global::Slot.Type.Accesary && t != global::Slot.Type.PassiveSkill });
+            Set(sim, "slotTypeInfos", slotTypes);
+            Add<PoolManager>("PoolManager");
+            Set(Add<GameSoundManager>("GameSoundManager"), "aClips_shell", new[] { Clip("shell") });
+            Add<QuestManager>("QuestManager");
+
+            var canvas = Ui("HudCanvas", null).transform;
+            gm.uiCtrls = new Dictionary<GameManager.CtrlType, UiControl> { { GameManager.CtrlType.humanFps, Control(canvas) } };
+            CrossHair(canvas);
+            PlayerList(canvas);
+            var chat = Add<ChatManager>("ChatManager", canvas);
+            Set(chat, "txt_chat", Text("txt_chat", chat.transform));
+            var styles = (Dictionary<ChatType, ChatStyle>)Field(chat, "styles");
+            foreach (ChatType c in System.Enum.GetValues(typeof(ChatType))) styles[c] = new ChatStyle { nameColor = Color.yellow, msgColor = Color.white };
+            Ui("InputField_chat", chat.transform).AddComponent<InputField>().onEndEdit.AddPersistentListener(chat, "OnEndEdit");
+            Inventory(canvas);
+            ShortCuts(canvas);
+            var marks = Add<UiMarkManager>("UiMarkManager", canvas);
+            Set(marks, "root", marks.transform);
+            Set(marks, "p_uiMark", MarkPrefab());
+            var compass = Add<UiCompass>("UiCompass", canvas);
+            Set(compass, "panel", Ui("panel", compass.transform));
+            Set(compass, "rtr_needle", Ui("needle", compass.transform).GetComponent<RectTransform>());
+        }
+
+        static object Field(object o, string name) => o.GetType().GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public).GetValue(o);
+
+        static UiControl Control(Transform canvas)
+        {
+            var uc = Add<UiControl>("UiControl_humanFps", canvas);
+            uc.curInput = new JInputKeyboardAndMouse();
+            var hud = Ui("hud", uc.transform);
+            Set(uc, "rootGo", hud);
+            uc.r.btn_interact = Button("btn_interact", hud.transform, "Interact", uc, "OnClick_interact").gameObject;
+            uc.r.btn_interact.SetActive(false);
+            uc.r.btn_aim = Button("btn_aim", hud.transform, "Aim");
+            uc.r.img_dmg = Add<Image>("img_dmg", hud.transform);
+            uc.r.img_buff = Add<Image>("img_buff", hud.transform);
+            uc.r.img_dmg.color = uc.r.img_buff.color = new Color(1, 1, 1, 0);
+            return uc;
+        }
+
+        static void CrossHair(Transform canvas)
+        {
+            var ch = Add<CrossHair>("CrossHair", canvas);
+            var t = ch.transform;
+            ch.crossHairT = Ui("T", t).GetComponent<RectTransform>();
+            ch.crossHairB = Ui("B", t).GetComponent<RectTransform>();
+            ch.crossHairR = Ui("R", t).GetComponent<RectTransform>();
+            ch.crossHairL = Ui("L", t).GetComponent<RectTransform>();
+            ch.img_hitMark = Add<Image>("img_hitMark", t);
+            ch.img_heatR = Add<Image>("img_heatR", t);
+            ch.img_heatL = Add<Image>("img_heatL", t);
+            ch.cr_scope = Ui("scope", t, false).AddComponent<CanvasRenderer>();
+            ch.txt_ammo = Text("txt_ammo", t);
+            Set(ch, "isOnMasterCanvas", true);
+        }
+
+        static void PlayerList(Transform canvas)
+        {
+            var pl = Add<UiPlayerList>("UiPlayerList", canvas);
+            var root = Ui("root", pl.transform);
+            Set(pl, "rootGo", root);
+            var popup = Ui("popup", root.transform).GetComponent<RectTransform>();
+            Set(pl, "popupRt", popup);
+            var result = Ui("result", root.transform).GetComponent<RectTransform>();
+            Set(pl, "resultRt", result);
+            var list = Ui("p_playerList", popup);
+            var header = Add<Image>("header", list.transform).transform;
+            Text("txt_factionName", header);
+            Add<Image>("img_factionIcon", header);
+            Ui("content", list.transform);
+            Set(pl, "p_playerList", list);
+            var li = Ui("p_playerLi", root.transform);
+            Text("txt_name", li.transform); Text("txt_kd", li.transform); Text("txt_record", li.transform);
+            Add<Image>("img_faction", li.transform);
+            Set(pl, "p_playerLi", li);
+            Set(pl, "txt_roomName", Text("txt_roomName", popup));
+            Set(pl, "txt_info", Text("txt_info", popup));
+            Set(pl, "txt_roomInfo", Text("txt_roomInfo", popup));
+            Set(pl, "txt_localRank", Text("txt_localRank", result));
+            Set(pl, "txt_rewardGold", Text("txt_rewardGold", result));
+            Set(pl, "txt_rewardExp", Text("txt_rewardExp", result));
+            Button("btn_close", popup, "Close", pl, "OnClick_close");
+        }
+
+        static void Inventory(Transform canvas)
+        {
+            var up = Add<UiPlayer>("UiPlayer", canvas);
+            var r = up.r;
+            r.root = Ui("root", up.transform, false);
+            var rt = r.root.transform;
+            foreach (var n in new[] { "root_others", "root_craft", "root_equiped", "root_equipedSkills", "root_unequiped", "root_journal", "root_stat" })
+                typeof(UiPlayer.R).GetField(n).SetValue(r, Ui(n, rt));
+            r.openBtn = Button("btn_openInven", up.transform, "Inventory").gameObject;
+            r.closeBtn = Button("btn_closeInven", rt, "Close").gameObject;
+            r.closeBtn.GetComponent<Button>().onClick.AddPersistentListener(up, "ToggleOff", true);
+            r.txt_othersName = Text("txt_othersName", r.root_others.transform);
+            r.txt_othersGold = Text("txt_othersGold", r.root_others.transform);
+            r.txt_playersName = Text("txt_playersName", rt);
+            r.txt_playerGold = Text("txt_playerGold", rt);
+            r.txt_playerInvenWeight = Text("txt_playerInvenWeight", rt);
+            r.txt_playerSkillGold = Text("txt_playerSkillGold", rt);
+            r.sr_uiSlotLis = Ui("sr_uiSlotLis", r.root_equiped.transform).AddComponent<ScrollRect>();
+            r.root_uiSlotLis = Ui("content", r.sr_uiSlotLis.transform).transform;
+            r.sr_uiSkillLis = Ui("sr_uiSkillLis", r.root_equipedSkills.transform).AddComponent<ScrollRect>();
+            r.root_uiSkillLis = Ui("content", r.sr_uiSkillLis.transform).transform;
+            r.p_slotLi = Add<UiSlotLi>("p_slotLi", rt);
+            Set(r.p_slotLi, "txt_slotType", Text("txt_slotType", r.p_slotLi.transform));
+            r.p_slotLi.uiSlot = SlotUi("uiSlot", r.p_slotLi.transform);
+            r.p_itemSlot = Host.Asset(() =>
+            {
+                var usi = Add<UiSlotItem>("p_itemSlot");
+                Set(usi, "img_icon", Add<Image>("img_icon", usi.transform));
+                Set(usi, "txt_quantity", Text("txt_quantity", usi.transform));
+                Set(usi, "go_selected", Ui("go_selected", usi.transform, false));
+                Ui("btn", usi.transform).AddComponent<Button>().onClick.AddPersistentListener(usi, "OnClick");
+                return usi;
+            });
+            up.uiSlots[1000] = SlotUi("uiSlot_inventory", r.root_unequiped.transform);
+            up.uiSlots[2000] = SlotUi("uiSlot_others", r.root_others.transform);
+        }
+
+        static UiSlot SlotUi(string name, Transform parent)
+        {
+            var s = Add<UiSlot>(name, parent);
+            s.uiSlotItemRoot = Ui("items", s.transform).transform;
+            return s;
+        }
+
+        static void ShortCuts(Transform canvas)
+        {
+            var sm = Add<UiShortCutManager>("UiShortCutManager", canvas);
+            var right = Ui("rightBtns", sm.transform);
+            Set(sm, "rightBtnsRoot", right);
+            var left = new UiShortCutBtn[6];
+            var rights = new UiShortCutBtn[5];
+            for (int i = 0; i < 6; i++) left[i] = ShortCut("btn_shortcut" + i, sm.transform, sm, i);
+            for (int i = 0; i < 5; i++) rights[i] = ShortCut("btn_shortcut" + (i + 6), right.transform, sm, i + 6);
+            Set(sm, "leftBtns", left);
+            Set(sm, "rightBtns", rights);
+        }
+
+        static UiShortCutBtn ShortCut(string name, Transform parent, UiShortCutManager sm, int idx)
+        {
+            var b = Add<UiShortCutBtn>(name, parent);
+            var t = b.transform;
+            Set(b, "img_icon", Add<Image>("img_icon", t));
+            Set(b, "img_coolTime", Add<Image>("img_coolTime", t));
+            Set(b, "img_disable", Add<Image>("img_disable", t));
+            Set(b, "img_selectedMarks", new[] { Add<Image>("img_selected", t) });
+            Set(b, "txt_name", Text("txt_name", t));
+            Set(b, "txt_ammo", Text("txt_ammo", t));
+            b.gameObject.AddComponent<Button>().onClick.AddPersistentListener(sm, "OnClick_shortCut", idx);
+            return b;
+        }
+
+        static UiMark MarkPrefab() => Host.Asset(() =>
+        {
+            var m = Add<UiMark>("p_uiMark");
+            var root = Ui("root", m.transform);
+            Set(m, "root", root);
+            Set(m, "typeRoots", new[] { Ui("normal", root.transform), Ui("quest", root.transform) });
+            Set(m, "txt_name", Text("txt_name", root.transform));
+            Set(m, "img_hp", Add<Image>("img_hp", root.transform));
+            Set(m, "img_hit", Add<Image>("img_hit", root.transform));
+            return m;
+        });
+    }
+}
