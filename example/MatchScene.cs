@@ -44,7 +44,7 @@ namespace Example
             st.title = new JLang.Data(title, title);
             st.sound_bgm = new Stage.Sound { aClip = Clip("bgm_" + st.name), vol = 0.5f };
             st.sound_ambient = new Stage.Sound { aClip = Clip("ambient_" + st.name), vol = 0.3f };
-            st.allowedFactions = new List<Faction> { Faction.A, Faction.R };
+            st.allowedFactions = mode == Stage.Mode.DeathMatch ? new List<Faction> { Faction.H } : mode == Stage.Mode.Tutorial ? new List<Faction> { Faction.A } : new List<Faction> { Faction.A, Faction.R };
             foreach (var f in new[] { Faction.A, Faction.R, Faction.H })
             {
                 var root = Go("spawn_" + f, st.transform).transform;

@@ -513,6 +513,7 @@ public class GameManager : SerializedMonoBehaviour
 
         localCtrl = ctrlObj.GetComponent<Controllable>();
         localCtrl.faction = _faction;
+        User.ins.pawn = localCtrl as Pawn;
         if(Stage.ins.bgCam)
         {
             Stage.ins.bgCam.gameObject.SetActive(false);
@@ -696,6 +697,7 @@ public class GameManager : SerializedMonoBehaviour
             {
                 Actor actor = sceneActors[i];
                 Actor actorIns = PhotonNetwork.InstantiateSceneObject(actor.path, actor.transform.position, actor.transform.rotation, 0, null).GetComponent<Actor>();
+                OnSceneActorSpawn(actorIns);
             }
         }
                 
@@ -975,6 +977,9 @@ public class GameManager : SerializedMonoBehaviour
                     }
                 }});
                 #endregion
+                break;
+            default:
+                TrySpawnLocalCtrl();
                 break;
         }
 

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.AI;
 
-public class SceneBase : MonoBehaviour {
+public class SceneBase : SerializedMonoBehaviour {
 	public static SceneBase ins;
 	
 	public Dictionary<Faction, Transform[]> spawnRoots;
@@ -42,7 +42,7 @@ public class SceneBase : MonoBehaviour {
 			
 			Transform[] spSpawns = Stage.ins.spawnRoots[Faction.A];
 			Vector3 p = spSpawns[Random.Range(0, spSpawns.Length)].position;
-			spawnCenter.position = p + new Vector3(Random.Range(-spawnCenterOffsetX, spawnCenterOffsetX), 0f, Random.Range(-spawnCenterOffsetX, spawnCenterOffsetX));
+			spawnCenter.position = p + new Vector3(Random.Range(-spawnCenterOffsetX, spawnCenterOffsetX), 0f, Random.Range(-spawnCenterOffsetY, spawnCenterOffsetY));
 			NavMesh.SamplePosition(spawnCenter.position, out hit, 100f, 1);
 			pView.RPC("Rpc_syncSpawnCenterPos", PhotonTargets.All, hit.position);
 			break;

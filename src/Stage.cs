@@ -58,6 +58,7 @@ public class Stage : SerializedMonoBehaviour {
 		case Mode.DeathMatch:
 			if (spawnRootsForDM == null) {
 				spawnRootsForDM = new List<Transform>();
+				foreach (Transform[] roots in spawnRoots.Values) spawnRootsForDM.AddRange(roots);
 			}
 			return spawnRootsForDM[Random.Range(0, spawnRootsForDM.Count)];
 		

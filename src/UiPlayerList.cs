@@ -35,6 +35,7 @@ public class UiPlayerList : SerializedMonoBehaviour
     public Dictionary<Faction, Transform> playerLiRoots = new Dictionary<Faction, Transform>();
     private List<Controllable> exposedCtrls;
     private List<GameObject> uiPlayerLis = new List<GameObject>();
+    private Reward localReward;         // 끝났을 때 한 번만 지급
     private int listCnt;               // 레벨 진장 수에 따라 팝업 목록 테두리 크기 조절
     private float[] popupWidths = new float[3] { 550,850,954 };
 
@@ -138,6 +139,12 @@ public class UiPlayerList : SerializedMonoBehaviour
         }
 
         Update_();
+
+        // 팀을 정해 준 경우, 잠시 뒤 그 팀으로 스폰
+        if (_spawnDelay >= 0)
+        {
+            LeanTween.delayedCall(_spawnDelay, () => { ToggleOff(); GameManager.ins.SpawnLocalCtrl(_faction); });
+        }
     }
 
     public void ToggleOff() {
@@ -163,6 +170,7 @@ public class UiPlayerList : SerializedMonoBehaviour
     public void Update_()
     {
         if (this.enabled == false) { return;}
+        if (GameManager.ins.state != GameManager.State.Finish) { localReward = null; }
         
         JMethod.DestroyAndClear(uiPlayerLis);
 
@@ -178,7 +186,7 @@ public class UiPlayerList : SerializedMonoBehaviour
             {
                 ctrl.kills = (int)ctrl.pView.owner.CustomProperties["kills"];
                 ctrl.deaths = (int)ctrl.pView.owner.CustomProperties["deaths"];
-                ctrl.record = (float)ctrl.pView.owner.CustomProperties["record"];
+                ctrl.record = (float)(ctrl.pView.owner.CustomProperties["record"] ?? 0f);
             }
 
             // 게임이 완료됐을때 자신 측정 - post
@@ -238,7 +246,8 @@ public class UiPlayerList : SerializedMonoBehaviour
                         {
                             txt_localRank.text = ((i + 1)).ToString();
 
-                            Reward r = GameManager.ins.SendRewardTo(ctrl);
+                            if (localReward == null) localReward = GameManager.ins.SendRewardTo(ctrl);
+                            Reward r = localReward;
                             txt_rewardGold.text = r.equation_gold;
                             txt_rewardExp.text = r.equation_exp;
                         }
@@ -254,6 +263,9 @@ public class UiPlayerList : SerializedMonoBehaviour
                 default:
                     anchorPlayerLi = JMethod.AttachTo(go.gameObject, playerLiRoots[ctrl.faction], Vector2.zero);
                     anchorPlayerLi.Find("img_faction").GetComponent<Image>().sprite = FactionManager.ins.GetFactionInfo(ctrl.faction).icon;
+                    anchorPlayerLi.Find("txt_name").GetComponent<Text>().text = ((i + 1) + ". " + ctrl.uiMarkCtrl.displayedName);
+                    anchorPlayerLi.Find("txt_kd").GetComponent<Text>().text = ctrl.kills + "K / " + ctrl.deaths + "D";
+                    anchorPlayerLi.Find("txt_record").GetComponent<Text>().text = JMethod.ToMinuteAndSecond(ctrl.record);
                     break;
             }
 
