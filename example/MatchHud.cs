@@ -22,6 +22,8 @@ namespace Example
             Add<PoolManager>("PoolManager");
             Set(Add<GameSoundManager>("GameSoundManager"), "aClips_shell", new[] { Clip("shell") });
             Add<QuestManager>("QuestManager");
+            Add<AniManager>("AniManager");
+            Add<ACurveManager>("ACurveManager").zozzz = new AnimationCurve(new Keyframe(0, 0), new Keyframe(0.1f, 1), new Keyframe(0.3f, 0), new Keyframe(1, 0));
 
             var canvas = Ui("HudCanvas", null).transform;
             gm.uiCtrls = new Dictionary<GameManager.CtrlType, UiControl> { { GameManager.CtrlType.humanFps, Control(canvas) } };
@@ -137,6 +139,9 @@ namespace Example
                 return usi;
             });
             up.uiSlots[1000] = SlotUi("uiSlot_inventory", r.root_unequiped.transform);
+            var detail = Add<UiSlotItemDetail>("UiSlotItemDetail", rt);
+            Set(detail, "img_icon", Add<Image>("img_icon", detail.transform));
+            foreach (var n in new[] { "txt_name", "txt_description", "txt_stats", "txt_price" }) Set(detail, n, Text(n, detail.transform));
             up.uiSlots[2000] = SlotUi("uiSlot_others", r.root_others.transform);
         }
 
@@ -176,7 +181,7 @@ namespace Example
 
         static UiMark MarkPrefab() => Host.Asset(() =>
         {
-            var m = Add<UiMark>("p_uiMark");
+            var m = Ui("p_uiMark", null).AddComponent<UiMark>();
             var root = Ui("root", m.transform);
             Set(m, "root", root);
             Set(m, "typeRoots", new[] { Ui("normal", root.transform), Ui("quest", root.transform) });

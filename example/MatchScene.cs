@@ -51,6 +51,15 @@ namespace Example
                 root.localPosition = new Vector3((int)f * 10, 0, 0);
                 st.spawnRoots[f] = new[] { root };
             }
+            var floor = Go("floor", st.transform).AddComponent<BoxCollider>();
+            floor.size = new Vector3(200, 1, 200);
+            floor.center = new Vector3(0, -0.5f, 0);
+            if (mode == Stage.Mode.Tutorial)
+            {
+                var reseter = Add<SlotItemReseter>("SlotItemReseter", st.transform, false);
+                Set(reseter, "infos", new List<SlotItemReseter.Info> { new SlotItemReseter.Info { si = HumanPrefab.Hand, qunatity = 1, uiSlotIdx = 0, btnIdx = 0 } });
+                Set(st, "siReseter", reseter);
+            }
             Host.AddResource(path, st.gameObject);
             return st;
         });

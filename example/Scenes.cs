@@ -10,6 +10,7 @@ namespace Example
 
         public static void Register()
         {
+            HumanPrefab.Register();
             MatchScene.Register();
             Host.RegisterScene(TitleScene.Name, TitleScene.Build);
         }

@@ -46,7 +46,9 @@ namespace Example
             app.gameName = "Battle Royale";
             app.version = 1.0f;
             app.stagePaths = new[] { MatchScene.DeathMatch, MatchScene.TeamDeathMatch };
-            root.AddComponent<User>().locale = Locale.en;
+            var user = root.AddComponent<User>();
+            user.locale = Locale.en;
+            user.s.pawnSs.Add(HumanPrefab.NewPawnS());
 
             var sc = root.AddComponent<SceneControl>();
             foreach (var st in MatchScene.Stages)

@@ -184,8 +184,8 @@ public class UiPlayerList : SerializedMonoBehaviour
 
             if (ctrl.pView.owner != null)
             {
-                ctrl.kills = (int)ctrl.pView.owner.CustomProperties["kills"];
-                ctrl.deaths = (int)ctrl.pView.owner.CustomProperties["deaths"];
+                ctrl.kills = (int)(ctrl.pView.owner.CustomProperties["kills"] ?? 0);
+                ctrl.deaths = (int)(ctrl.pView.owner.CustomProperties["deaths"] ?? 0);
                 ctrl.record = (float)(ctrl.pView.owner.CustomProperties["record"] ?? 0f);
             }
 
