@@ -1,0 +1,70 @@
+using UnityEngine;
+using Xunit;
+using static Play;
+
+// The 3D match: rounds and the scoreboard, the player's pawn and moving it.
+public class MatchTests
+{
+    [Fact]
+    public void InDeathMatchThePawnSpawnsFromItsSavedPawnSAndTheScoreboardListsIt()
+    {
+        Start();
+        var pawn = EnterMatch("Death match");
+        Assert.True(pawn.isLocal);
+        Assert.Equal(Faction.H, pawn.faction);
+        Assert.Equal(100f, pawn.hp.c);
+        Assert.Equal(Thing.Type.Hand, pawn.btnThings[0].type);
+        Assert.Same(pawn, User.ins.pawn);
+        Assert.Equal(0, Host.errorCount);
+
+        Input.SetKey(KeyCode.Escape, true);
+        Host.Step();
+        Assert.True(Shows("Offline mode") && Shows("1. Player") && Shows("0K / 0D"));
+        Assert.False(UiControl.ins.isUpdateLocalInput);
+        Do(Example.Player.Click("Close"));
+        Assert.True(UiControl.ins.isUpdateLocalInput);
+    }
+
+    [Fact]
+    public void InTeamDeathMatchThePlayerIsPutInTheSmallerTeamAfterTheCountdown()
+    {
+        Start();
+        Do(Example.Player.Click("Team death match"));
+        Assert.True(Host.RunUntil(() => PhotonNetwork.inRoom, 30));
+        Host.RunSeconds(0.5f);
+        Assert.True(Shows("Offline mode") && Shows("Team A") && Shows("Team R"));
+        Assert.Null(GameManager.ins.localCtrl);
+        Assert.True(Host.RunUntil(() => GameManager.ins.localCtrl, 6));
+        Assert.Contains(GameManager.ins.localCtrl.faction, new[] { Faction.A, Faction.R });
+        Assert.False(UiPlayerList.ins.enabled);
+    }
+
+    [Fact]
+    public void TheKeyboardWalksSprintsOnStaminaAndJumpsThePawn()
+    {
+        Start();
+        var pawn = EnterMatch("Death match");
+        var start = pawn.transform.position;
+        Input.SetAxis("Vertical", 1);
+        Host.RunSeconds(1);
+        Assert.True(Vector3.Distance(start, pawn.transform.position) > 1f);
+
+        Input.SetKey(KeyCode.LeftShift, true);
+        Host.RunSeconds(1);
+        Assert.Equal(Controllable.State.Sprint, pawn.state);
+        Assert.True(pawn.stamina.c < pawn.stamina.m);
+        Input.SetKey(KeyCode.LeftShift, false);
+        Host.Step();
+        Assert.Equal(Controllable.State.Idle, pawn.state);
+
+        Input.SetAxis("Vertical", 0);
+        Host.RunSeconds(0.5f);
+        float ground = pawn.transform.position.y;
+        Input.SetKey(KeyCode.Space, true);
+        Host.Step();
+        Input.SetKey(KeyCode.Space, false);
+        Host.RunSeconds(0.3f);
+        Assert.True(pawn.transform.position.y > ground + 0.5f);
+        Assert.True(Host.RunUntil(() => pawn.transform.position.y < ground + 0.05f, 3));
+    }
+}

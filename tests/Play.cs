@@ -1,0 +1,31 @@
+using System.IO;
+using System.Linq;
+using Example;
+using UnityEngine;
+using Xunit;
+
+// Starts the game as a player would: a fresh world, its own saved progress, the title scene.
+public static class Play
+{
+    public static string Start(string nick = "Jay")
+    {
+        Host.Reset();
+        PlayerPrefs.path = Path.Combine(Path.GetTempPath(), "game-tests-" + System.Guid.NewGuid() + ".json");
+        Scenes.Register();
+        if (nick != null) PlayerPrefs.SetString("csd", "{\"lv\":1,\"nick\":\"" + nick + "\"}");
+        Host.LoadScene(Scenes.Start);
+        Host.RunSeconds(2);
+        return PlayerPrefs.path;
+    }
+
+    public static bool Shows(string text) => Player.Texts().Contains(text);
+    public static void Do(bool done) { Assert.True(done); Host.Step(); }
+
+    // From the title's mode popup into the match, until the local pawn has spawned.
+    public static PawnHuman EnterMatch(string mode)
+    {
+        Do(Player.Click(mode));
+        Assert.True(Host.RunUntil(() => GameManager.ins && GameManager.ins.localCtrl && GameManager.ins.localCtrl.btnThings[0], 30));
+        return (PawnHuman)GameManager.ins.localCtrl;
+    }
+}
