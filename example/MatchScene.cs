@@ -8,7 +8,7 @@ namespace Example
     public static class MatchScene
     {
         public const string Name = "1_match";
-        public const string DeathMatch = "Stages/DeathMatch", TeamDeathMatch = "Stages/TeamDeathMatch", Tutorial = "Stages/Tutorial";
+        public const string DeathMatch = "Stages/DeathMatch", TeamDeathMatch = "Stages/TeamDeathMatch", Tutorial = "Stages/Tutorial", BattleRoyal = "Stages/BattleRoyal";
         public static readonly List<Stage> Stages = new List<Stage>();
 
         public static void Register()
@@ -18,6 +18,7 @@ namespace Example
             Stages.Add(StagePrefab(DeathMatch, "Death match", Stage.Mode.DeathMatch));
             Stages.Add(StagePrefab(TeamDeathMatch, "Team death match", Stage.Mode.TeamDeathMatch));
             Stages.Add(StagePrefab(Tutorial, "Tutorial", Stage.Mode.Tutorial));
+            Stages.Add(StagePrefab(BattleRoyal, "Battle royal", Stage.Mode.BattleRoyal));
         }
 
         static void Build()
@@ -27,8 +28,22 @@ namespace Example
             EventSystem();
             var gm = Go("GameManager").AddComponent<PhotonView>().gameObject.AddComponent<GameManager>();
             MatchHud.Build(gm);
+            // The battle royal round: waiting, ready, playing, finish (seconds each).
+            gm.stateInfos[Stage.Mode.BattleRoyal] = new List<GameManager.StateInfo> {
+                new GameManager.StateInfo { state = GameManager.State.Waiting, duration = 5 },
+                new GameManager.StateInfo { state = GameManager.State.Ready, duration = 10 },
+                new GameManager.StateInfo { state = GameManager.State.Playing, duration = 110 },
+                new GameManager.StateInfo { state = GameManager.State.Finish, duration = 15 } };
             var sb = Go("SceneBase").AddComponent<PhotonView>().gameObject.AddComponent<SceneBase>();
             sb.sceneCam = cam;
+            Set(sb, "spawnCenter", Go("spawnCenter", sb.transform).transform);
+            Set(sb, "screen", Go("screen", sb.transform).transform);
+            Set(sb, "sceneActorsRoot", Go("sceneActors", sb.transform).transform);
+            var zone = Add<SaftyZone>("SaftyZone");
+            Set(zone, "uiCompass", Object.FindObjectOfType<UiCompass>());
+            Set(sb, "saftyZone", zone);
+            var freeCam = Add<FreeCam>("FreeCam");
+            Set(freeCam, "camTr", Add<Camera>("freeCamera", freeCam.transform).transform);
             sb.sound_bgm = new Stage.Sound { aClip = Clip("bgm_match"), vol = 0.5f };
             sb.sound_ambient = new Stage.Sound { aClip = Clip("ambient_wind"), vol = 0.3f };
         }
@@ -54,7 +69,14 @@ namespace Example
             var floor = Go("floor", st.transform).AddComponent<BoxCollider>();
             floor.size = new Vector3(200, 1, 200);
             floor.center = new Vector3(0, -0.5f, 0);
-            if (mode == Stage.Mode.Tutorial)
+            if (mode == Stage.Mode.BattleRoyal)
+            {
+                var seeder = Add<SceneReseter>("SceneReseter", st.transform, false);
+                Set(seeder, "thingInfos", new List<ThingInfo> { new ThingInfo { thing = HumanPrefab.Hand, quantity = 2, quantityDivide = 1 } });
+                Set(st, "sceneReseter", seeder);
+                for (int i = 0; i < 2; i++) Add<Container>("box" + i, st.transform).transform.localPosition = new Vector3(5 + i * 5, 0, 5);
+            }
+            if (mode == Stage.Mode.Tutorial || mode == Stage.Mode.BattleRoyal)
             {
                 var reseter = Add<SlotItemReseter>("SlotItemReseter", st.transform, false);
                 Set(reseter, "infos", new List<SlotItemReseter.Info> { new SlotItemReseter.Info { si = HumanPrefab.Hand, qunatity = 1, uiSlotIdx = 0, btnIdx = 0 } });

@@ -45,7 +45,7 @@ namespace Example
             var app = root.AddComponent<App>();
             app.gameName = "Battle Royale";
             app.version = 1.0f;
-            app.stagePaths = new[] { MatchScene.DeathMatch, MatchScene.TeamDeathMatch };
+            app.stagePaths = new[] { MatchScene.BattleRoyal };
             var user = root.AddComponent<User>();
             user.locale = Locale.en;
             user.s.pawnSs.Add(HumanPrefab.NewPawnS());

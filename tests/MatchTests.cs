@@ -67,4 +67,26 @@ public class MatchTests
         Assert.True(pawn.transform.position.y > ground + 0.5f);
         Assert.True(Host.RunUntil(() => pawn.transform.position.y < ground + 0.05f, 3));
     }
+
+    [Fact]
+    public void ABattleRoyalRoundRunsItsTimelineWithTheSaftyZoneAndPaysTheFinishRewardOnce()
+    {
+        Start();
+        Do(Example.Player.Click("Quick start"));
+        var states = new System.Collections.Generic.List<GameManager.State>();
+        bool zoneWasOn = false;
+        Assert.True(Host.RunUntil(() =>
+        {
+            if (GameManager.ins && PhotonNetwork.inRoom && (states.Count == 0 || states[^1] != GameManager.ins.state)) states.Add(GameManager.ins.state);
+            zoneWasOn |= SaftyZone.ins && SaftyZone.ins.isOn;
+            return states.Contains(GameManager.State.Finish);
+        }, 200));
+        Assert.Equal(new[] { GameManager.State.Waiting, GameManager.State.Ready, GameManager.State.Playing, GameManager.State.Finish }, states);
+        Assert.True(zoneWasOn);
+        Assert.False(SaftyZone.ins.gameObject.activeSelf);
+        Host.Step();
+        Assert.True(Shows("Round over") && Shows("1. Jay") && Shows("1"));
+        for (int i = 0; i < 3; i++) { Input.SetKey(KeyCode.Escape, true); Host.Step(); Input.SetKey(KeyCode.Escape, false); Host.Step(); }
+        Assert.Equal(80f, User.ins.csd.gold);
+    }
 }
