@@ -162,7 +162,7 @@ public class JInputDualTouch : JInput
             rawLook = Vector2.zero;
         }
 
-        int max = Mathf.RoundToInt(Mathf.Lerp(50, 8, uiCtrl.curCam.cam.fieldOfView * 0.15f));
+        int max = Mathf.RoundToInt(Mathf.Lerp(50, 8, uiCtrl.curCam.cam.fieldOfView * 0.017f));
 
         looks.Add(rawLook);
 

@@ -811,7 +811,7 @@ public class PawnHuman : Pawn
 
                 if (state == State.Sprint)
                 {
-                    stamina.c -= Time.deltaTime * 10;
+                    stamina.c -= _delT * 10;
                     if (stamina.c <= 0)
                     {
                         t_exhausted = 5;
@@ -1133,7 +1133,7 @@ public class PawnHuman : Pawn
         Rigidbody[] rgs = GetComponentsInChildren<Rigidbody>();
         for (int i = 0; i < rgs.Length; i++)
         {
-            if (rgs[i] != rg && rgs[i].gameObject.layer == 8 || rgs[i].gameObject.layer == 9)
+            if (rgs[i] != rg && (rgs[i].gameObject.layer == 8 || rgs[i].gameObject.layer == 9))
             {
                 rgs[i].gameObject.layer = 9;
                 rgs[i].isKinematic = true;
