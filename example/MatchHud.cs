@@ -49,7 +49,9 @@ namespace Example
         static UiControl Control(Transform canvas)
         {
             var uc = Add<UiControl>("UiControl_humanFps", canvas);
-            uc.curInput = new JInputKeyboardAndMouse();
+            // The phone builds drive the pawn with two thumbs, the desktop ones with keyboard and mouse.
+            bool touch = Application.platform == RuntimePlatform.Android || Application.platform == RuntimePlatform.IPhonePlayer;
+            uc.curInput = touch ? new JInputDualTouch() : new JInputKeyboardAndMouse();
             var hud = Ui("hud", uc.transform);
             Set(uc, "rootGo", hud);
             uc.r.btn_interact = Button("btn_interact", hud.transform, "Interact", uc, "OnClick_interact").gameObject;

@@ -89,4 +89,25 @@ public class MatchTests
         for (int i = 0; i < 3; i++) { Input.SetKey(KeyCode.Escape, true); Host.Step(); Input.SetKey(KeyCode.Escape, false); Host.Step(); }
         Assert.Equal(80f, User.ins.csd.gold);
     }
+
+    [Fact]
+    public void OnAPhoneTheLeftThumbMovesThePawnAndTheRightOneTurnsIt()
+    {
+        Start();
+        Application.platform = RuntimePlatform.Android;
+        var pawn = EnterMatch("Death match");
+        Assert.IsType<JInputDualTouch>(UiControl.ins.curInput);
+        var start = pawn.transform.position;
+        var facing = pawn.transform.forward;
+        Input.SetTouches(new Touch { position = new Vector2(200, 200), phase = TouchPhase.Began }, new Touch { position = new Vector2(1000, 300), phase = TouchPhase.Began });
+        Host.Step();
+        for (int i = 0; i < 30; i++)
+        {
+            Input.SetTouches(new Touch { position = new Vector2(200, 260), phase = TouchPhase.Moved }, new Touch { position = new Vector2(1000 + i * 10, 300), phase = TouchPhase.Moved });
+            Host.Step();
+        }
+        Input.SetTouches();
+        Assert.True(Vector3.Distance(start, pawn.transform.position) > 0.5f);
+        Assert.True(Vector3.Angle(facing, pawn.transform.forward) > 5f);
+    }
 }

@@ -6,7 +6,8 @@ namespace UnityEngine
 
     public static class Application
     {
-        public static RuntimePlatform platform => RuntimePlatform.LinuxPlayer;
+        /// <summary>A desktop player, unless a test's own call sets another (not Unity API).</summary>
+        public static RuntimePlatform platform { get; set; } = RuntimePlatform.LinuxPlayer;
         /// <summary>There is no internet here: NotReachable, unless a test's own call sets it (not Unity API).</summary>
         public static NetworkReachability internetReachability { get; set; } = NetworkReachability.NotReachable;
         public static void OpenURL(string url) => Debug.Log("OpenURL " + url);

@@ -115,6 +115,7 @@ namespace UnityEngine
             Time.time = 0; Time.frameCount = 0; Time.deltaTime = frameTime;
             Input.Reset();
             Application.internetReachability = NetworkReachability.NotReachable;
+            Application.platform = RuntimePlatform.LinuxPlayer;
             resetHooks?.Invoke();
         }
         internal static event Action resetHooks;
