@@ -57,6 +57,10 @@ namespace Example
             uc.r.btn_interact = Button("btn_interact", hud.transform, "Interact", uc, "OnClick_interact").gameObject;
             uc.r.btn_interact.SetActive(false);
             uc.r.btn_aim = Button("btn_aim", hud.transform, "Aim");
+            Button("btn_jump", hud.transform, "Jump", uc, "Jump");
+            Button("btn_crouch", hud.transform, "Crouch", uc, "OnClick_crouch");
+            Button("btn_dash", hud.transform, "Dash", uc, "OnClick_dash");
+            Button("btn_sprint", hud.transform, "Sprint", uc, "OnClick_sprint");
             uc.r.img_dmg = Add<Image>("img_dmg", hud.transform);
             uc.r.img_buff = Add<Image>("img_buff", hud.transform);
             uc.r.img_dmg.color = uc.r.img_buff.color = new Color(1, 1, 1, 0);

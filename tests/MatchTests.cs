@@ -40,7 +40,7 @@ public class MatchTests
     }
 
     [Fact]
-    public void TheKeyboardWalksSprintsOnStaminaAndJumpsThePawn()
+    public void TheKeyboardAndTheHudButtonsWalkSprintCrouchDashAndJumpThePawn()
     {
         Start();
         var pawn = EnterMatch("Death match");
@@ -58,6 +58,13 @@ public class MatchTests
         Assert.Equal(Controllable.State.Idle, pawn.state);
 
         Input.SetAxis("Vertical", 0);
+        Do(Example.Player.Click("Crouch"));
+        Assert.Equal(Controllable.State.Crouch, pawn.state);
+        Assert.Equal(0.6f, pawn.GetComponent<CapsuleCollider>().height, 2);
+        Do(Example.Player.Click("Crouch"));
+        Assert.Equal(Controllable.State.Idle, pawn.state);
+        Do(Example.Player.Click("Dash"));
+        Assert.True(pawn.anim.IsInState("Dash"));
         Host.RunSeconds(0.5f);
         float ground = pawn.transform.position.y;
         Input.SetKey(KeyCode.Space, true);
