@@ -179,6 +179,7 @@ namespace Example
             var skins = h.AddComponent<SkinController>();
             ((Dictionary<Skin.Type, List<Renderer>>)Field(skins, "renderers"))[Skin.Type.FullBody] = new List<Renderer> { skin0, skin1 };
             ((UnityEngine.Events.UnityEvent)Field(skins, "e_onSkinChanged")).AddPersistentListener(body, "OnSkinChanged");
+            Effects.AddToPawn(p);
             return p;
         });
 

@@ -28,6 +28,7 @@ namespace Example
             EventSystem();
             var gm = Go("GameManager").AddComponent<PhotonView>().gameObject.AddComponent<GameManager>();
             MatchHud.Build(gm);
+            Effects.AddToMatch();
             // The battle royal round: waiting, ready, playing, finish (seconds each).
             gm.stateInfos[Stage.Mode.BattleRoyal] = new List<GameManager.StateInfo> {
                 new GameManager.StateInfo { state = GameManager.State.Waiting, duration = 5 },
@@ -82,6 +83,7 @@ namespace Example
                 Set(reseter, "infos", new List<SlotItemReseter.Info> { new SlotItemReseter.Info { si = HumanPrefab.Hand, qunatity = 1, uiSlotIdx = 0, btnIdx = 0 } });
                 Set(st, "siReseter", reseter);
             }
+            Effects.AddToStage(st);
             Host.AddResource(path, st.gameObject);
             return st;
         });

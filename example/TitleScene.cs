@@ -36,6 +36,7 @@ namespace Example
             Set(title, "tutoStage", Resources.Load<Stage>(MatchScene.Tutorial));
             Button("btn_quickStart", canvas, "Quick start", title, "OnClick_quickStart");
             Button("btn_tutorial", canvas, "Tutorial", title, "OnClick_tutorial");
+            Effects.AddToTitle(canvas);
         }
 
         // App, User and SceneControl live on one object that outlives the scene (User.Awake keeps it).

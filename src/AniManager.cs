@@ -1,9 +1,9 @@
 using UnityEngine;
 using System.Collections.Generic;
+using Sirenix.OdinInspector;
 
 
-
-public class AniManager : MonoBehaviour {
+public class AniManager : SerializedMonoBehaviour {
     public static AniManager ins;
     public Dictionary<string, int> states;
 
@@ -23,6 +23,7 @@ public class AniManager : MonoBehaviour {
         AnimParam.headPosY = Animator.StringToHash("headPosY");
         AnimParam.spineLookFactor = Animator.StringToHash("spineLookFactor");
         AnimParam.movedByRMotion = Animator.StringToHash("movedByRMotion");
+        SetAnimState();
     }
     void SetAnimState() {
         //Setup Animator States

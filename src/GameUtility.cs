@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using Sirenix.OdinInspector;
 
-public class GameUtility : MonoBehaviour
+public class GameUtility : SerializedMonoBehaviour
 {
     [SerializeField] private User user;
     [SerializeField] private Pawn pawn;
@@ -13,8 +13,6 @@ public class GameUtility : MonoBehaviour
     [Button(ButtonSizes.Small)]
     private void UpdateThings()
     {
-        pawn.s.thingSs.Clear();
-
         UpdateSiSs(thingss[0], pawn.s.thingSs);
     }
 
@@ -35,19 +33,19 @@ public class GameUtility : MonoBehaviour
         for (int i = 0; i < _sis.Count; i++)
         {
             var si = _sis[i];
-            var toSiS = _toSiSs.Find(x => x.path == si.name);
+            var toSiS = _toSiSs.Find(x => x.path == si.s.path);
             
             if (toSiS != null)
             {
                 print(toSiS.path);
-                SlotItemS siSclone = (SlotItemS)si.s.Clone();
+                SlotItemS siSclone = si.s.Duplicate();
 
                 siSclone.lv = toSiS.lv;
                 siSclone.uiSlotIdx = toSiS.uiSlotIdx;
 
                 if(siSclone.datas.Get( ActorData.Type.BtnIdx ) != null)
                     siSclone.datas.Get(ActorData.Type.BtnIdx).val = toSiS.datas.Get(ActorData.Type.BtnIdx).val;
-                toSiS = siSclone;
+                _toSiSs[_toSiSs.IndexOf(toSiS)] = siSclone;
             }
             else
             {

@@ -17,9 +17,10 @@ public class JLine1 : MonoBehaviour
     private void MakeCircle(int posCnt)
     {
         Theta = 0f;
-        ThetaScale = 1f / 24f;
+        ThetaScale = 1f / posCnt;
         Size = (int)((1f / ThetaScale) + 1f);
         radius = 270f;
+        lr.positionCount = Size + 1;
         lr.SetPositions(new Vector3[Size + 1]);
         for (int i = 0; i < (Size + 1); i++)
         {
@@ -44,6 +45,7 @@ public class JLine1 : MonoBehaviour
 
     public void MakeRect(Vector3 min, Vector3 max)
     {
+        lr.positionCount = 5;
         lr.SetPositions(new Vector3[5]);
         lr.SetPosition(0, min);
         lr.SetPosition(1, new Vector3(min.x, max.y, min.z));
@@ -65,6 +67,7 @@ public class JLine1 : MonoBehaviour
     {
         lr.transform.parent = _root;
         lr.transform.localPosition = Vector3.zero;
+        lr.positionCount = 5;
         lr.SetPositions(new Vector3[5]);
         float x30 = _length * Mathf.Cos(30 * Mathf.Deg2Rad);
         float x60 = _length * Mathf.Cos(60 * Mathf.Deg2Rad);

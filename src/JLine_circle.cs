@@ -12,6 +12,7 @@ public class JLine_circle : JLine
         Theta = 0f;
         ThetaScale = 1f / posCnt;
         Size = (int)((1f / ThetaScale) + 1f);
+        lr.positionCount = Size + 1;
         lr.SetPositions(new Vector3[Size + 1]);
         for (int i = 0; i < (Size + 1); i++)
         {

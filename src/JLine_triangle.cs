@@ -5,6 +5,7 @@ public class JLine_triangle: JLine
     public JLine_triangle(float _width, Color _color, Transform _root, float _length)
     {
         MakeLr("triangle", _width, _color, _root);
+        lr.positionCount = 5;
         lr.SetPositions(new Vector3[5]);
         float x30 = _length * Mathf.Cos(30 * Mathf.Deg2Rad);
         float x60 = _length * Mathf.Cos(60 * Mathf.Deg2Rad);

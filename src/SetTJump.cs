@@ -16,7 +16,7 @@ public class SetTJump : StateMachineBehaviour
     {
         isDone = false;
         t_ = tJump;
-        animator.SetBool(AnimParam.movedByRMotion, true);
+        animator.SetBool(AnimParam.movedByRMotion, movedByRMotionIn);
     }
 
     public override void OnStateUpdate(Animator animator, AnimatorStateInfo stateInfo, int layerIndex)
