@@ -11,6 +11,7 @@ namespace Example
         public static void Register()
         {
             HumanPrefab.Register();
+            Weapons.Register();
             Effects.Register();
             MatchScene.Register();
             Host.RegisterScene(TitleScene.Name, TitleScene.Build);

@@ -50,6 +50,7 @@ namespace Example
             var user = root.AddComponent<User>();
             user.locale = Locale.en;
             user.s.pawnSs.Add(HumanPrefab.NewPawnS());
+            Weapons.AddTo(user.s.pawnSs[0]);
 
             var sc = root.AddComponent<SceneControl>();
             foreach (var st in MatchScene.Stages)

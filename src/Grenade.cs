@@ -44,7 +44,7 @@ public class Grenade : Shot {
 
     void Explode() {
         var ptc = PoolManager.ins.GetObjectFromPool(p_explosion, tr.position, Quaternion.identity);
-        ptc.SendMessage("Init", new DmgInfo { dmg = 100f }, SendMessageOptions.DontRequireReceiver);
+        ptc.SendMessage("Init", d, SendMessageOptions.DontRequireReceiver);
         PoolManager.ins.ReturnObjToPool(d.p, this);
     }
 }

@@ -30,7 +30,7 @@ public class PlatformMoving : MonoBehaviour {
 		if (!PhotonNetwork.inRoom) return;
 
 		if (angSpeed > 0f) {
-			angY = GameManager.ins.photonT * 5f;
+			angY = GameManager.ins.photonT * angSpeed;
 			rg.MoveRotation(Quaternion.Euler(-90, 0, angY));
 			tr.rotation = Quaternion.Euler(-90, 0, angY);
 		}

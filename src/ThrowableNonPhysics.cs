@@ -88,7 +88,7 @@ public class ThrowableNonPhysics : Shot {
             }
         } else {
             if (p_hit) {
-                var hitPtc = PoolManager.ins.GetObjectFromPool(p_hit, hit.point, Quaternion.FromToRotation(p_hit.forward, hit.normal));
+                var hitPtc = PoolManager.ins.GetObjectFromPool(p_hit, tr.position, Quaternion.FromToRotation(p_hit.forward, hit.normal));
                 hitPtc.SendMessage("Init", d, SendMessageOptions.DontRequireReceiver);
             }
             PoolManager.ins.ReturnObjToPool(d.p, this);

@@ -319,7 +319,7 @@ public class WeaponHuman : WeaponBase {
                     } else {
                         _ctrl.pView.RPC("Rpc_syncWeight1", PhotonTargets.All, 1f);
                         _ctrl.pView.RPC("Rpc_animCrossFade", PhotonTargets.All, "punch001_defense", 0.02f, 1);
-                        _isOndefense = true;
+                        isOnDefense = true;
                     }
                     break;
                 case Type.Pistol:
@@ -390,7 +390,7 @@ public class WeaponHuman : WeaponBase {
                         _ctrl.pView.RPC("Rpc_animCrossFade", PhotonTargets.All, "melee001_ready", 0.15f, 1);
                     } else {
                         _ctrl.pView.RPC("Rpc_animCrossFade", PhotonTargets.All, "melee001_defence", 0.15f, 1);
-                        _isOndefense = true;
+                        isOnDefense = true;
                     }
                     break;
                 case Type.Flash:
@@ -401,7 +401,7 @@ public class WeaponHuman : WeaponBase {
                         _ctrl.pView.RPC("Rpc_animCrossFade", PhotonTargets.All, "knife001_ready", 0.15f, 1);
                     } else {
                         _ctrl.pView.RPC("Rpc_animCrossFade", PhotonTargets.All, "knife001_defense", 0.15f, 1);
-                        _isOndefense = true;
+                        isOnDefense = true;
                     }
                     break;
 
@@ -458,7 +458,7 @@ public class WeaponHuman : WeaponBase {
                     } else {
                         _ctrl.pView.RPC("Rpc_animCrossFade", PhotonTargets.All, "punch001_idle", 0.15f, 1);
                         _ctrl.pView.RPC("Rpc_syncWeight1", PhotonTargets.All, 0f);
-                        _isOndefense = false;
+                        isOnDefense = false;
                     }
                     break;
                 case Type.Pistol:
@@ -500,7 +500,7 @@ public class WeaponHuman : WeaponBase {
                         _ctrl.pView.RPC("Rpc_animCrossFade", PhotonTargets.All, "melee001_fire", 0.15f, 1);
                     } else {
                         _ctrl.pView.RPC("Rpc_animCrossFade", PhotonTargets.All, "melee001_idle", 0.15f, 1);
-                        _isOndefense = false;
+                        isOnDefense = false;
                     }
                     break;
                 case Type.Flash:
@@ -512,13 +512,13 @@ public class WeaponHuman : WeaponBase {
                         co = StartCoroutine(IEnum_meleeAttack(0.2f, 1.5f, 0.2f, 0.3f, 0.2f));
                     } else {
                         _ctrl.pView.RPC("Rpc_animCrossFade", PhotonTargets.All, "knife001_idle", 0.15f, 1);
-                        _isOndefense = false;
+                        isOnDefense = false;
                     }
                     break;
                 case Type.Grenade:
                     if (!canFire) return this;
                     if (isOnReload) return this;
-                    StartCoroutine("IEnum_throw");
+                    StartCoroutine(IEnum_throw());
                     break;
                 case Type.FpsFist:
                     StopCoroutine(co_autoMelee);
@@ -566,6 +566,7 @@ public class WeaponHuman : WeaponBase {
 
     IEnumerator IEnum_meleeAttack(float _rayRadius, float _rayDist, float _delayBefore = 0.2f, float _rayDuration = 0.3f, float _delayAfter = 0.2f) {
         human.aSource.PlayOneShot(ac_fire);
+        critcalRateVal = UnityEngine.Random.Range(0f, 1f) < crtChance.c ? crtRate.c : 1f;
         yield return new WaitForSeconds(_delayBefore);
         if (UnityEngine.Random.Range(0f, 1f) < 0.4f) {
             human.bodyHuman.Shout(1);
@@ -612,7 +613,7 @@ public class WeaponHuman : WeaponBase {
         yield return new WaitForSeconds(_delayBefore);
         ActorData quatity = ActorStatic.Get(s.datas, ActorData.Type.Quantity);
         quatity.val -= 1;
-        pView.RPC("Rpc_shotOneBullet", PhotonTargets.All,
+        human.pView.RPC("Rpc_shotOneBullet", PhotonTargets.All,
             human.tr.position + human.tr.rotation * new Vector3(0, 1.3f, 0.5f),
             human.tr.rotation * Quaternion.Euler(-35 + human.lookAngX, 0, 0));
         if (quatity.val <= 0) {
@@ -667,14 +668,14 @@ public class WeaponHuman : WeaponBase {
             } else {
                 canFire = false;
                 isOnReload = true;
-                StopCoroutine("IEnum_automaticFire");
+                if (cor_automaticFire != null) StopCoroutine(cor_automaticFire);
 
                 if (human.isLocal) {
                     isAimBtnOn = false;
                     TryToggleScope(false);
                 }
                 if (valutActionInfo.isVaultAction) {
-                    int reloadingAmmoCnt = (int)(Mathf.Min(ammoQuantity.val, magCapa.c) - ammoInMag.val);
+                    int reloadingAmmoCnt = (int)Mathf.Min(ammoQuantity.val, magCapa.c - ammoInMag.val);
                     fpsAnim.CrossFade("reload", 0.02f);
                     if (ammoToHide) ammoToHide.SetActive(true);
                     yield return new WaitForSeconds(0.8f);
@@ -698,7 +699,7 @@ public class WeaponHuman : WeaponBase {
                     yield return new WaitForSeconds(ammoToHideDurationOnReload);
                     if (ammoToHide) ammoToHide.SetActive(true);
                     yield return new WaitForSeconds(reloadingDuration - ammoToHideDurationOnReload);
-                    float reloadingAmmoCnt = Mathf.Min(ammoQuantity.val, magCapa.c) - ammoInMag.val;
+                    float reloadingAmmoCnt = Mathf.Min(ammoQuantity.val, magCapa.c - ammoInMag.val);
                     ammoInMag.val += reloadingAmmoCnt;
                     ammoQuantity.val -= reloadingAmmoCnt;
                     isOnReload = false;
@@ -759,9 +760,9 @@ public class WeaponHuman : WeaponBase {
 
         if (bulletsPerShot <= 1) {
             // NOTE fireRoot.forward로 쓰면 Aim bow 참조를 잃었을 때 Object reference not set 에러가 뜸.
-            pView.RPC("Rpc_shotOneBullet", PhotonTargets.All, fireRoot.position, shotRot * Quaternion.Euler(UnityEngine.Random.insideUnitSphere * accuracyFactor.c));
+            human.pView.RPC("Rpc_shotOneBullet", PhotonTargets.All, fireRoot.position, shotRot * Quaternion.Euler(UnityEngine.Random.insideUnitSphere * accuracyFactor.c));
         } else {
-            pView.RPC("OnRpc_shotMutipleBullets", PhotonTargets.All, fireRoot.position, shotRot, 5, 5f);
+            human.pView.RPC("OnRpc_shotMutipleBullets", PhotonTargets.All, fireRoot.position, shotRot, bulletsPerShot, 5f);
         }
     }
     public void OnRpc_shotOneBullet(Vector3 _pos, Quaternion _rot) {
