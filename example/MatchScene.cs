@@ -84,6 +84,7 @@ namespace Example
                 Set(st, "siReseter", reseter);
             }
             Effects.AddToStage(st);
+            if (mode == Stage.Mode.DeathMatch) Playground.AddTo(st);
             Host.AddResource(path, st.gameObject);
             return st;
         });
