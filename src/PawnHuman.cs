@@ -496,7 +496,7 @@ public class PawnHuman : Pawn
                 pView.RPC(nameof(Rpc_syncType), PhotonTargets.All, 13, false);     // Idle에서 Crouch로 가도
                 break;
             case State.Swim:
-                UiControl.ins.Toggle(false);
+                if (isLocal) UiControl.ins.Toggle(false);
                 StopAllCoroutines();
                 animMoveSpeed = 1.0f;
                 lastVelYOnAir = 0;
