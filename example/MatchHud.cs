@@ -56,7 +56,9 @@ namespace Example
             Set(uc, "rootGo", hud);
             uc.r.btn_interact = Button("btn_interact", hud.transform, "Interact", uc, "OnClick_interact").gameObject;
             uc.r.btn_interact.SetActive(false);
-            uc.r.btn_aim = Button("btn_aim", hud.transform, "Aim");
+            uc.r.btn_aim = Button("btn_aim", hud.transform, "Aim", uc, "OnClick_btn0Down");
+            PressAndRelease(Ui("btn_fire", hud.transform), "Fire", uc, 0);
+            PressAndRelease(Ui("btn_reload", hud.transform), "Reload", uc, 1);
             Button("btn_jump", hud.transform, "Jump", uc, "Jump");
             Button("btn_crouch", hud.transform, "Crouch", uc, "OnClick_crouch");
             Button("btn_dash", hud.transform, "Dash", uc, "OnClick_dash");
@@ -65,6 +67,19 @@ namespace Example
             uc.r.img_buff = Add<Image>("img_buff", hud.transform);
             uc.r.img_dmg.color = uc.r.img_buff.color = new Color(1, 1, 1, 0);
             return uc;
+        }
+
+        // A HUD button whose EventTrigger calls btn0Down on press and btn0Up on release with the option index.
+        static void PressAndRelease(GameObject go, string label, UiControl uc, int optIdx)
+        {
+            Text("txt_msg", go.transform, label);
+            var et = go.AddComponent<UnityEngine.EventSystems.EventTrigger>();
+            foreach (var (type, method) in new[] { (UnityEngine.EventSystems.EventTriggerType.PointerDown, "OnClick_btn0Down"), (UnityEngine.EventSystems.EventTriggerType.PointerUp, "OnClick_btn0Up") })
+            {
+                var e = new UnityEngine.EventSystems.EventTrigger.Entry { eventID = type };
+                e.callback.AddPersistentListener(uc, method, optIdx);
+                et.triggers.Add(e);
+            }
         }
 
         static void CrossHair(Transform canvas)

@@ -68,7 +68,12 @@ namespace Example
                     case "frames": Frames(int.Parse(c[1])); break;
                     case "wait": Frames(Mathf.CeilToInt(F(c[1]) / Host.frameTime)); break;
                     case "key": Input.SetKey(Key(c[1]), true); Frames(1); Input.SetKey(Key(c[1]), false); Frames(1); break;
-                    case "hold": Input.SetKey(Key(c[1]), true); Frames(int.Parse(c[2])); Input.SetKey(Key(c[1]), false); Frames(1); break;
+                    case "hold" when Enum.TryParse<KeyCode>(c[1], true, out var k): Input.SetKey(k, true); Frames(int.Parse(c[2])); Input.SetKey(k, false); Frames(1); break;
+                    case "hold":
+                        var button = string.Join(" ", c.Skip(1).Take(c.Length - 2));
+                        if (!Player.Press(button)) { Console.WriteLine("? no button to hold: " + button); break; }
+                        Frames(int.Parse(c[c.Length - 1])); Player.Release(button); Frames(1);
+                        break;
                     case "axis": Input.SetAxis(c[1], F(c[2])); Frames(1); break;
                     case "mouse":
                         Input.SetMousePosition(new Vector3(F(c[1]), F(c[2])));

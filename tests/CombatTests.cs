@@ -23,11 +23,11 @@ public class CombatTests
         Assert.True(Shows("12/36"));
 
         float gap = CrossHair.ins.crossHairT.anchoredPosition.y;
-        UiControl.ins.OnClick_btn0Down(0);
+        Assert.True(Example.Player.Press("Fire"));     // the HUD's fire button, pressed and held
         Host.Step();
         Assert.Equal(Controllable.State.Aim, pawn.state);
         Assert.Equal(12f, pistol.ammoInMag.val);
-        UiControl.ins.OnClick_btn0Up(0);
+        Assert.True(Example.Player.Release("Fire"));
         Host.RunSeconds(0.2f);
         Assert.Equal(11f, pistol.ammoInMag.val);
         Assert.Equal(80f, dummy.hp.c);
