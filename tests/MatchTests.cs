@@ -53,6 +53,7 @@ public class MatchTests
         Host.RunSeconds(1);
         Assert.Equal(Controllable.State.Sprint, pawn.state);
         Assert.True(pawn.stamina.c < pawn.stamina.m);
+        Assert.True(CamEffect.ins.GetComponent<Camera>().fieldOfView > 70);      // the sprint widens the view
         Input.SetKey(KeyCode.LeftShift, false);
         Host.Step();
         Assert.Equal(Controllable.State.Idle, pawn.state);
