@@ -23,6 +23,9 @@ public class MatchTests
         Assert.False(UiControl.ins.isUpdateLocalInput);
         Do(Example.Player.Click("Close"));
         Assert.True(UiControl.ins.isUpdateLocalInput);
+
+        Do(Example.Player.Type("hello all"));
+        Assert.Contains(Example.Player.Texts(), t => t.Contains("Jay</color> : ") && t.Contains("hello all"));
     }
 
     [Fact]
