@@ -59,6 +59,19 @@ namespace Example
         public static void AddToStage(Stage st)
         {
             var t = st.transform;
+            // A fountain: its squirt bends down along its points and sends pooled drops along them.
+            var squirt = Add<Squirt>("fountain", t);
+            squirt.transform.localPosition = new Vector3(-20, 1, 10);
+            squirt.segLength = 0.5f;
+            squirt.isOn = true;
+            Set(squirt, "initPtc", Add<ParticleSystem>("spray", squirt.transform));
+            Set(squirt, "p_ptc", Asset(() =>
+            {
+                var drop = Add<SquirtParticle>("p_drop");
+                Add<ParticleSystem>("ptc", drop.transform);
+                drop.p_onTrigger = Fx("splash_drop");
+                return drop.transform;
+            }));
             var water = Add<MeshRenderer>("water", t);
             water.transform.localPosition = new Vector3(-20, 0.01f, 20);
             water.sharedMaterial = new Material(Shader.Find("Standard")) { name = "water" };

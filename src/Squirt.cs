@@ -40,7 +40,7 @@ public class Squirt : MonoBehaviour {
             } else {
                 var toTr = points[i - 1];
                 objTr.rotation = Quaternion.Lerp(objTr.rotation, toTr.rotation * Quaternion.Euler(gravityFactor, 0, 0), Time.deltaTime * 7);
-                objTr.position = toTr.position + objTr.forward;
+                objTr.position = toTr.position + objTr.forward * segLength;
             }
         }
         initPtcTr.forward = points[1].position - tr.position;

@@ -22,11 +22,9 @@ public class SquirtParticle : MonoBehaviour {
     }
 
     public void Init(Squirt _squirt) {
-        if (squirt == null) {
-            squirt = _squirt;
-            segCnt = squirt.pointsCnt - 1;
-            segCntRevert = 1f / segCnt;
-        }
+        squirt = _squirt;
+        segCnt = squirt.pointsCnt - 1;
+        segCntRevert = 1f / segCnt;
         index = 0;
         t = 0;
         ptc.Play();

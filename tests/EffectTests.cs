@@ -191,7 +191,7 @@ public class EffectTests
         var fx = Object.FindObjectOfType<HitEffectCtrl>();
         var at = new Vector3(1, 2, 3);
         fx.Destroy(at, Quaternion.Euler(0, 90, 0));
-        var shown = PoolManager.ins.GetComponentsInChildren<ParticleSystem>();
+        var shown = PoolManager.ins.GetComponentsInChildren<ParticleSystem>().Where(p => p.name.StartsWith("fx_")).ToArray();
         Assert.Equal(new[] { "fx_planks", "fx_dust" }, shown.Select(p => p.name.Replace("(Clone)", "")));
         Assert.All(shown, p => Assert.Equal(at, p.transform.position));
     }
@@ -272,5 +272,24 @@ public class EffectTests
         Assert.True(Vector3.Dot(hover.position - start, Vector3.forward) > 2f);
         Assert.True(hover.eulerAngles.y > 5f && hover.eulerAngles.y < 180f);
         Assert.InRange(hover.position.y, 2f, 3.5f);
+    }
+
+    [Fact]
+    public void TheFountainsPointsAreSegLengthApartAndItsPooledDropsFollowTheSquirtThatSentThem()
+    {
+        Start();
+        EnterMatch("Death match");
+        var squirt = Host.Find<Squirt>("fountain");
+        Host.RunSeconds(1);
+        for (int i = 1; i < squirt.points.Count; i++)
+            Assert.Equal(0.5f, Vector3.Distance(squirt.points[i - 1].position, squirt.points[i].position), 3);
+        var drop = Object.FindObjectOfType<SquirtParticle>();
+        Assert.NotNull(drop);
+
+        var other = Object.Instantiate(squirt, squirt.transform.position + new Vector3(0, 0, 30), Quaternion.identity);
+        Host.Step();
+        drop.Init(other);       // a pooled drop handed out again by another squirt
+        Host.RunSeconds(0.3f);
+        Assert.True(Vector3.Distance(drop.transform.position, other.transform.position) < 3f);
     }
 }
