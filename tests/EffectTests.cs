@@ -292,4 +292,32 @@ public class EffectTests
         Host.RunSeconds(0.3f);
         Assert.True(Vector3.Distance(drop.transform.position, other.transform.position) < 3f);
     }
+
+    [Fact]
+    public void TheBodyShoutsOnAJumpAndStepsOnTheGroundOrInWaterAtMostEveryThirdOfASecond()
+    {
+        Start();
+        var pawn = EnterMatch("Death match");
+        var voice = pawn.aSource;
+        var body = pawn.bodyHuman;
+        var feet = pawn.GetComponent<AudioSource>();          // the body took its parent's source at Awake, before it was detached
+        Input.SetKey(KeyCode.Space, true);
+        Host.Step();
+        Input.SetKey(KeyCode.Space, false);
+        Assert.StartsWith("human_shout", voice.lastOneShot.name);
+
+        Host.RunSeconds(0.5f);
+        int steps = feet.oneShotCount;
+        body.OnStep();
+        body.OnStep();          // the second foot too soon after: no sound
+        Assert.Equal(steps + 1, feet.oneShotCount);
+        Assert.StartsWith("footstep", feet.lastOneShot.name);
+        Assert.Equal(0.7f, feet.lastOneShotVolume);
+
+        pawn.rg.position = Example.Playground.PoolPos + new Vector3(-2, 5, 0);
+        Assert.True(Host.RunUntil(() => pawn.water != null, 3));
+        Host.RunSeconds(0.4f);
+        body.OnStep();
+        Assert.Equal("footstepWater0", feet.lastOneShot.name);
+    }
 }
