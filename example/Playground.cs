@@ -31,8 +31,27 @@ namespace Example
             JumpPad(t);
             Cushion(t);
             ForceAnim(t);
+            Crate(t);
             Pendulum("pendulum_0", t, PendulumPos, 0f);
             Pendulum("pendulum_1", t, PendulumPos + new Vector3(4, 0, 0), 1.5f);
+        }
+
+        // A crate that breaks in stages as it is hit: intact, cracked, wrecked; debris from the pool, dust when destroyed.
+        public static readonly Vector3 CratePosOnFloor = new Vector3(-10, 0, 20);
+        static void Crate(Transform t)
+        {
+            var crate = Go("crate_destroyable", t);
+            crate.layer = 8;
+            crate.transform.localPosition = CratePosOnFloor;
+            var col = crate.AddComponent<BoxCollider>();
+            col.center = new Vector3(0, 0.5f, 0);
+            crate.AddComponent<UiMarkController>();
+            var d = crate.AddComponent<Destroyable>();
+            d.fullName = new JLang.Data("Crate", "상자");
+            Set(d, "_hp", new StatS { t = StatType.Hp, c = 90 });
+            Set(d, "destroyedGos", new[] { Go("wrecked", crate.transform, false), Go("cracked", crate.transform, false), Go("intact", crate.transform) });
+            Set(d, "p_onHit", Asset(() => { var debris = Go("debris"); debris.AddComponent<BoxCollider>().size = Vector3.one * 0.2f; debris.AddComponent<Rigidbody>(); return debris.transform; }));
+            Set(d, "p_onDestroy", Asset(() => Add<ParticleSystem>("fx_crateDust").transform));
         }
 
         static Transform At(string name, Transform parent, Vector3 pos, int layer)

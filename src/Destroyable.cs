@@ -34,6 +34,9 @@ public class Destroyable : Actor, IDestroyable
     void Start()
     {
         _hp.m = _hp.c;
+        initHpR = 1f / _hp.m;
+        destroySpan = 1f / destroyedGos.Length;
+        lastDestroyedGoIdx = destroyedGos.Length - 1;
         uiMarkCtrl.displayedName = JLang.ToStr(fullName);
         uiMarkCtrl.hp = _hp;
     }
@@ -57,7 +60,7 @@ public class Destroyable : Actor, IDestroyable
             if (destroyedGoIdx < lastDestroyedGoIdx)
             {
                 Destroy(destroyedGos[lastDestroyedGoIdx]);
-                StartCoroutine("IEnum_burstDebris");
+                PoolManager.ins.StartCoroutine(IEnum_burstDebris());
 
                 if (destroyedGoIdx >= 0)
                     destroyedGos[destroyedGoIdx].SetActive(true);

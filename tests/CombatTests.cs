@@ -323,6 +323,34 @@ public class CombatTests
     }
 
     // A target dummy as a level designer puts one: a Destroyable on the pawns' layer (what shots and swings hit).
+    [Fact]
+    public void TheCrateBreaksInStagesAsItIsHitBurstsDebrisThatGoesBackToThePoolAndIsGoneAtZero()
+    {
+        Start();
+        var pawn = EnterMatch("Death match");
+        var crate = Host.Find<Destroyable>("crate_destroyable");
+        var intact = crate.transform.Find("intact").gameObject;
+        var cracked = crate.transform.Find("cracked").gameObject;
+        crate.SendMessage("OnHit", new DmgInfo { from = pawn, dmg = 20 });
+        Host.Step();
+        Assert.True(intact.activeSelf && !cracked.activeSelf);          // 70 of 90: still the first stage
+        crate.SendMessage("OnHit", new DmgInfo { from = pawn, dmg = 20 });
+        Host.Step();
+        Assert.True(intact == null && cracked.activeSelf);               // 50 of 90: the second
+        var debris = PoolManager.ins.GetComponentsInChildren<Rigidbody>().Where(r => r.name.StartsWith("debris")).ToArray();
+        Assert.Equal(3, debris.Length);
+        Host.RunSeconds(3.1f);
+        Assert.All(debris, d => Assert.False(d.gameObject.activeSelf));  // back in the pool
+        crate.SendMessage("OnHit", new DmgInfo { from = pawn, dmg = 60 });
+        Host.Step();
+        Assert.True(crate == null);
+        Assert.Contains(PoolManager.ins.GetComponentsInChildren<ParticleSystem>(), p => p.name.StartsWith("fx_crateDust"));
+        Assert.All(debris, d => Assert.True(d.gameObject.activeSelf));   // the last stage bursts them again
+        Host.RunSeconds(3.1f);
+        Assert.All(debris, d => Assert.False(d.gameObject.activeSelf));  // and they go back although the crate is gone
+        Assert.Equal(0, Host.errorCount);
+    }
+
     static Target Dummy(PawnHuman pawn, float ahead, float hp = 100, float size = 1, bool facing = false)
     {
         var d = Dummy(pawn.transform.position + pawn.transform.forward * ahead, hp, size);
