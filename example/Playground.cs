@@ -32,8 +32,24 @@ namespace Example
             Cushion(t);
             ForceAnim(t);
             Crate(t);
+            Trap(t);
             Pendulum("pendulum_0", t, PendulumPos, 0f);
             Pendulum("pendulum_1", t, PendulumPos + new Vector3(4, 0, 0), 1.5f);
+        }
+
+        // A spiked wall: what walks into it is hurt and pushed back.
+        public static readonly Vector3 TrapPos = new Vector3(-20, 0, 0);
+        static void Trap(Transform t)
+        {
+            var trap = Go("trap_spikes", t);
+            trap.transform.localPosition = TrapPos;
+            var col = trap.AddComponent<BoxCollider>();
+            col.size = new Vector3(4, 2, 0.5f);
+            col.center = Vector3.up;
+            var tc = trap.AddComponent<TrapCollision>();
+            Set(tc, "lMasks", (LayerMask)(1 << 8));
+            Set(tc, "dmg", 10f);
+            Set(tc, "forceAmount", 8f);
         }
 
         // A crate that breaks in stages as it is hit: intact, cracked, wrecked; debris from the pool, dust when destroyed.

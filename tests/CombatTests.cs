@@ -351,6 +351,23 @@ public class CombatTests
         Assert.Equal(0, Host.errorCount);
     }
 
+    [Fact]
+    public void WalkingIntoTheSpikedWallHurtsThePawnAndPushesItBack()
+    {
+        Start();
+        var pawn = EnterMatch("Death match");
+        pawn.rg.position = Playground.TrapPos + new Vector3(0, 0.05f, -3);
+        pawn.rg.rotation = Quaternion.identity;
+        Host.RunSeconds(0.3f);
+        Input.SetAxis("Vertical", 1);
+        Assert.True(Host.RunUntil(() => pawn.hp.c < 100, 3));
+        Input.SetAxis("Vertical", 0);
+        Assert.InRange(pawn.hp.c, 89.5f, 90.5f);       // its 10 damage once (hp regenerates slowly)
+        Assert.Equal(Controllable.State.KnockBack, pawn.state);
+        Host.RunSeconds(0.3f);
+        Assert.True(pawn.transform.position.z < Playground.TrapPos.z - 1f);
+    }
+
     static Target Dummy(PawnHuman pawn, float ahead, float hp = 100, float size = 1, bool facing = false)
     {
         var d = Dummy(pawn.transform.position + pawn.transform.forward * ahead, hp, size);
