@@ -672,7 +672,7 @@ public class PawnHuman : Pawn
                 {
                     OnHit(new DmgInfo
                     {
-                        dmg = rg.velocity.y * -2,
+                        dmg = lastVelYOnAir * -2,
                     });
                 }
             }
@@ -1331,7 +1331,7 @@ public class PawnHuman : Pawn
 
         WeaponHuman weapon = (WeaponHuman)btnThings[0];
         float defPoint = (weapon.isOnDefense) ? weapon.defensePoint : 0;
-        bool isBlocked = defPoint >= _offensePoint;
+        bool isBlocked = weapon.isOnDefense && defPoint >= _offensePoint;
 
         if (isBlocked)
         {

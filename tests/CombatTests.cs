@@ -368,6 +368,19 @@ public class CombatTests
         Assert.True(pawn.transform.position.z < Playground.TrapPos.z - 1f);
     }
 
+    [Fact]
+    public void AFallFromHighHurtsByTheSpeedOfTheFallAndAShortOneDoesNot()
+    {
+        Start();
+        var pawn = EnterMatch("Death match");
+        pawn.rg.position += Vector3.up * 3;
+        Host.RunSeconds(2);
+        Assert.InRange(pawn.hp.c, 99.9f, 100.1f);
+        pawn.rg.position += Vector3.up * 20;
+        Host.RunSeconds(3);
+        Assert.InRange(pawn.hp.c, 55f, 70f);          // about twice the landing speed of ~19 m/s
+    }
+
     static Target Dummy(PawnHuman pawn, float ahead, float hp = 100, float size = 1, bool facing = false)
     {
         var d = Dummy(pawn.transform.position + pawn.transform.forward * ahead, hp, size);
