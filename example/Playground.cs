@@ -33,6 +33,7 @@ namespace Example
             ForceAnim(t);
             Crate(t);
             Trap(t);
+            Mine(t);
             Pendulum("pendulum_0", t, PendulumPos, 0f);
             Pendulum("pendulum_1", t, PendulumPos + new Vector3(4, 0, 0), 1.5f);
         }
@@ -50,6 +51,21 @@ namespace Example
             Set(tc, "lMasks", (LayerMask)(1 << 8));
             Set(tc, "dmg", 10f);
             Set(tc, "forceAmount", 8f);
+        }
+
+        // A mine: what steps on it sets off a pooled explosion that hurts all around.
+        public static readonly Vector3 MinePos = new Vector3(-30, 0, 0);
+        static void Mine(Transform t)
+        {
+            var mine = Go("trap_mine", t);
+            mine.transform.localPosition = MinePos;
+            var col = mine.AddComponent<BoxCollider>();
+            col.isTrigger = true;
+            col.size = new Vector3(1, 0.3f, 1);
+            mine.layer = 2;
+            var tm = mine.AddComponent<TrapMine>();
+            tm.dmg = 30;
+            tm.explosion = Asset(() => Add<Explosion>("p_explosion"));
         }
 
         // A crate that breaks in stages as it is hit: intact, cracked, wrecked; debris from the pool, dust when destroyed.

@@ -381,6 +381,24 @@ public class CombatTests
         Assert.InRange(pawn.hp.c, 55f, 70f);          // about twice the landing speed of ~19 m/s
     }
 
+    [Fact]
+    public void SteppingOnTheMineSetsOffAPooledExplosionThatHurtsThePawnOnceAndGoesBackToThePool()
+    {
+        Start();
+        var pawn = EnterMatch("Death match");
+        pawn.rg.position = Playground.MinePos + new Vector3(0, 0.05f, -2);
+        pawn.rg.rotation = Quaternion.identity;
+        Host.RunSeconds(0.3f);
+        Input.SetAxis("Vertical", 1);
+        Assert.True(Host.RunUntil(() => pawn.hp.c < 100, 3));
+        Input.SetAxis("Vertical", 0);
+        Assert.InRange(pawn.hp.c, 69.5f, 70.5f);
+        var blast = Object.FindObjectOfType<Explosion>();
+        Assert.NotNull(blast);
+        Host.RunSeconds(2.5f);
+        Assert.False(blast.gameObject.activeSelf);
+    }
+
     static Target Dummy(PawnHuman pawn, float ahead, float hp = 100, float size = 1, bool facing = false)
     {
         var d = Dummy(pawn.transform.position + pawn.transform.forward * ahead, hp, size);
