@@ -354,14 +354,7 @@ public class CombatTests
     [Fact]
     public void WalkingIntoTheSpikedWallHurtsThePawnAndPushesItBack()
     {
-        Start();
-        var pawn = EnterMatch("Death match");
-        pawn.rg.position = Playground.TrapPos + new Vector3(0, 0.05f, -3);
-        pawn.rg.rotation = Quaternion.identity;
-        Host.RunSeconds(0.3f);
-        Input.SetAxis("Vertical", 1);
-        Assert.True(Host.RunUntil(() => pawn.hp.c < 100, 3));
-        Input.SetAxis("Vertical", 0);
+        var pawn = WalkUntilHurt(Playground.TrapPos + new Vector3(0, 0.05f, -3));
         Assert.InRange(pawn.hp.c, 89.5f, 90.5f);       // its 10 damage once (hp regenerates slowly)
         Assert.Equal(Controllable.State.KnockBack, pawn.state);
         Host.RunSeconds(0.3f);
@@ -384,19 +377,26 @@ public class CombatTests
     [Fact]
     public void SteppingOnTheMineSetsOffAPooledExplosionThatHurtsThePawnOnceAndGoesBackToThePool()
     {
-        Start();
-        var pawn = EnterMatch("Death match");
-        pawn.rg.position = Playground.MinePos + new Vector3(0, 0.05f, -2);
-        pawn.rg.rotation = Quaternion.identity;
-        Host.RunSeconds(0.3f);
-        Input.SetAxis("Vertical", 1);
-        Assert.True(Host.RunUntil(() => pawn.hp.c < 100, 3));
-        Input.SetAxis("Vertical", 0);
+        var pawn = WalkUntilHurt(Playground.MinePos + new Vector3(0, 0.05f, -2));
         Assert.InRange(pawn.hp.c, 69.5f, 70.5f);
         var blast = Object.FindObjectOfType<Explosion>();
         Assert.NotNull(blast);
         Host.RunSeconds(2.5f);
         Assert.False(blast.gameObject.activeSelf);
+    }
+
+    // Into the death match, then walks forward from there until something hurts the pawn.
+    static PawnHuman WalkUntilHurt(Vector3 from)
+    {
+        Start();
+        var pawn = EnterMatch("Death match");
+        pawn.rg.position = from;
+        pawn.rg.rotation = Quaternion.identity;
+        Host.RunSeconds(0.3f);
+        Input.SetAxis("Vertical", 1);
+        Assert.True(Host.RunUntil(() => pawn.hp.c < 100, 3));
+        Input.SetAxis("Vertical", 0);
+        return pawn;
     }
 
     static Target Dummy(PawnHuman pawn, float ahead, float hp = 100, float size = 1, bool facing = false)
