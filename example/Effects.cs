@@ -131,11 +131,11 @@ namespace Example
         public static void AddToPawn(PawnHuman p)
         {
             var lod = p.GetComponentInChildren<VisibilityCheck_lod>();
-            foreach (var r in (Renderer[])Field(lod, "renderers"))
+            foreach (var r in (Renderer[])Inspector.Get(lod, "renderers"))
             {
                 var vc = r.gameObject.AddComponent<VisibilityChecker>();
-                ((UnityEvent)Field(vc, "eBecameVisible")).AddPersistentListener(lod, "CheckVisivility");
-                ((UnityEvent)Field(vc, "eBecameInvisible")).AddPersistentListener(lod, "CheckVisivility");
+                ((UnityEvent)Inspector.Get(vc, "eBecameVisible")).AddPersistentListener(lod, "CheckVisivility");
+                ((UnityEvent)Inspector.Get(vc, "eBecameInvisible")).AddPersistentListener(lod, "CheckVisivility");
             }
 
             var dash = new SetTJump { tJump = 0.4f };
@@ -150,6 +150,5 @@ namespace Example
         }
 
         static Transform Fx(string name) => Asset(() => Add<ParticleSystem>(name).transform);
-        static object Field(object o, string name) => o.GetType().GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public).GetValue(o);
     }
 }

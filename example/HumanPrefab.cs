@@ -177,8 +177,8 @@ namespace Example
 
             // The skin: SetSkin puts the skin's material on the FullBody renderers, then the event lets the body keep its fps head.
             var skins = h.AddComponent<SkinController>();
-            ((Dictionary<Skin.Type, List<Renderer>>)Field(skins, "renderers"))[Skin.Type.FullBody] = new List<Renderer> { skin0, skin1 };
-            ((UnityEngine.Events.UnityEvent)Field(skins, "e_onSkinChanged")).AddPersistentListener(body, "OnSkinChanged");
+            ((Dictionary<Skin.Type, List<Renderer>>)Inspector.Get(skins, "renderers"))[Skin.Type.FullBody] = new List<Renderer> { skin0, skin1 };
+            ((UnityEngine.Events.UnityEvent)Inspector.Get(skins, "e_onSkinChanged")).AddPersistentListener(body, "OnSkinChanged");
             Effects.AddToPawn(p);
             return p;
         });
@@ -246,7 +246,5 @@ namespace Example
                 socketeds = new List<string>(),
             };
         }
-
-        static object Field(object o, string name) => o.GetType().GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public).GetValue(o);
     }
 }

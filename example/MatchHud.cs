@@ -31,7 +31,7 @@ namespace Example
             PlayerList(canvas);
             var chat = Add<ChatManager>("ChatManager", canvas);
             Set(chat, "txt_chat", Text("txt_chat", chat.transform));
-            var styles = (Dictionary<ChatType, ChatStyle>)Field(chat, "styles");
+            var styles = (Dictionary<ChatType, ChatStyle>)Inspector.Get(chat, "styles");
             foreach (ChatType c in System.Enum.GetValues(typeof(ChatType))) styles[c] = new ChatStyle { nameColor = Color.yellow, msgColor = Color.white };
             Ui("InputField_chat", chat.transform).AddComponent<InputField>().onEndEdit.AddPersistentListener(chat, "OnEndEdit");
             Inventory(canvas);
@@ -43,8 +43,6 @@ namespace Example
             Set(compass, "panel", Ui("panel", compass.transform));
             Set(compass, "rtr_needle", Ui("needle", compass.transform).GetComponent<RectTransform>());
         }
-
-        static object Field(object o, string name) => o.GetType().GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public).GetValue(o);
 
         static UiControl Control(Transform canvas)
         {
@@ -133,7 +131,7 @@ namespace Example
             r.root = Ui("root", up.transform, false);
             var rt = r.root.transform;
             foreach (var n in new[] { "root_others", "root_craft", "root_equiped", "root_equipedSkills", "root_unequiped", "root_journal", "root_stat" })
-                typeof(UiPlayer.R).GetField(n).SetValue(r, Ui(n, rt));
+                Inspector.Set(r, n, Ui(n, rt));
             r.openBtn = Button("btn_openInven", up.transform, "Inventory").gameObject;
             r.closeBtn = Button("btn_closeInven", rt, "Close").gameObject;
             r.closeBtn.GetComponent<Button>().onClick.AddPersistentListener(up, "ToggleOff", true);
