@@ -9,14 +9,23 @@ public static class Play
 {
     public static string Start(string nick = "Jay")
     {
+        var prefs = Fresh();
+        if (nick != null) PlayerPrefs.SetString("csd", "{\"lv\":1,\"nick\":\"" + nick + "\"}");
+        Title();
+        return prefs;
+    }
+
+    // A fresh world with its own saved-progress file and the example's scenes registered; returns the file.
+    public static string Fresh()
+    {
         Host.Reset();
         PlayerPrefs.path = Path.Combine(Path.GetTempPath(), "game-tests-" + System.Guid.NewGuid() + ".json");
         Scenes.Register();
-        if (nick != null) PlayerPrefs.SetString("csd", "{\"lv\":1,\"nick\":\"" + nick + "\"}");
-        Host.LoadScene(Scenes.Start);
-        Host.RunSeconds(2);
         return PlayerPrefs.path;
     }
+
+    // The title scene loaded and run until its popups are up.
+    public static void Title() { Host.LoadScene(Scenes.Start); Host.RunSeconds(2); }
 
     public static bool Shows(string text) => Player.Texts().Contains(text);
     public static void Do(bool done) { Assert.True(done); Host.Step(); }

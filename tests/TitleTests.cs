@@ -3,21 +3,19 @@ using System.Linq;
 using Example;
 using UnityEngine;
 using Xunit;
+using static Play;
 
 // The start: the title scene, the nickname, saved progress.
 public class TitleTests : System.IDisposable
 {
-    readonly string prefs = Path.Combine(Path.GetTempPath(), "title-tests-" + System.Guid.NewGuid() + ".json");
+    readonly string prefs = Play.Fresh();
 
-    public TitleTests() { Host.Reset(); PlayerPrefs.path = prefs; Scenes.Register(); }
     public void Dispose() => File.Delete(prefs);
 
-    static void Start() { Host.LoadScene(Scenes.Start); Host.RunSeconds(2); }
+    static void Start() => Play.Title();
     static void SavedNick() => PlayerPrefs.SetString("csd", "{\"lv\":1,\"nick\":\"Jay\"}");
     static bool InMatchRoom(Stage.Mode mode) => Host.RunUntil(() => PhotonNetwork.inRoom && Stage.ins != null && Stage.ins.mode == mode, 20)
         && Host.activeScene == MatchScene.Name && (int)PhotonNetwork.room.CustomProperties["mode"] == (int)mode;
-    static bool Shows(string text) => Player.Texts().Contains(text);
-    static void Do(bool done) { Assert.True(done); Host.Step(); }
 
     [Fact]
     public void FirstStartIsOfflineWithTitleMusicAndAsksForANickname()
