@@ -28,12 +28,16 @@ namespace UnityEngine
 
         internal static bool Has(Type type, string name) => Find(type, name).Length > 0;
 
+        // Every frame's Update/FixedUpdate/LateUpdate goes through here: the parameters are read once per method.
+        static readonly Dictionary<MethodInfo, ParameterInfo[]> parameters = new Dictionary<MethodInfo, ParameterInfo[]>();
+        static ParameterInfo[] Params(MethodInfo m) => parameters.TryGetValue(m, out var ps) ? ps : parameters[m] = m.GetParameters();
+
         static MethodInfo Pick(MethodInfo[] ms, object value)
         {
             MethodInfo none = null, one = null;
             foreach (var m in ms)
             {
-                var ps = m.GetParameters();
+                var ps = Params(m);
                 if (ps.Length == 0) none = none ?? m;
                 else if (value == null ? !ps[0].ParameterType.IsValueType || Nullable.GetUnderlyingType(ps[0].ParameterType) != null : ps[0].ParameterType.IsInstanceOfType(value)) one = one ?? m;
             }
@@ -50,7 +54,7 @@ namespace UnityEngine
 
         internal static object Invoke(object target, MethodInfo m, object value)
         {
-            try { return m.Invoke(target, m.GetParameters().Length == 0 ? null : new[] { value }); }
+            try { return m.Invoke(target, Params(m).Length == 0 ? null : new[] { value }); }
             catch (TargetInvocationException e) { Debug.LogException(e.InnerException ?? e); return null; }
         }
 
