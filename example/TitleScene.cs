@@ -1,10 +1,11 @@
+using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using static Example.Build;
 
 namespace Example
 {
-    // "0_title": the persistent App root (App, User, SceneControl), Jui's popups, the profile and gold panels,
+    // "0_title": the persistent App root (App, User, AdRewardManager, SceneControl), Jui's popups, the profile and gold panels,
     // and TitleManagerSimple choosing the game mode.
     public static class TitleScene
     {
@@ -51,6 +52,8 @@ namespace Example
             user.locale = Locale.en;
             user.s.pawnSs.Add(HumanPrefab.NewPawnS());
             Weapons.AddTo(user.s.pawnSs[0]);
+            var ad = root.AddComponent<AdRewardManager>();
+            Set(ad, "statBoostTargets", new Dictionary<StatType, float> { { StatType.Hp, 1.2f } });
 
             var sc = root.AddComponent<SceneControl>();
             foreach (var st in MatchScene.Stages)

@@ -3,8 +3,9 @@ using System;
 using System.Collections.Generic;
 using UnityEngine.Advertisements;
 using UnityEngine.Events;
+using Sirenix.OdinInspector;
 
-public class AdRewardManager : MonoBehaviour {
+public class AdRewardManager : SerializedMonoBehaviour {
     public static AdRewardManager ins;
     [SerializeField] int rewardCntTarget = 5;
     [SerializeField] float goldBoostTarget = 1.5f;
