@@ -23,6 +23,7 @@ namespace Example
             Set(Add<GameSoundManager>("GameSoundManager"), "aClips_shell", new[] { Clip("shell") });
             Add<QuestManager>("QuestManager");
             Add<AniManager>("AniManager");
+            Hazards.BuffManager(null);
             Add<ACurveManager>("ACurveManager").zozzz = new AnimationCurve(new Keyframe(0, 0), new Keyframe(0.1f, 1), new Keyframe(0.3f, 0), new Keyframe(1, 0));
 
             var canvas = Ui("HudCanvas", null).transform;
@@ -42,6 +43,9 @@ namespace Example
             var compass = Add<UiCompass>("UiCompass", canvas);
             Set(compass, "panel", Ui("panel", compass.transform));
             Set(compass, "rtr_needle", Ui("needle", compass.transform).GetComponent<RectTransform>());
+            var buffs = Add<UiBuffManager>("UiBuffManager", canvas);
+            Set(buffs, "root", buffs.transform);
+            Set(buffs, "p_icon", Asset(() => { var icon = Add<UiBuffIcon>("UiBuffIcon"); Set(icon, "img_icon", Add<Image>("img_icon", icon.transform)); Set(icon, "img_timer", Add<Image>("img_timer", icon.transform)); return icon; }));
         }
 
         static UiControl Control(Transform canvas)

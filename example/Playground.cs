@@ -34,6 +34,7 @@ namespace Example
             Crate(t);
             Trap(t);
             Mine(t);
+            Hazards.AddTo(t, stage.allowedFactions[0]);
             Pendulum("pendulum_0", t, PendulumPos, 0f);
             Pendulum("pendulum_1", t, PendulumPos + new Vector3(4, 0, 0), 1.5f);
         }

@@ -106,7 +106,7 @@ public abstract class Buff : System.ICloneable
                         if (isDmgBuff)
                         {
                             CamEffect.ins.DoHitShake(10f, 0.05f, 0.5f, 0.02f, 30f);
-                            if (_to.hp.c < 0f)
+                            if (_to.hp.c <= 0f)
                             {
                                 _to.OnDie(Die.Type.OnAttacked, _from, Vector3.zero);
                                 UiControl.ins.StopBuffEffect();

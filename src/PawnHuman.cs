@@ -298,6 +298,7 @@ public class PawnHuman : Pawn
 
     public override void Respawn()
     {
+        if (hp.c <= 0) tr.position = Stage.ins.GetSpawnRoot(faction).position;     // 죽은 뒤의 리스폰은 스폰 지점에서.
         Toggle(true);
         SetState(State.Idle);
         gameObject.layer = 8;
@@ -1353,6 +1354,12 @@ public class PawnHuman : Pawn
         }
     }
 
+    // 버프 등으로 hp가 0이 된 경우의 죽음.
+    public override void OnDie(Die.Type _type, PhotonPlayer _killer, Vector3 _force)
+    {
+        StartCoroutine(IEnum_onHit(new DmgInfo() { force = _force }));
+    }
+
     private IEnumerator IEnum_onHit(DmgInfo _d)
     {
         State lastState = state;
@@ -1501,7 +1508,8 @@ public class PawnHuman : Pawn
                 }
             }
             yield return new WaitForSeconds(5);
-            pView.RPC(nameof(Rpc_toggle), PhotonTargets.All, false);
+            if (hp.c <= 0)      // 그 사이 리스폰했으면 숨기지 않는다.
+                pView.RPC(nameof(Rpc_toggle), PhotonTargets.All, false);
         }
     }
 

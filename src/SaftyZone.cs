@@ -84,7 +84,7 @@ public class SaftyZone : MonoBehaviour {
 				Vector3 targetP = new Vector3(tr.position.x, ctrl.tr.position.y, tr.position.z);
 				Vector3 rel = targetP - ctrl.tr.position;
 				float mag = rel.magnitude;
-				if (mag > radius) {
+				if (mag > radius && ctrl.pView.isMine) {
 					ctrl.OnHit(d);
 				}
 			}

@@ -18,6 +18,7 @@ public class ZoneBuff : MonoBehaviour {
 		if (buffOnTargets.ContainsKey(other)) return;
 		
 		Buff b = (Buff)buff.Clone();
+		b.Apply(null, other.GetComponentInParent<Controllable>(), BuffManager.ins.buffRs[buffType], lv);
 		buffOnTargets.Add(other, b);
 	}
 	
