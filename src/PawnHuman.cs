@@ -1036,6 +1036,18 @@ public class PawnHuman : Pawn
         bodyHuman.Shout(0.75f);
     }
 
+    // 키보드의 E와 R. 회피는 대시로, 재장전은 btn0의 재장전 옵션(1)을 누르고 뗀다.
+    public override void Evade()
+    {
+        Dash();
+    }
+
+    public override void Reload()
+    {
+        ToggleBtnSlotItem(0, true, null, 1);
+        ToggleBtnSlotItem(0, false, null, 1);
+    }
+
     public override void Hold(Interactable _itr, Interaction.Hold _holdItr)
     {
         base.Hold(_itr, _holdItr);

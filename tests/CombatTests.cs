@@ -50,7 +50,9 @@ public class CombatTests
         var pawn = ToTheRange(EnterMatch("Death match"));
         var pistol = Switch(pawn, 2);
 
-        Tap(1);                                              // the reload button: 4 short, 3 left
+        Input.SetKey(KeyCode.R, true);                       // the reload key: 4 short, 3 left
+        Host.Step();
+        Input.SetKey(KeyCode.R, false);
         Assert.True(pistol.isOnReload);
         Host.RunSeconds(1.6f);
         Assert.False(pistol.isOnReload);

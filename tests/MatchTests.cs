@@ -67,7 +67,9 @@ public class MatchTests
         Assert.Equal(0.6f, pawn.GetComponent<CapsuleCollider>().height, 2);
         Do(Example.Player.Click("Crouch"));
         Assert.Equal(Controllable.State.Idle, pawn.state);
-        Do(Example.Player.Click("Dash"));
+        Input.SetKey(KeyCode.E, true);                       // evade: the human dashes
+        Host.Step();
+        Input.SetKey(KeyCode.E, false);
         Assert.True(pawn.anim.IsInState("Dash"));
         Host.RunSeconds(0.5f);
         float ground = pawn.transform.position.y;
