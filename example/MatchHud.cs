@@ -122,6 +122,7 @@ namespace Example
             Set(pl, "txt_rewardGold", Text("txt_rewardGold", result));
             Set(pl, "txt_rewardExp", Text("txt_rewardExp", result));
             Button("btn_close", popup, "Close", pl, "OnClick_close");
+            Button("btn_globalRanking", popup, "Ranking", pl, "OnClick_globalRanking");
         }
 
         static void Inventory(Transform canvas)

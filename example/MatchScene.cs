@@ -29,6 +29,7 @@ namespace Example
             var gm = Go("GameManager").AddComponent<PhotonView>().gameObject.AddComponent<GameManager>();
             MatchHud.Build(gm);
             Effects.AddToMatch();
+            TitleExtras.Npc();
             // The battle royal round: waiting, ready, playing, finish (seconds each).
             gm.stateInfos[Stage.Mode.BattleRoyal] = new List<GameManager.StateInfo> {
                 new GameManager.StateInfo { state = GameManager.State.Waiting, duration = 5 },

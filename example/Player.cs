@@ -18,11 +18,17 @@ namespace Example
         static bool Button(string what)
         {
             var b = Object.FindObjectsOfType<Button>().FirstOrDefault(x => Is(x, what));
-            if (b != null) return b.Press();
+            if (b != null) return !Covered(b) && b.Press();
             var t = Object.FindObjectsOfType<Toggle>().FirstOrDefault(x => Is(x, what));
             if (t != null) return t.Press();
             return false;
         }
+
+        // The click lands on what lies over the button: an active raycast-target image laid on it, a later sibling placed at the
+        // same place with the same size (the builders that lay one set its size; the stand-in's default size is no placement).
+        static bool Covered(Component c) => c.transform.parent != null && c.transform.parent.GetComponentsInChildren<Image>().Any(g =>
+            g.transform.parent == c.transform.parent && g.transform.GetSiblingIndex() > c.transform.GetSiblingIndex() && g.raycastTarget && g.IsActive()
+            && g.transform is RectTransform r && c.transform is RectTransform o && r.anchoredPosition == o.anchoredPosition && r.sizeDelta == o.sizeDelta && r.sizeDelta != new Vector2(100, 100));
 
         // A button with pointer-down/up calls (EventTrigger) pressed or released.
         static EventTrigger Trigger(string what) => Object.FindObjectsOfType<EventTrigger>().FirstOrDefault(x => Is(x, what));
@@ -33,6 +39,14 @@ namespace Example
         {
             var field = Object.FindObjectsOfType<InputField>().FirstOrDefault();
             return field != null && field.Submit(text);
+        }
+
+        // A slider on screen, by its object name, dragged to a value.
+        public static bool Slide(string what, float value)
+        {
+            var s = Object.FindObjectsOfType<Slider>().FirstOrDefault(x => x.IsActive() && Is(x, what));
+            if (s != null) s.value = value;
+            return s != null;
         }
 
         // The texts on screen now.

@@ -17,7 +17,8 @@ namespace Example
             if (args.Length > 1 && args[0] == "--prefs") PlayerPrefs.path = args[1];
             Scenes.Register();
             Host.sceneLoaded += n => Console.WriteLine("== scene " + n + " ==");
-            Host.LoadScene(Scenes.Start);
+            int scene = Array.IndexOf(args, "--scene");
+            Host.LoadScene(scene >= 0 && scene + 1 < args.Length ? args[scene + 1] : Scenes.Start);
             Frames(1);
             string line;
             while (!Host.quitRequested && (line = Console.In.ReadLine()) != null)
@@ -74,6 +75,7 @@ namespace Example
                         if (!Player.Press(button)) { Console.WriteLine("? no button to hold: " + button); break; }
                         Frames(int.Parse(c[c.Length - 1])); Player.Release(button); Frames(1);
                         break;
+                    case "slide": if (!Player.Slide(c[1], F(c[2]))) Console.WriteLine("? no slider on screen: " + c[1]); Frames(1); break;
                     case "axis": Input.SetAxis(c[1], F(c[2])); Frames(1); break;
                     case "mouse":
                         Input.SetMousePosition(new Vector3(F(c[1]), F(c[2])));

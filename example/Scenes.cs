@@ -14,6 +14,7 @@ namespace Example
             Weapons.Register();
             Effects.Register();
             MatchScene.Register();
+            TitleExtras.Register();
             Host.RegisterScene(TitleScene.Name, TitleScene.Build);
         }
     }

@@ -38,6 +38,7 @@ namespace Example
             Button("btn_quickStart", canvas, "Quick start", title, "OnClick_quickStart");
             Button("btn_tutorial", canvas, "Tutorial", title, "OnClick_tutorial");
             Effects.AddToTitle(canvas);
+            TitleExtras.Build(canvas, title);
         }
 
         // App, User and SceneControl live on one object that outlives the scene (User.Awake keeps it).
@@ -52,6 +53,7 @@ namespace Example
             user.locale = Locale.en;
             user.s.pawnSs.Add(HumanPrefab.NewPawnS());
             Weapons.AddTo(user.s.pawnSs[0]);
+            TitleExtras.AddTo(user);
             var ad = root.AddComponent<AdRewardManager>();
             Set(ad, "statBoostTargets", new Dictionary<StatType, float> { { StatType.Hp, 1.2f } });
 

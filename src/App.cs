@@ -136,6 +136,7 @@ public class App : MonoBehaviour
         #region InApp
         AndroidInAppPurchaseManager.ActionBillingSetupFinished += OnBillingConnected;
         AndroidInAppPurchaseManager.ActionProductPurchased += OnProductPurchased;
+        AndroidInAppPurchaseManager.Client.Connect();
         #endregion
 
         #region Unity ads

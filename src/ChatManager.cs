@@ -65,7 +65,7 @@ public class ChatManager : SerializedMonoBehaviour
         string newMsg = name + " : " + _msg;
         msgs.Add(newMsg);
 
-        if (msgs.Count >= rowCnt)
+        if (msgs.Count > rowCnt)
         {
             msgs.RemoveAt(0);
         }

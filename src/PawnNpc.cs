@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 
-public class PawnNpc : MonoBehaviour
+public class PawnNpc : Sirenix.OdinInspector.SerializedMonoBehaviour
 {
     [SerializeField] float interval = 10f;
     [SerializeField] JLang.Data fullName;

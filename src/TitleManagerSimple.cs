@@ -117,14 +117,6 @@ public class TitleManagerSimple : MonoBehaviour {
 
         App.ins.isTryGooglePlayConnect = true;
 
-        if (User.ins.csd.nick == null || User.ins.csd.nick == string.Empty) {
-            ShowNickNamePopup();
-        }
-        else {
-            isNicknameSetted = true;
-            ConnectToServer();
-        }
-
         switch (type) {
 
             case Type.AutoConnect:
@@ -135,6 +127,14 @@ public class TitleManagerSimple : MonoBehaviour {
                 yield return null;
                 stages = Resources.LoadAll<Stage>("Stages").ToList();
                 break;
+        }
+
+        if (User.ins.csd.nick == null || User.ins.csd.nick == string.Empty) {
+            ShowNickNamePopup();
+        }
+        else {
+            isNicknameSetted = true;
+            ConnectToServer();
         }
     }
 
@@ -286,6 +286,7 @@ public class TitleManagerSimple : MonoBehaviour {
                 break;
 
             case Type.SelectStage:
+                UiStageSelect.ins.e_onStageSelected = OnStageSelected;
                 UiStageSelect.ins.ToggleOn(stages);
                 break;
 
@@ -306,6 +307,7 @@ public class TitleManagerSimple : MonoBehaviour {
 
     public void OnStageSelected(Stage _stage) {
         Debug.Log("AltaVan : " + _stage.sceneName);
+        StartCoroutine(IEnum_tryConnectToGameRoom(_stage.mode, _stage.path));
     }
 
 

@@ -8,7 +8,7 @@ public class Preference
     public enum Type { LookSense, LookZoomSense, MoveSense }
 }
 
-public class UiPreference : MonoBehaviour
+public class UiPreference : Sirenix.OdinInspector.SerializedMonoBehaviour
 {
     public Dictionary<Preference.Type, Slider> slides;
 
@@ -39,6 +39,9 @@ public class UiPreference : MonoBehaviour
         {
             User.ins.s.preferences[pair.Key] = slides[pair.Key].value;
         }
+        User.ins.SaveAllAndSync();
+        if (UiControl.ins)
+            UiControl.ins.OnAfterCtrlSSetted();
 
 
     }

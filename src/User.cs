@@ -3,7 +3,7 @@ using UnityEngine;
 using Newtonsoft.Json;
 using UnityEngine.UI;
 
-public class User : MonoBehaviour {
+public class User : Sirenix.OdinInspector.SerializedMonoBehaviour {
 
     [System.Serializable]
     public class CloudSaveData {

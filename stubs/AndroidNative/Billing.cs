@@ -55,6 +55,9 @@ public class AndroidInAppPurchaseManager
 
     public AndroidInventory Inventory { get; } = new AndroidInventory();
 
+    // The Play store's billing service is reached (the setup succeeds); what it then answers is above and below.
+    public void Connect() => ServiceReplies.Later(() => ActionBillingSetupFinished?.Invoke(new BillingResult(BillingResult.Ok, "Setup successful")));
+
     public void RetrieveProducDetails() => ServiceReplies.Later(() => ActionRetrieveProducsFinished?.Invoke(new BillingResult(BillingResult.BillingUnavailable, Unavailable)));
 
     public void Purchase(string sku)
