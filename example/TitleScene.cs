@@ -48,7 +48,6 @@ namespace Example
             var app = root.AddComponent<App>();
             app.gameName = "Battle Royale";
             app.version = 1.0f;
-            foreach (var ads in new[] { "useAdmobBanner", "useAdmobInterstitial", "useAdmobVideo" }) Set(app, ads, true);
             app.stagePaths = new[] { MatchScene.BattleRoyal };
             var user = root.AddComponent<User>();
             user.locale = Locale.en;
