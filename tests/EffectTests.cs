@@ -91,20 +91,22 @@ public class EffectTests
     }
 
     [Fact]
-    public void TheLodMeshesVisibilityCheckersTellTheBodyItIsVisibleWhileAnyMeshIs()
+    public void TheLodMeshesVisibilityCheckersTellTheBodyItIsVisibleWhileACameraSeesAnyMesh()
     {
         Start();
         var pawn = EnterMatch("Death match");
         var lod = pawn.body.GetComponent<VisibilityCheck_lod>();
         var meshes = pawn.body.GetComponentsInChildren<SkinnedMeshRenderer>();
-        // What the engine sends a renderer's object as cameras start and stop seeing it.
-        meshes[0].gameObject.SendMessage("OnBecameVisible");
+        CamEffect.ins.GetComponent<Camera>().enabled = false;          // an onlooker's camera instead of the player's
+        var eye = new GameObject("onlooker", typeof(Camera)).transform;
+        eye.position = pawn.body.transform.position + new Vector3(0, 1, -5);
+        Host.Step();
         Assert.True(lod.isVisible);
         meshes[0].enabled = false;
-        meshes[0].gameObject.SendMessage("OnBecameInvisible");
-        Assert.True(lod.isVisible);
-        meshes[1].enabled = false;
-        meshes[1].gameObject.SendMessage("OnBecameInvisible");
+        Host.Step();
+        Assert.True(lod.isVisible);                                    // the other LOD mesh is still seen
+        eye.rotation = Quaternion.Euler(0, 180, 0);                    // looking away
+        Host.Step();
         Assert.False(lod.isVisible);
     }
 

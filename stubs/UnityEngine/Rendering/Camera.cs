@@ -32,6 +32,32 @@ namespace UnityEngine
             }
         }
 
+        // Whether an enabled camera has the point in its view (what a renderer's visibility stands on here); the cameras are
+        // looked up once a frame.
+        static readonly System.Collections.Generic.List<Camera> seeing = new System.Collections.Generic.List<Camera>();
+        static int seeingFrame = -1;
+        static Camera() { Host.OnReset(() => seeingFrame = -1); }
+        internal static bool AnySees(Vector3 point)
+        {
+            if (seeingFrame != Time.frameCount)
+            {
+                seeingFrame = Time.frameCount;
+                seeing.Clear();
+                foreach (var go in Host.LiveObjects())
+                {
+                    var c = go.activeInHierarchy ? go.GetComponent<Camera>() : null;
+                    if (c != null && c.enabled) seeing.Add(c);
+                }
+            }
+            foreach (var c in seeing)
+            {
+                if (!c) continue;
+                var v = c.WorldToViewportPoint(point);
+                if (v.z >= c.nearClipPlane && v.z <= c.farClipPlane && v.x >= 0 && v.x <= 1 && v.y >= 0 && v.y <= 1) return true;
+            }
+            return false;
+        }
+
         // Half the view's height and width at one unit of depth (perspective) or in world units (orthographic).
         float HalfHeight => orthographic ? orthographicSize : (float)Math.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad);
 

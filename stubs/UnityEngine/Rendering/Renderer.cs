@@ -1,6 +1,7 @@
 // Stand-in for UnityEngine's Renderer family (Renderer, MeshRenderer, SkinnedMeshRenderer, SpriteRenderer, LineRenderer,
 // TrailRenderer) and UnityEngine.Rendering.LightProbeUsage (Unity cannot be had here): nothing is drawn, so a renderer keeps
-// what is set on it; it counts as visible while it is enabled and its GameObject is active.
+// what is set on it; it counts as visible while it is enabled, its GameObject is active and an enabled camera has its position
+// in view, and after each frame its object gets OnBecameVisible / OnBecameInvisible when that changes, as after Unity's render.
 using System;
 
 namespace UnityEngine.Rendering
@@ -14,9 +15,24 @@ namespace UnityEngine
     {
         Material[] shared = new Material[0];
         [NonSerialized] bool[] owned;
+        [NonSerialized] bool wasVisible;
 
         public bool enabled { get; set; } = true;
-        public bool isVisible => enabled && gameObject.activeInHierarchy;
+        public bool isVisible => enabled && gameObject.activeInHierarchy && Camera.AnySees(transform.position);
+
+        static Renderer() { Host.OnLateStep(SendVisibility); }
+        static void SendVisibility()
+        {
+            foreach (var go in Host.LiveObjects())
+                foreach (var c in go.components.ToArray())
+                {
+                    if (!(c is Renderer r)) continue;
+                    bool v = r.isVisible;
+                    if (v == r.wasVisible) continue;
+                    r.wasVisible = v;
+                    if (go.activeInHierarchy) Messages.Send(go, v ? "OnBecameVisible" : "OnBecameInvisible", null);
+                }
+        }
         public string sortingLayerName { get; set; } = "Default";
         public int sortingOrder { get; set; }
 
