@@ -66,6 +66,7 @@ namespace Example
                     case "click": if (!Player.Click(string.Join(" ", c.Skip(1)))) Console.WriteLine("? no button on screen: " + string.Join(" ", c.Skip(1))); Frames(1); break;
                     case "type": if (!Player.Type(string.Join(" ", c.Skip(1)))) Console.WriteLine("? no input field on screen"); Frames(1); break;
                     case "frames": Frames(int.Parse(c[1])); break;
+                    case "seed": UnityEngine.Random.InitState(int.Parse(c[1])); break;   // the host seeds Unity's Random, so a random pick repeats
                     case "wait": Frames(Mathf.CeilToInt(F(c[1]) / Host.frameTime)); break;
                     case "key": Input.SetKey(Key(c[1]), true); Frames(1); Input.SetKey(Key(c[1]), false); Frames(1); break;
                     case "hold" when Enum.TryParse<KeyCode>(c[1], true, out var k): Input.SetKey(k, true); Frames(int.Parse(c[2])); Input.SetKey(k, false); Frames(1); break;

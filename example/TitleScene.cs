@@ -47,11 +47,12 @@ namespace Example
             var app = root.AddComponent<App>();
             app.gameName = "Battle Royale";
             app.version = 1.0f;
-            app.stagePaths = new[] { MatchScene.BattleRoyal };
+            app.stagePaths = new[] { MatchScene.BattleRoyal, RaceScene.Path };
             var user = root.AddComponent<User>();
             user.locale = Locale.en;
             user.s.pawnSs.Add(HumanPrefab.NewPawnS());
             Weapons.AddTo(user.s.pawnSs[0]);
+            RaceScene.AddTo(user.s.pawnSs[0]);
             var ad = root.AddComponent<AdRewardManager>();
             Set(ad, "statBoostTargets", new Dictionary<StatType, float> { { StatType.Hp, 1.2f } });
 

@@ -238,7 +238,7 @@ public class GameManager : SerializedMonoBehaviour
 
         if(PhotonNetwork.isMasterClient)
         {
-            photonT += Time.deltaTime;
+            if (!(UiWaiting.ins && UiWaiting.ins.enabled)) photonT += Time.deltaTime;   // 대기실에서는 UiWaiting이 초 단위로 센다
         }
         else
         {
@@ -1118,5 +1118,25 @@ public class GameManager : SerializedMonoBehaviour
 
         actIdx = 0;
         photonT = -1;
+    }
+
+    // 대기실의 시작 버튼 (UiWaiting.OnClick_forceGameStart) 으로 모든 클라이언트가 게임을 시작한다.
+    [PunRPC]
+    protected virtual void Rpc_startPlaying()
+    {
+        state = State.Playing;
+        UiWaiting.ins.ToggleOff();
+
+        List<Controllable> ctrls = FindObjectsOfType<Controllable>().ToList().FindAll(x => x.isExposeInPlayerList);
+        for (int i = 0; i < ctrls.Count; i++)
+        {
+            OnExposedCtrlSpawn(ctrls[i]);
+        }
+
+        if (UiRaceRankingMini.ins)
+        {
+            UiRaceRankingMini.ins.ToggleOn();
+            UiRaceRankingMini.ins.Update_();
+        }
     }
 }

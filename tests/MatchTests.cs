@@ -83,7 +83,7 @@ public class MatchTests
     public void ABattleRoyalRoundRunsItsTimelineWithTheSaftyZoneAndPaysTheFinishRewardOnce()
     {
         Start();
-        Do(Example.Player.Click("Quick start"));
+        QuickStart(Example.MatchScene.BattleRoyal);
         var states = new System.Collections.Generic.List<GameManager.State>();
         bool zoneWasOn = false;
         Assert.True(Host.RunUntil(() =>

@@ -30,6 +30,15 @@ public static class Play
     public static bool Shows(string text) => Player.Texts().Contains(text);
     public static void Do(bool done) { Assert.True(done); Host.Step(); }
 
+    // Quick start picks a random one of App.stagePaths: Unity's Random is seeded so that it picks this one.
+    public static void QuickStart(string stagePath)
+    {
+        int idx = System.Array.IndexOf(App.ins.stagePaths, stagePath), seed = 0;
+        do Random.InitState(++seed); while (Random.Range(0, App.ins.stagePaths.Length) != idx);
+        Random.InitState(seed);
+        Do(Player.Click("Quick start"));
+    }
+
     // From the title's mode popup into the match, until the local pawn has spawned.
     public static PawnHuman EnterMatch(string mode)
     {
