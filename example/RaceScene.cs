@@ -96,7 +96,7 @@ namespace Example
             return st;
         });
 
-        // The ride: a car driven along its forward axis by the local input (RideCar), its body, shown in the player list.
+        // The ride: a car driven along its forward axis by the local input (RideCar), synced (RideCarNet), shown in the player list.
         static RideCar Ride() => Asset(() =>
         {
             var go = Go("Bike");
@@ -104,6 +104,7 @@ namespace Example
             var rg = go.AddComponent<Rigidbody>();
             rg.mass = 100;
             go.AddComponent<BoxCollider>().size = Vector3.one;
+            go.AddComponent<RideCarNet>();                                 // its position to the other clients
             var body = Add<BodyFlight>("body", go.transform);
             body.tr = body.transform;
             Add<UiMarkController>("mark", go.transform);                   // its mark and its row in the scoreboard

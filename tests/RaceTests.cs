@@ -31,6 +31,7 @@ public class RaceTests
         Assert.Equal(0, ride.startingIdx);
         var other = AddRider();
         Assert.Equal(1, other.startingIdx);
+        Assert.True(Vector3.Distance(new Vector3(0, 0, -3), other.tr.position - ride.tr.position) < 0.01f);   // the next slot: the next lane
         Assert.True(Host.RunUntil(() => WaitingText == "Waiting opponents... You can start game in 8", 5));
         Assert.False(Player.Click("Start"));                       // too early: the button is not there yet
         Host.RunSeconds(3);
@@ -61,7 +62,6 @@ public class RaceTests
     {
         var ride = EnterRace();
         var other = AddRider();
-        Assert.Equal(-3f, other.tr.position.z - ride.tr.position.z, 2);           // the next lane
         Assert.True(Host.RunUntil(() => Shows("Start"), 15));
         Do(Player.Click("Start"));
         var rows = (Transform)Inspector.Get(UiRaceRankingMini.ins, "liRoot");
