@@ -15,6 +15,7 @@ namespace Example
             Effects.Register();
             MatchScene.Register();
             TitleExtras.Register();
+            RaceScene.Register();
             Host.RegisterScene(TitleScene.Name, TitleScene.Build);
         }
     }
