@@ -68,7 +68,7 @@ namespace Example
         }
 
         // A HUD button whose EventTrigger calls btn0Down on press and btn0Up on release with the option index.
-        static void PressAndRelease(GameObject go, string label, UiControl uc, int optIdx)
+        internal static void PressAndRelease(GameObject go, string label, UiControl uc, int optIdx)
         {
             Text("txt_msg", go.transform, label);
             var et = go.AddComponent<UnityEngine.EventSystems.EventTrigger>();
@@ -198,7 +198,7 @@ namespace Example
             return b;
         }
 
-        static UiMark MarkPrefab() => Host.Asset(() =>
+        internal static UiMark MarkPrefab() => Host.Asset(() =>
         {
             var m = Ui("p_uiMark", null).AddComponent<UiMark>();
             var root = Ui("root", m.transform);

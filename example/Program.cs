@@ -16,6 +16,7 @@ namespace Example
         {
             if (args.Length > 1 && args[0] == "--prefs") PlayerPrefs.path = args[1];
             Scenes.Register();
+            if (Array.IndexOf(args, "--platformer") >= 0) Platformer2DScene.quickStartHere = true;
             Host.sceneLoaded += n => Console.WriteLine("== scene " + n + " ==");
             Host.LoadScene(Scenes.Start);
             Frames(1);

@@ -14,6 +14,7 @@ namespace Example
             Weapons.Register();
             Effects.Register();
             MatchScene.Register();
+            Platformer2DScene.Register();
             Host.RegisterScene(TitleScene.Name, TitleScene.Build);
         }
     }

@@ -48,16 +48,19 @@ namespace Example
             app.gameName = "Battle Royale";
             app.version = 1.0f;
             app.stagePaths = new[] { MatchScene.BattleRoyal };
+            if (Platformer2DScene.quickStartHere) app.stagePaths = new[] { Platformer2DScene.StagePath };
             var user = root.AddComponent<User>();
             user.locale = Locale.en;
             user.s.pawnSs.Add(HumanPrefab.NewPawnS());
             Weapons.AddTo(user.s.pawnSs[0]);
+            user.s.pawnSs.Add(Platformer2DScene.FreePawnS());
             var ad = root.AddComponent<AdRewardManager>();
             Set(ad, "statBoostTargets", new Dictionary<StatType, float> { { StatType.Hp, 1.2f } });
 
             var sc = root.AddComponent<SceneControl>();
             foreach (var st in MatchScene.Stages)
                 sc.stageInfos.Add(new SceneControl.StageInfo { path = st.path, name = st.name, sceneName = st.sceneName, mode = st.mode });
+            sc.stageInfos.Add(Platformer2DScene.Info);
             sc.r.aSources_bgm = new[] { Audio("bgm", root.transform) };
             sc.r.aSources_ambient = new[] { Audio("ambient", root.transform) };
             var ui = Ui("SceneControlCanvas", root.transform).transform;

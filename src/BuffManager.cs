@@ -3,7 +3,7 @@ using UnityEngine;
 using LitJson;
 using Sirenix.OdinInspector;
 
-public class BuffManager : MonoBehaviour
+public class BuffManager : SerializedMonoBehaviour
 {
     public static BuffManager ins;
     public Dictionary<BuffType, BuffR> buffRs;

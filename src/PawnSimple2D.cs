@@ -87,7 +87,7 @@ public class PawnSimple2D : Pawn {
 		}
 
 		isLocal = IsLocal();
-		this.faction = (Faction)pView.instantiationData[0];
+		this.faction = Newtonsoft.Json.JsonConvert.DeserializeObject<PawnS>((string)pView.instantiationData[0]).faction;
 		tag = faction.ToString();
 		// init based on stats
 		hp = StatStatic.Get(s.statSs, StatType.Hp);
@@ -105,6 +105,7 @@ public class PawnSimple2D : Pawn {
             name = "local";
             print("fix");
 			UiMarkManager.ins.OnLocalCtrlSpawned(Camera.main, 10);
+			UiControl.ins.Init(this, null, null);
             rg2d.collisionDetectionMode = CollisionDetectionMode2D.Continuous;
 			Spawn(tr.position, tr.rotation);
         } else {
@@ -276,7 +277,7 @@ public class PawnSimple2D : Pawn {
 
 	public override void OnHit(DmgInfo _d) {
 		if (_d.from.isLocal) {
-			uiMark.OnHit();
+			uiMarkCtrl.uiMark.OnHit();
 		}
 		pView.RPC("Rpc_onHit", pView.owner, _d.from.pView.owner, _d.dmg, _d.force, (int)_d.buffType, _d.buffLv);
 	}

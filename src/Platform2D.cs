@@ -30,7 +30,7 @@ public class Platform2D : MonoBehaviour {
 	void FixedUpdate() {
 		if (slUser) {
 			if (isInverse) {
-				t = (-GameManager.ins.photonT * intervalR) % 1f;
+				t = 1f - (GameManager.ins.photonT * intervalR) % 1f;
 			}
 			else {
 				t = (GameManager.ins.photonT * intervalR) % 1f;
