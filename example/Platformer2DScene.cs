@@ -113,11 +113,12 @@ namespace Example
             Box("ledge", t, new Vector2(-10, 2.75f), new Vector2(4, 0.5f));
             var ladder = Box("ladder", t, new Vector2(-8.5f, 1.75f), new Vector2(1, 3.5f)).gameObject.AddComponent<Ladder2D>();
             ladder.GetComponent<BoxCollider2D>().isTrigger = true;
+            ladder.gameObject.layer = 2;                // Ignore Raycast: the pawns' ground check (layer 0) must not stand on it
             ladder.downPoint = Go("downPoint", ladder.transform).transform;
             ladder.downPoint.localPosition = new Vector3(0, -1.65f, 0);
             ladder.upPoint = Go("upPoint", ladder.transform).transform;
             ladder.upPoint.localPosition = new Vector3(0, 1.35f, 0);
-            var lift = Box("platform", t, new Vector2(8, 1), new Vector2(2, 0.5f)).gameObject.AddComponent<Platform2D>();
+            var lift = Box("platform", t, new Vector2(8, 0.25f), new Vector2(2, 0.5f)).gameObject.AddComponent<Platform2D>();
             lift.gameObject.AddComponent<Rigidbody2D>().bodyType = RigidbodyType2D.Kinematic;
             Set(lift, "curve", new AnimationCurve(new Keyframe(0, 0), new Keyframe(1, 1)));
             Set(lift, "endOffset", new Vector3(0, 2, 0));

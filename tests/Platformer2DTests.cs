@@ -75,7 +75,7 @@ public class Platformer2DTests
         var pawn = (PawnSimple2D)GameManager.ins.localCtrl;
         Host.Step();
         Assert.Equal("Archer", pawn.fullName.en);
-        Assert.Equal(Stage.ins.spawnRoots[pawn.faction][0].position.x, pawn.transform.position.x, 1);
+        Near(Stage.ins.spawnRoots[pawn.faction][0].position.x, pawn.transform.position.x);
         Assert.Empty(Previews());
         Assert.Equal(0, Host.errorCount);
     }
@@ -90,5 +90,65 @@ public class Platformer2DTests
         Assert.Equal(10f, User.ins.csd.gold);
         Assert.DoesNotContain(User.ins.s.pawnSs, s => s.path == Platformer2DScene.Archer);
         Assert.False(Shows("Select"));
+    }
+
+    static void Near(float expected, float actual, float tol = 0.1f) => Assert.InRange(actual, expected - tol, expected + tol);
+    static void Press(KeyCode k) { Input.SetKey(k, true); Host.Step(); Input.SetKey(k, false); Host.Step(); }
+    static void Walk(PawnSimple2D pawn, float dir, System.Func<bool> until, float maxSec = 6)
+    {
+        Input.SetAxis("Horizontal", dir);
+        Assert.True(Host.RunUntil(until, maxSec));
+        Input.SetAxis("Horizontal", 0);
+    }
+
+    [Fact]
+    public void TheKnightWalksJumpsTwiceRidesThePlatformRollsOffTheWallAndClimbsTheLadderWhileTheCameraFollows()
+    {
+        var pawn = Play2D();
+        var tr = pawn.transform;
+        var cam = CamControl.ins.transform;
+        var far = Object.FindObjectsOfType<ParallaxObj>().First(p => p.name.StartsWith("bg_far")).transform;
+        var lift = Object.FindObjectsOfType<Platform2D>().First(p => !p.name.Contains("loop"));
+        var loop = Object.FindObjectsOfType<Platform2D>().First(p => p.name.Contains("loop")).transform;
+        Vector3 cam0 = cam.position, far0 = far.position, loop0 = loop.position;
+
+        Walk(pawn, 1, () => tr.position.x > 6.3f);
+        Host.RunSeconds(0.3f);
+        Assert.True(cam.position.x > cam0.x + 1);
+        Near(far0.x + (cam.position.x - cam0.x) * 0.9f, far.position.x);
+        Press(KeyCode.Space);
+        Host.RunSeconds(0.2f);
+        Assert.True(tr.position.y > 1);
+        Press(KeyCode.Space);                                           // the double jump rolls
+        Assert.True(pawn.anim.IsInState("Humanoid_Roll"));
+        Input.SetAxis("Horizontal", 0.15f);
+        Host.RunSeconds(0.2f);
+        Input.SetAxis("Horizontal", 0);
+        Host.RunSeconds(1.2f);
+        Assert.Same(lift, Inspector.Get(pawn, "platform"));
+        float liftY = lift.transform.position.y;
+        Host.RunSeconds(0.5f);
+        Assert.True(System.Math.Abs(liftY - lift.transform.position.y) > 0.1f);
+        Near(lift.transform.position.y + 0.25f, tr.position.y);   // carried on its top
+        Assert.NotEqual(loop0, loop.position);                            // the inverse spline platform goes round too
+
+        Walk(pawn, 1, () => tr.position.x > 11.6f);
+        Host.RunSeconds(0.3f);
+        Assert.True(cam.position.x <= 6.01f);                            // the camera stays within its limits
+        Press(KeyCode.Space);
+        Host.RunSeconds(0.15f);
+        Press(KeyCode.Space);                                           // in the air against the wall: roll off it
+        Assert.True(tr.right.x < 0);
+        Host.RunSeconds(0.5f);
+        Assert.True(tr.position.x < 10.5f);
+
+        Walk(pawn, -1, () => pawn.rg2d.gravityScale == 0, 8);          // OnLadderEnter
+        Input.SetAxis("Vertical", 1);
+        Host.RunSeconds(1.2f);
+        Input.SetAxis("Vertical", 0);
+        Host.RunSeconds(1f);
+        Assert.Equal(2f, pawn.rg2d.gravityScale);                       // OnLadderExit at the top
+        Near(3f, tr.position.y);                            // on the ledge
+        Assert.Equal(0, Host.errorCount);
     }
 }
