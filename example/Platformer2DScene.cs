@@ -29,7 +29,7 @@ namespace Example
                 Skill("Slash", "Cuts what is in front.", Act(new PawnSimple2D.Skill.Action.Melee(), "Attack", ("duration", 0.2f), ("knockBackForce", new Vector3(3, 3, 0)), ("buffType", BuffType.Hit), ("buffLv", 1)),
                     (StatType.Power, 30), (StatType.AtkRange, 1.5f), (StatType.KnockBack, 2), (StatType.StaminaConsume, 10)),
                 Dash(), Throw("Throw dagger", dagger, 15),
-                Skill("Guard", "Hold to block.", Act(new PawnSimple2D.Skill.Action.Guard(), "")),
+                Skill("Guard", "Hold to block.", Act(new PawnSimple2D.Skill.Action.Guard(), "")).With(s => Set(s, "isUseToggleOn", false)),
                 Skill("Iron stance", "Slow but steady for a while.", Act(new PawnSimple2D.Skill.Action.CastBuff(), "Cast", ("buffType", BuffType.Slow), ("buffLv", 1), ("duration", 3f), ("effectOnLaunch", aura))) }).gameObject);
             Host.AddResource(Archer, Pawn(Archer, "Archer", "Shoots arrows from afar.", 1, 30, 10, new List<PawnSimple2D.Skill> {
                 Throw("Shoot", arrow, 25), Dash() }).gameObject);
@@ -147,7 +147,9 @@ namespace Example
 
         static void Build()
         {
-            TitleScene.JuiCanvas();
+            // The respawn countdown shows Jui's main text on its own (ShowCountDown never shows its banner), so here it sits beside it.
+            var jui = TitleScene.JuiCanvas();
+            jui.ui.txt_mainMsg.transform.SetParent(jui.transform, false);
             EventSystem();
             Object.Instantiate(stage);
             Add<PoolManager>("PoolManager");
@@ -164,6 +166,7 @@ namespace Example
             c.tag = "MainCamera";
             c.orthographic = true;
             c.gameObject.AddComponent<CamEffect>();
+            Add<ACurveManager>("ACurveManager").zozzz = new AnimationCurve(new Keyframe(0, 0), new Keyframe(0.1f, 1), new Keyframe(0.3f, 0), new Keyframe(1, 0));
             Set(cam, "offset", new Vector3(0, 1, 0));
             Set(cam, "limitX", new MinMax(-6, 6));
             Set(cam, "limitY", new MinMax(0, 4));

@@ -151,4 +151,101 @@ public class Platformer2DTests
         Near(3f, tr.position.y);                            // on the ledge
         Assert.Equal(0, Host.errorCount);
     }
+
+    // One client here, so another player's fighter is stood in for by a second Knight this client instantiates for
+    // team A before the player selects (the player then joins team R). The test presses its buttons as its player would.
+    static (PawnSimple2D me, PawnSimple2D rival) Duel()
+    {
+        Enter();
+        var root = Stage.ins.spawnRoots[Faction.A][0];
+        var data = Newtonsoft.Json.JsonConvert.SerializeObject(new PawnS { name = "Rival", path = Platformer2DScene.Knight, faction = Faction.A });
+        var rival = PhotonNetwork.Instantiate(Platformer2DScene.Knight, root.position, root.rotation, 0, new object[] { data }).GetComponent<PawnSimple2D>();
+        Host.Step();
+        Tap(Previews()[0]);
+        Do(Example.Player.Click("Select"));
+        Assert.True(Host.RunUntil(() => GameManager.ins.localCtrl && ((PawnSimple2D)GameManager.ins.localCtrl).enabled, 5));
+        Host.RunSeconds(5.5f);                                           // the spawn blink is over
+        var me = (PawnSimple2D)GameManager.ins.localCtrl;
+        Assert.Equal(Faction.R, me.faction);
+        return (me, rival);
+    }
+
+    static StatS Stat(PawnSimple2D p, string name) => (StatS)Inspector.Get(p, name);
+
+    // Walks a pawn (by the input its player gives) until it is within reach of the other, facing it.
+    static void CloseIn(PawnSimple2D walker, PawnSimple2D target, System.Action<float> input)
+    {
+        Assert.True(Host.RunUntil(() =>
+        {
+            float dx = target.transform.position.x - walker.transform.position.x;
+            input(System.Math.Abs(dx) < 1.1f ? 0 : System.Math.Sign(dx));
+            return System.Math.Abs(dx) < 1.1f && walker.rg2d.velocity.x == 0;
+        }, 8));
+        Host.Step();
+    }
+
+    [Fact]
+    public void TheSkillButtonsSlashDashThrowGuardAndCastABuff()
+    {
+        var (me, rival) = Duel();
+        CloseIn(me, rival, x => Input.SetAxis("Horizontal", x));
+        Do(Example.Player.Press("Skill 1") && Example.Player.Release("Skill 1"));   // Slash: Physics2D ray, OnHit
+        Host.RunSeconds(0.5f);
+        Assert.Equal(100 - 30 * 0.8f, rival.hp.c, 2);                   // the rival's defense 20 takes a fifth off
+        Assert.True(me.stamina.c < me.stamina.m);
+
+        float x = me.transform.position.x;
+        Do(Example.Player.Press("Skill 2") && Example.Player.Release("Skill 2"));   // Dash (Transfer)
+        Host.RunSeconds(0.2f);
+        Assert.Equal(50f, Stat(me, "defense").c);
+        Assert.True(System.Math.Abs(me.transform.position.x - x) > 1.5f);
+        Host.RunSeconds(0.5f);
+        Assert.Equal(20f, Stat(me, "defense").c);
+
+        Do(Example.Player.Press("Skill 3") && Example.Player.Release("Skill 3"));   // Throw dagger (Range): a Shot from the pool
+        Host.RunSeconds(0.2f);
+        Assert.Contains(Object.FindObjectsOfType<Shot>(), s => s.name.StartsWith("p_dagger"));
+
+        Do(Example.Player.Press("Skill 4"));                            // Guard while held
+        Host.RunSeconds(0.3f);
+        Assert.Equal(100f, Stat(me, "defense").c);
+        Do(Example.Player.Release("Skill 4"));
+        Host.RunSeconds(0.3f);
+        Assert.Equal(20f, Stat(me, "defense").c);
+
+        Do(Example.Player.Press("Skill 5") && Example.Player.Release("Skill 5"));   // Iron stance: the Slow buff from BuffManager
+        Host.RunSeconds(0.2f);
+        Assert.Equal(2.5f, Stat(me, "speed").c);
+        Assert.Single(me.buffs);
+        Host.RunSeconds(3.2f);
+        Assert.Equal(5f, Stat(me, "speed").c);
+        Assert.Empty(me.buffs);
+        Assert.Equal(0, Host.errorCount);
+    }
+
+    [Fact]
+    public void HitsTakeDefenseKnockBackAndBlinkAndTheFifthKillsThenTheCountdownRespawnsThePlayer()
+    {
+        var (me, rival) = Duel();
+        System.Action slash = () => { CloseIn(rival, me, x => rival.ApplyInput(new Vector2(x, 0), Vector2.zero, 0)); rival.ToggleBtnSlotItem(0, true, null, 0); };
+        slash();
+        Host.RunSeconds(0.3f);
+        Assert.Equal(100 - 30 * 0.8f, me.hp.c, 2);
+        Assert.True(me.t_NoControl > 0 && me.gameObject.layer == 13);     // knocked back, the hit buff, blinking
+        Assert.NotEqual(0f, me.rg2d.velocity.x);
+        Assert.Equal(1f, UiControl.ins.r.img_buff.color.r);
+        for (int i = 0; i < 10 && me.hp.c > 0; i++) { Host.RunSeconds(1.2f); slash(); Host.RunSeconds(0.3f); }
+        Assert.True(me.hp.c <= 0);
+        Assert.Null(GameManager.ins.localCtrl);
+        Assert.Equal(1, User.ins.csd.deaths);
+        Assert.Equal(1, PhotonNetwork.player.CustomProperties["deaths"]);
+        Assert.Equal(1, User.ins.csd.kills);                            // the rival's kill is this client's too
+        Assert.Equal(3f, User.ins.csd.gold);
+        Assert.Contains(Example.Player.Texts(), t => t.Contains("Jay killed Jay"));
+        Assert.True(Shows("Respawn in"));
+        Assert.True(Host.RunUntil(() => GameManager.ins.localCtrl == me, 8));
+        Assert.Equal(me.hp.m, me.hp.c);
+        Near(Stage.ins.spawnRoots[Faction.R][0].position.x, me.transform.position.x);
+        Assert.Equal(0, Host.errorCount);
+    }
 }
