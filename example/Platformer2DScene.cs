@@ -221,6 +221,8 @@ namespace Example
             r.btn_select = Button("btn_select", t, "Select", sel, "OnClick_select");
             r.btn_buy = Button("btn_buy", t, "Buy", sel, "OnClick_buy");
             r.txt_price = r.btn_buy.GetComponentInChildren<Text>();
+            r.btn_select.gameObject.SetActive(false);   // shown by the details of the pawn picked
+            r.btn_buy.gameObject.SetActive(false);
             r.go_comingSoon = Text("txt_comingSoon", t, "Coming soon", false).gameObject;
             return sel;
         }

@@ -217,9 +217,12 @@ public class Platformer2DTests
         Host.RunSeconds(0.2f);
         Assert.Equal(2.5f, Stat(me, "speed").c);
         Assert.Single(me.buffs);
+        var aura = me.GetComponentInChildren<SpriteEffect>();               // its SpriteEffect on while it lasts
+        Assert.True(aura.gameObject.activeSelf);
         Host.RunSeconds(3.2f);
         Assert.Equal(5f, Stat(me, "speed").c);
         Assert.Empty(me.buffs);
+        Assert.False(aura.gameObject.activeSelf);
         Assert.Equal(0, Host.errorCount);
     }
 
