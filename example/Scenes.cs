@@ -16,6 +16,7 @@ namespace Example
             MatchScene.Register();
             TitleExtras.Register();
             RaceScene.Register();
+            Platformer2DScene.Register();
             Host.RegisterScene(TitleScene.Name, TitleScene.Build);
         }
     }
