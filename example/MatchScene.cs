@@ -50,15 +50,18 @@ namespace Example
             sb.sound_ambient = new Stage.Sound { aClip = Clip("ambient_wind"), vol = 0.3f };
         }
 
+        // A Stage on an object of its name, for the scene sceneName, at its Resources path.
+        public static Stage NewStage(string name, Stage.Mode mode, string path, string sceneName, JLang.Data title)
+        {
+            var st = Add<Stage>(name);
+            st.name = name; st.mode = mode; st.path = path; st.sceneName = sceneName; st.title = title;
+            return st;
+        }
+
         // A stage prefab with its spawn roots per faction, registered at its Resources path.
         static Stage StagePrefab(string path, string title, Stage.Mode mode) => Asset(() =>
         {
-            var st = Add<Stage>(path.Substring(path.IndexOf('/') + 1));
-            st.name = st.gameObject.name;
-            st.mode = mode;
-            st.path = path;
-            st.sceneName = Name;
-            st.title = new JLang.Data(title, title);
+            var st = NewStage(path.Substring(path.IndexOf('/') + 1), mode, path, Name, new JLang.Data(title, title));
             st.sound_bgm = new Stage.Sound { aClip = Clip("bgm_" + st.name), vol = 0.5f };
             st.sound_ambient = new Stage.Sound { aClip = Clip("ambient_" + st.name), vol = 0.3f };
             st.allowedFactions = mode == Stage.Mode.DeathMatch ? new List<Faction> { Faction.H } : mode == Stage.Mode.Tutorial ? new List<Faction> { Faction.A } : new List<Faction> { Faction.A, Faction.R };

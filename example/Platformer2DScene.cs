@@ -87,12 +87,7 @@ namespace Example
         // a platform moving up and down and one going round a spline backwards, and two parallax layers.
         static Stage StagePrefab() => Asset(() =>
         {
-            var st = Add<Stage>("Platformer2D");
-            st.name = "Platformer2D";
-            st.mode = Stage.Mode.Domination;
-            st.path = StagePath;
-            st.sceneName = Name;
-            st.title = new JLang.Data("2D platformer", "2D 플랫포머");
+            var st = MatchScene.NewStage("Platformer2D", Stage.Mode.Domination, StagePath, Name, new JLang.Data("2D platformer", "2D 플랫포머"));
             st.idx = 4;
             st.allowedLv = new MinMax(1, 10);
             st.sound_bgm = new Stage.Sound { aClip = Clip("bgm_platformer"), vol = 0.5f };

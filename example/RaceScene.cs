@@ -78,15 +78,10 @@ namespace Example
         // The race stage: a long straight track along +x, four lanes wide.
         static Stage StagePrefab() => Asset(() =>
         {
-            var st = Add<Stage>("Race");
-            st.name = "Race";
-            st.mode = Stage.Mode.Race;
-            st.path = Path;
-            st.sceneName = Name;
+            var st = MatchScene.NewStage("Race", Stage.Mode.Race, Path, Name, new JLang.Data("Hill race", "언덕 레이스"));
             st.idx = StageIdx;
             st.maxPlayerCnt = 4;
             st.allowedFactions = new List<Faction> { Faction.A };
-            st.title = new JLang.Data("Hill race", "언덕 레이스");
             st.allowedLv = new MinMax(1, 10);
             st.sound_bgm = new Stage.Sound { aClip = Clip("bgm_race"), vol = 0.5f };
             st.sound_ambient = new Stage.Sound { aClip = Clip("ambient_race"), vol = 0.3f };
