@@ -21,7 +21,7 @@ namespace Example
         public const string SkinDbPath = "skinDB";     // the path PawnHuman.OnSSetted and SkinController.SetSkin load
 
         // The slots' order is the uiSlotIdx a SlotItemS points at (0: the bare hand).
-        public static readonly Slot.Type[] SlotTypes = { Slot.Type.HandR, Slot.Type.WeaponA, Slot.Type.WeaponB, Slot.Type.Consumable, Slot.Type.Utility, Slot.Type.Amor };
+        public static readonly Slot.Type[] SlotTypes = { Slot.Type.HandR, Slot.Type.WeaponA, Slot.Type.WeaponB, Slot.Type.Consumable, Slot.Type.Utility, Slot.Type.Amor, Slot.Type.ActiveSkill, Slot.Type.ActiveSkill };
 
         public static PawnHuman Prefab { get; private set; }
         public static WeaponHuman Hand { get; private set; }

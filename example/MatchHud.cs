@@ -154,7 +154,7 @@ namespace Example
                 Set(usi, "img_icon", Add<Image>("img_icon", usi.transform));
                 Set(usi, "txt_quantity", Text("txt_quantity", usi.transform));
                 Set(usi, "go_selected", Ui("go_selected", usi.transform, false));
-                Ui("btn", usi.transform).AddComponent<Button>().onClick.AddPersistentListener(usi, "OnClick");
+                usi.gameObject.AddComponent<Button>().onClick.AddPersistentListener(usi, "OnClick");
                 return usi;
             });
             up.uiSlots[1000] = SlotUi("uiSlot_inventory", r.root_unequiped.transform);
@@ -162,6 +162,7 @@ namespace Example
             Set(detail, "img_icon", Add<Image>("img_icon", detail.transform));
             foreach (var n in new[] { "txt_name", "txt_description", "txt_stats", "txt_price" }) Set(detail, n, Text(n, detail.transform));
             up.uiSlots[2000] = SlotUi("uiSlot_others", r.root_others.transform);
+            InventoryHud.AddTo(up, detail);
         }
 
         static UiSlot SlotUi(string name, Transform parent)

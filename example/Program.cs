@@ -32,6 +32,7 @@ namespace Example
         }
 
         static readonly Dictionary<Text, string> shown = new Dictionary<Text, string>();
+        static readonly Dictionary<Image, string> icons = new Dictionary<Image, string>();
 
         static void Frames(int n) { for (int i = 0; i < n && !Host.quitRequested; i++) { Host.Step(); PrintScreen(); } }
 
@@ -45,6 +46,14 @@ namespace Example
                 if (t.text.Length > 0) Console.WriteLine("[" + t.name + "] " + t.text);
             }
             foreach (var t in shown.Keys.ToArray()) if (!t || !t.gameObject.activeInHierarchy) shown.Remove(t);
+            foreach (var i in Object.FindObjectsOfType<Image>())
+            {
+                var s = i.sprite != null ? i.sprite.name : null;
+                if (!i.enabled || icons.TryGetValue(i, out var was) && was == s) continue;
+                icons[i] = s;
+                if (s != null) Console.WriteLine("[" + i.transform.parent?.name + "/" + i.name + "] " + s);
+            }
+            foreach (var i in icons.Keys.ToArray()) if (!i || !i.gameObject.activeInHierarchy) icons.Remove(i);
             foreach (var a in Object.FindObjectsOfType<AudioSource>())
             {
                 bool on = a.isPlaying && a.clip != null;
@@ -65,6 +74,7 @@ namespace Example
                 {
                     case "click": if (!Player.Click(string.Join(" ", c.Skip(1)))) Console.WriteLine("? no button on screen: " + string.Join(" ", c.Skip(1))); Frames(1); break;
                     case "type": if (!Player.Type(string.Join(" ", c.Skip(1)))) Console.WriteLine("? no input field on screen"); Frames(1); break;
+                    case "drag": var to = string.Join(" ", c.Skip(1)).Split(" to "); if (to.Length != 2 || !Player.Drag(to[0], to[1])) Console.WriteLine("? nothing to drag there: " + string.Join(" ", c.Skip(1))); Frames(1); break;
                     case "frames": Frames(int.Parse(c[1])); break;
                     case "wait": Frames(Mathf.CeilToInt(F(c[1]) / Host.frameTime)); break;
                     case "key": Input.SetKey(Key(c[1]), true); Frames(1); Input.SetKey(Key(c[1]), false); Frames(1); break;

@@ -12,6 +12,7 @@ namespace Example
         {
             HumanPrefab.Register();
             Weapons.Register();
+            Items.Register();
             Effects.Register();
             MatchScene.Register();
             Host.RegisterScene(TitleScene.Name, TitleScene.Build);

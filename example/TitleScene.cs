@@ -52,6 +52,7 @@ namespace Example
             user.locale = Locale.en;
             user.s.pawnSs.Add(HumanPrefab.NewPawnS());
             Weapons.AddTo(user.s.pawnSs[0]);
+            Items.AddTo(user.s.pawnSs[0]);
             var ad = root.AddComponent<AdRewardManager>();
             Set(ad, "statBoostTargets", new Dictionary<StatType, float> { { StatType.Hp, 1.2f } });
 

@@ -85,13 +85,14 @@ namespace Example
         // m and c), not on a button, the quantity, and a full magazine for a gun.
         public static SlotItemS S(string path, int uiSlotIdx, int quantity = 1)
         {
-            var p = Resources.Load<Thing>(path);
+            var p = Resources.Load<SlotItem>(path);
             var s = NewS(path, p.statRs, quantity, p is WeaponHuman);
             s.uiSlotIdx = uiSlotIdx;
+            s.price.r = p.s.price.r;
             return s;
         }
 
-        static SlotItemS NewS(string path, List<StatR> statRs, int quantity, bool onButton)
+        public static SlotItemS NewS(string path, List<StatR> statRs, int quantity, bool onButton)
         {
             var stats = new List<StatS>();
             foreach (var r in statRs) stats.Add(new StatS { t = r.t, r = r, l = 1, m = r.i, c = r.i });
@@ -99,7 +100,7 @@ namespace Example
             if (onButton) datas.Add(new ActorData { type = ActorData.Type.BtnIdx, val = -1 });
             var mag = stats.Get(StatType.MagCapa);
             if (mag != null) datas.Add(new ActorData { type = ActorData.Type.AmmoInMag, val = mag.c });
-            return new SlotItemS
+            var s = new SlotItemS
             {
                 path = path,
                 lv = 1,
@@ -108,8 +109,10 @@ namespace Example
                 price = new StatS { t = StatType.Price, r = new StatR { t = StatType.Price, i = 100, f = 1 } },
                 stats = stats,
                 datas = datas,
-                socketeds = new List<string>(),
+                socketeds = new List<string> { "", "" },     // the two skill sockets (UiSkillLiSlot)
             };
+            s.ApplyLvAndCondition();                          // the saved price and stats at its level
+            return s;
         }
 
         static List<StatR> Stats(float power, float magCapa, float atkInterval, float atkRange, float knockBack, float crtChance, float crtRate, float accuracyFactor, float mass)

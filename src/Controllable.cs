@@ -290,12 +290,7 @@ public class Controllable : Actor, IDestroyable, ITransactable
 
         for (int i = 0; i < _siSs.Count; i++)
         {
-            var mass = StatStatic.Get(_siSs[i].stats, StatType.Mass);
-
-            if (mass != null)
-            {
-                curThingsMass += mass.c;
-            }
+            curThingsMass += _siSs[i].GetMass();
         }
     }
 

@@ -60,7 +60,7 @@ public class Pawn : Controllable
 
     public override bool AddSiS(SlotItemS _siS)
     {
-        float mass = StatStatic.Get(_siS.stats, StatType.Mass).c;
+        float mass = _siS.GetMass();
 
         if (mass + curThingsMass > massCapa)
         {
@@ -78,7 +78,7 @@ public class Pawn : Controllable
 
     public override void DumpSiS(SlotItemS _siS)
     {
-        float mass = StatStatic.Get(_siS.stats, StatType.Mass).c;
+        float mass = _siS.GetMass();
 
         curThingsMass -= mass;
 

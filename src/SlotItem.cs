@@ -57,7 +57,7 @@ public class SlotItemS : System.ICloneable
                 StatS s = stats[i];
 
                 s.l = lv;
-                s.m = s.r.i + (int)s.r.f * (s.l - 1);
+                s.m = s.r.i + s.r.f * (s.l - 1);
 
                 switch (s.t)
                 {

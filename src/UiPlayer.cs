@@ -152,6 +152,7 @@ public class UiPlayer : SerializedMonoBehaviour
                 canDragUSI = true;
                 for (int i = 0; i < usis.Count; i++)
                     usis[i].gameObject.SetActive(usis[i].siS.p is Skill);
+                SetSubpopup_skill(((Controllable)player).slots.FindAll(x => x.type == Slot.Type.WeaponA || x.type == Slot.Type.WeaponB));
                 r.sr_uiSlotLis.verticalNormalizedPosition = 1;
                 ToggleSubPopup(false, false, false, true, true, false, false);
                 SelectInitUiSlotItem();
@@ -159,6 +160,7 @@ public class UiPlayer : SerializedMonoBehaviour
             case Type.Character:
                 canDragUSI = true;
                 ToggleSubPopup(false, false, false, false, false, true, true);
+                SetSubPopup_stat(((Pawn)player).s.statSs);
                 SetSubPopup_journal((Pawn)player);
                 UiSlotItemDetail.ins.UpdateUi((Controllable)(Pawn)player);
                 break;
@@ -272,12 +274,17 @@ public class UiPlayer : SerializedMonoBehaviour
         else if (sltIte is Eatable)
         {
             print("eat...");
+            ((Eatable)sltIte).Eat((Controllable)player, selectedUSI.siS);
+            ToggleOn(type, other, actOnToggleOff);
         }
     }
 
     public void Dump()
     {
         print("dump");
+        ((Controllable)player).TryRemoveSiFromSlotByUiPlayer(selectedSlotItmeS);
+        ((Controllable)player).DumpSiS(selectedSlotItmeS);
+        ToggleOn(type, other, actOnToggleOff);
     }
 
     void SelectInitUiSlotItem()
@@ -348,6 +355,7 @@ public class UiPlayer : SerializedMonoBehaviour
                 string customMsg = price.ToString("N0") + "G가 소모됩니다. 계속 진행하시겠습니까?";
 
                 Jui.ins.ShowPopupYesNo(JLang.Get(defaultMsg, customMsg), () => {
+                    if (uiSlots[1000].Transact(_uiSlotItem, _uiSlotItem.uiSlot)) PayGold(_buyer, _seller, price);
                 }, () => {
                     _uiSlotItem.transform.SetParent(uiSlots[2000].uiSlotItemRoot);
                     _si.uiSlotIdx = 2000;
@@ -369,8 +377,9 @@ public class UiPlayer : SerializedMonoBehaviour
             string customMsg = price.ToString("N0") + "G에 판매합니다. 계속 진행하시겠습니다.";
 
             Jui.ins.ShowPopupYesNo(JLang.Get(defaultMsg, customMsg), () => {
+                if (uiSlots[2000].Transact(_uiSlotItem, _uiSlotItem.uiSlot)) PayGold(_buyer, _seller, price);
                 User.ins.SaveAllAndSync();
-            }, null);
+            }, () => _uiSlotItem.Init(_si, _uiSlotItem.uiSlot));
 
            return true;
         }
@@ -386,6 +395,10 @@ public class UiPlayer : SerializedMonoBehaviour
             txt += "\n" + price + "G";
             Jui.ins.ShowPopupYesNo(txt, () => {
                 print("upgrade!");
+                PayGold((ITransactable)GameManager.ins.localCtrl, null, price);
+                selectedSlotItmeS.lv++;
+                StatStatic.InitStatSs(selectedSlotItmeS);
+                SelectUiSlotItem(selectedUSI);
             }, () => {
                 print("cancel...");
             });
@@ -399,6 +412,15 @@ public class UiPlayer : SerializedMonoBehaviour
     bool HasEnoughMoney(float _price)
     {
         return _price <= ((Pawn)GameManager.ins.localCtrl).s.gold;
+    }
+
+    // 거래 대금: 사는 쪽 지갑(Pawn.s.gold)에서 파는 쪽으로
+    void PayGold(ITransactable _payer, ITransactable _payee, float _price)
+    {
+        ((Pawn)_payer).s.gold -= _price;
+        if (_payee != null) ((Pawn)_payee).s.gold += _price;
+        UpdateUI();
+        if (other != null) SetSubPopup_others();
     }
 
 

@@ -71,10 +71,7 @@ public class UiShortCutBtn : MonoBehaviour
             txt_name.gameObject.SetActive(true);
             txt_ammo.gameObject.SetActive(true);
 
-            if (si is Thing)
-            {
-                slotItemThing = (Thing)si;
-            }
+            slotItemThing = si as Thing;
 
             quantity = ActorStatic.Get(si.s.datas, ActorData.Type.Quantity);
             si.SetShortcutBtn(this);

@@ -91,7 +91,7 @@ public class UiShortCutManager : MonoBehaviour
 
     public void UpdateShortcut(int _idx)
     {
-        shortCutBtns[_idx].Init(shortCutBtns[_idx].slot);
+        if (ctrl.slots[_idx].shortCutBtn) ctrl.slots[_idx].shortCutBtn.Init(ctrl.slots[_idx]);
     }
 
     static Predicate<Slot> np = x =>

@@ -74,16 +74,24 @@ public class UiSlot : MonoBehaviour, IDropHandler
     {
         UiSlot from = _usi.uiSlot;
         UiSlot to = slot == null ? this : UiPlayer.ins.uiSlots[1000];   // 상대에게서 받은 것은 인벤토리로
-        SlotItemS siS = _usi.siS;
 
         if (UiPlayer.ins.type == UiPlayer.Type.Transaction)
         {
-            // 상점: 가격 확인은 UiPlayer가 한다
-            _usi.Init(siS, to);
+            // 상점: 가격 확인은 UiPlayer가 하고, 예를 누르면 to.Transact로 옮긴다. 그때까지는 보이기만 옮김
+            _usi.rectTr.SetParent(to.uiSlotItemRoot);
             if (!UiPlayer.ins.TryTransaction(from.uiSlotOwner, uiSlotOwner, _usi))
-                _usi.Init(siS, from);
+                _usi.Init(_usi.siS, from);
             return;
         }
+
+        to.Transact(_usi, from);
+    }
+
+    // from에서 이 슬롯(의 주인)으로 옮긴다. 무거우면 거절하고 false
+    public bool Transact(UiSlotItem _usi, UiSlot from)
+    {
+        UiSlot to = this;
+        SlotItemS siS = _usi.siS;
 
         if (siS.uiSlotIdx < 1000 && from.ctrl != null)
             from.ctrl.TryRemoveSiFromSlotByUiPlayer(siS);
@@ -95,7 +103,8 @@ public class UiSlot : MonoBehaviour, IDropHandler
         if (info.isExceedMassCapa)
         {
             Jui.ins.ShowToast(Jui.Type.Error, JLang.Get("Too heavy.", "너무 무겁습니다."), 1.5f, false, true);
-            return;
+            _usi.Init(siS, from);
+            return false;
         }
 
         if (info.siSToBeStacked != null)
@@ -113,5 +122,6 @@ public class UiSlot : MonoBehaviour, IDropHandler
         }
 
         UiPlayer.ins.UpdateUI();
+        return true;
     }
 }

@@ -47,17 +47,24 @@ namespace UnityEngine.UI
         [Serializable] public class ToggleEvent : UnityEvent<bool> { }
 
         bool m_IsOn;
+        ToggleGroup m_Group;
         public ToggleEvent onValueChanged { get; set; } = new ToggleEvent();
         public bool isOn
         {
             get => m_IsOn;
-            set { if (m_IsOn == value) return; m_IsOn = value; onValueChanged.Invoke(value); }
+            set { if (m_IsOn == value) return; m_IsOn = value; if (value && m_Group) m_Group.NotifyToggleOn(this); onValueChanged.Invoke(value); }
+        }
+        public ToggleGroup group
+        {
+            get => m_Group;
+            set { if (m_Group) m_Group.toggles.Remove(this); m_Group = value; if (value) value.toggles.Add(this); }
         }
 
         // Not Unity API: the host's click, which flips the toggle.
         public bool Press()
         {
             if (!Usable()) return false;
+            if (m_IsOn && m_Group && !m_Group.allowSwitchOff) return true;
             Run(() => isOn = !isOn);
             return true;
         }
