@@ -17,7 +17,7 @@ namespace Example
             Item<Eatable>(BreadPath, "Bread", "빵", Slot.Type.Consumable, 10, e => { e.type = Thing.Type.Food; e.canStack = true; },
                 (StatType.Hp, 30, 0), (StatType.CoolTime, 3, 0), (StatType.Mass, 0.05f, 0));
             Item<Skill>(SecondWindPath, "Second wind", "재충전", Slot.Type.ActiveSkill, 50, s => s.requiredThingTypes = new List<Thing.Type> { Thing.Type.AutomaticRifle },
-                (StatType.Stamina, 40, 10), (StatType.CoolTime, 5, 0));
+                (StatType.Stamina, 40, 10), (StatType.CoolTime, 3, 0));
             Item<Installable>(BeaconPath, "Beacon", "비콘", Slot.Type.Utility, 40, null, (StatType.Hp, 50, 12.5f), (StatType.Mass, 0.1f, 0));
         }
 

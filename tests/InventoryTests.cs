@@ -90,4 +90,64 @@ public class InventoryTests
         Assert.True(Shows("Beacon Lv.2") && Shows("HP : 62.5\nMass : 0.1"));          // 50 + 12.5 a level
         Assert.Equal(0, Host.errorCount);
     }
+
+    [Fact]
+    public void TheShortcutBarShowsAmmoAndQuantityAndSwitchesWeaponsAndEatsWithACoolDown()
+    {
+        Start();
+        var pawn = EnterMatch("Death match");
+        Host.RunSeconds(0.5f);
+        Assert.True(Shows("Automatic rifle") && Shows("30/90") && Shows("Pistol") && Shows("12/36") && Shows("Grenade") && Shows("3"));
+        Do(P.Click("Pistol"));
+        Assert.True(Host.RunUntil(() => pawn.btnThings[0].type == Thing.Type.Pistol && pawn.canChangeSI, 3));
+        Do(P.Press("Fire"));
+        Do(P.Release("Fire"));
+        Host.RunSeconds(0.5f);
+        Assert.True(Shows("11/36"));
+
+        Do(P.Click("Inventory"));
+        Drag("icon_Bread", "4. Consumable");
+        Do(P.Click("Close"));
+        Assert.True(Shows("Bread"));
+        Host.RunSeconds(3.5f);                                                // its cool time runs down on the bar first
+        pawn.hp.c = 40;
+        Do(P.Click("Bread"));
+        Host.RunSeconds(0.2f);
+        Assert.InRange(pawn.hp.c, 70, 70.5f);
+        Assert.True(Shows("2"));
+        Assert.True(pawn.slots[3].shortCutBtn.transform.Find("img_coolTime").GetComponent<UnityEngine.UI.Image>().fillAmount > 0.5f);
+        Do(P.Click("Bread"));                                                 // still cooling down: not eaten
+        Assert.InRange(pawn.hp.c, 70, 70.5f);
+        Assert.Equal(0, Host.errorCount);
+    }
+
+    [Fact]
+    public void ASkillGoesIntoTheSocketOfAWeaponOfItsTypeAndIsUsedFromTheBarWhenTheWeaponIsInHand()
+    {
+        Start();
+        var pawn = EnterMatch("Death match");
+        var rifle = pawn.s.thingSs.Find(x => x.path == Example.Weapons.RiflePath);
+        Do(P.Click("Inventory"));
+        Do(P.Click("Skill"));
+        Assert.True(Shows("Automatic rifle") && Shows("Pistol"));
+        Drag("icon_SecondWind", "Pistol/socket0");
+        Assert.True(Shows("Invalid equipment type"));
+        Drag("icon_SecondWind", "Automatic rifle/socket0");
+        Assert.Equal(Example.Items.SecondWindPath, rifle.socketeds[0]);
+        Drag("Automatic rifle/socket0", "nowhere");                          // dragged out: the socket is empty again
+        Assert.Equal("", rifle.socketeds[0]);
+        Drag("icon_SecondWind", "Automatic rifle/socket1");
+        Do(P.Click("Close"));
+
+        Assert.True(Host.RunUntil(() => pawn.canChangeSI, 3));              // the hand is out
+        Do(P.Click("Automatic rifle"));
+        Assert.True(Host.RunUntil(() => Shows("Second wind"), 3));
+        Host.RunSeconds(3.5f);                                                // it cools down once it is on the bar
+        pawn.stamina.c = 20;
+        Do(P.Click("Second wind"));
+        Assert.InRange(pawn.stamina.c, 60, 61);
+        Do(P.Click("Second wind"));                                           // cooling down
+        Assert.InRange(pawn.stamina.c, 60, 61);
+        Assert.Equal(0, Host.errorCount);
+    }
 }
