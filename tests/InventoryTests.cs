@@ -49,10 +49,12 @@ public class InventoryTests
         Assert.True(Shows("Beacon Lv.1"));
         Do(P.Click("Upgrade"));
         Assert.True(Shows("Not enough gold."));
+        Do(P.Click("Use"));                                                   // an installable is held in front of the pawn
+        Assert.Contains(Object.FindObjectsOfType<Installable>(), x => x.transform.parent == pawn.transform);
         Do(P.Click("Dump"));
         Host.RunSeconds(0.2f);
         Assert.DoesNotContain(pawn.s.thingSs, x => x.path == Example.Items.BeaconPath);
-        Assert.Contains(Object.FindObjectsOfType<Installable>(), x => x.name == "Beacon(Clone)");
+        Assert.Contains(Object.FindObjectsOfType<Installable>(), x => x.transform.parent == null);   // dropped into the world
         Assert.Equal(9.6f, pawn.curThingsMass, 3);
         Assert.Equal(0, Host.errorCount);
     }
