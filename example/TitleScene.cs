@@ -53,6 +53,7 @@ namespace Example
             user.locale = Locale.en;
             user.s.pawnSs.Add(HumanPrefab.NewPawnS());
             Weapons.AddTo(user.s.pawnSs[0]);
+            Items.AddTo(user.s.pawnSs[0]);
             TitleExtras.AddTo(user);
             RaceScene.AddTo(user.s.pawnSs[0]);
             user.s.pawnSs.Add(Platformer2DScene.FreePawnS());
