@@ -29,6 +29,7 @@ namespace Example
             var gm = Go("GameManager").AddComponent<PhotonView>().gameObject.AddComponent<GameManager>();
             MatchHud.Build(gm);
             Effects.AddToMatch();
+            Rides.AddToMatch();
             // The battle royal round: waiting, ready, playing, finish (seconds each).
             gm.stateInfos[Stage.Mode.BattleRoyal] = new List<GameManager.StateInfo> {
                 new GameManager.StateInfo { state = GameManager.State.Waiting, duration = 5 },
@@ -85,6 +86,7 @@ namespace Example
             }
             Effects.AddToStage(st);
             if (mode == Stage.Mode.DeathMatch) Playground.AddTo(st);
+            if (mode == Stage.Mode.DeathMatch) Rides.AddTo(st);
             Host.AddResource(path, st.gameObject);
             return st;
         });

@@ -49,8 +49,9 @@ public class BodyFlight : Body
     [SerializeField]
     private AudioSource as_wind;
 
-    private void Awake()
+    protected override void Awake()
     {
+        base.Awake();
         for (int i = 0; i < parts.Length; i++)
         {
             parts[i].initLocRot = (parts[i].tr.localRotation);

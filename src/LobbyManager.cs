@@ -24,6 +24,7 @@ public class LobbyManager : MonoBehaviour {
   private float angY;
 
   void Start() {
+    pawn_ridesShop.s.rideSs.ForEach(x => x.p = Resources.Load<Ride>(x.path));
     ShowRides(pawn_ridesShop.s.rideSs);
   }
 

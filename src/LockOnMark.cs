@@ -47,6 +47,8 @@ public class LockOnMark : MonoBehaviour
 	// Use this for initialization
 	void Start () 
 	{
+		line_circle = new JLine_circle(0.1f, new Color(0f,1f,0f,0.3f), root_lockOnMark, 24, 1f);
+		line_lockOn = new JLine_triangle(0.15f, Color.red, root_lockOnMark, 1f);
 	}
 
 	public void Activate(UiMark _uiMark)

@@ -69,7 +69,7 @@ public class Missile : Shot {
                 var cols = Physics.OverlapSphere(tr.position, explosionCheckRadius, lmask_attackable);
                 bool isExploded = false;
                 for (int i = 0; i < cols.Length; i++) {
-                    if (cols[i].CompareTag("Hostile")) {
+                    if (!cols[i].CompareTag(d.from.tag) || cols[i].CompareTag("H")) {
                         PoolManager.ins.GetObjectFromPool(p_hit, tr.position, tr.rotation);
                         print("?");
                         isExploded = true;

@@ -37,6 +37,7 @@ public class Ride : Controllable {
         if (_rider.isLocal) {
             enabled = true;
             print("fix");
+            _rider.control.HandOver(GetComponentInChildren<UiControl>(), this);
             rg.isKinematic = false;
         }
     }
@@ -51,6 +52,7 @@ public class Ride : Controllable {
             control.curCam.camRoot.gameObject.SetActive(false);
             rg.isKinematic = true;
             print("fix");
+            control.HandOver(rider.control, rider);
         }
         rider = null;
     }

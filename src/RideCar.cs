@@ -29,7 +29,7 @@ public class RideCar : Ride {
     Vector3 vel;
     private void FixedUpdate() {
         relVel = tr.InverseTransformVector(rg.velocity);
-        speed += moveInput.y;
+        speed = Mathf.Clamp(speed + moveInput.y, -maxSpeed, maxSpeed);
         vel = rg.rotation * new Vector3(0, 0, speed);
         rg.velocity = new Vector3(vel.x, rg.velocity.y, vel.z);
         rg.angularVelocity = new Vector3(0, moveInput.x * 2, 0);

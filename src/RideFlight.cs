@@ -19,13 +19,13 @@ public class RideFlight : Ride {
     float gravity;
 
     void Start() {
-        isLocal = IsLocal();
-        SlotItemStatic.LinkPrefab(s.thingSs, this);
+        isLocal = IsLocal() || rider && rider.isLocal;
         state = State.Fly;
         maxSpeed /= 3.6f;
         if (s.thingSs == null) {
             return;
         }
+        SlotItemStatic.LinkPrefab(s.thingSs, this);
         for (int a = 0; a < s.thingSs.Count; a++) {
             if(s.thingSs[a].uiSlotIdx >= 0 && s.thingSs[a].uiSlotIdx<slots.Count) {
                 Slot findset = slots[s.thingSs[a].uiSlotIdx];
@@ -57,6 +57,7 @@ public class RideFlight : Ride {
         t += Time.fixedDeltaTime;
         if (t > 0.1f) {
             relVel = tr.InverseTransformVector(rg.velocity);
+            relAngVel = tr.InverseTransformDirection(rg.angularVelocity);
             t = 0;
             if (isOnBoost) {
                 if (relVel.z < maxSpeed * 1.5f) {

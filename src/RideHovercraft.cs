@@ -11,6 +11,7 @@ public class RideHovercraft : Pawn {
     public Vector3 centerOfMass;
     float hoverHeightR;
     protected override void Awake() {
+        base.Awake();
         tr = transform;
         rg = GetComponent<Rigidbody>();
         rg.centerOfMass = centerOfMass;

@@ -11,6 +11,7 @@ public class RideHovercraftSpider : Pawn {
     RaycastHit hit;
     Vector3 normal;
     protected override void Awake() {
+        base.Awake();
         tr = transform;
         rg = GetComponent<Rigidbody>();
     }

@@ -136,7 +136,7 @@ public class UiControl : SerializedMonoBehaviour
     // btnThings[1] 누름/뗌
     public void OnClick_btn1Down()
     {
-        ctrl.ToggleBtnSlotItem(1, true);
+        ctrl.ToggleBtnSlotItem(1, true, LockOnMark.lockedOnActor);      // 탈것 미사일은 락온한 대상으로
     }
 
     public void OnClick_btn1Up()
@@ -194,6 +194,40 @@ public class UiControl : SerializedMonoBehaviour
     public void Evade()
     {
         ctrl.Evade();
+    }
+
+    // 탈것: 가속, 감속, 부스트 버튼 누름/뗌
+    public void Toggle_accel(bool _isOn)
+    {
+        ctrl.ToggleAccel(_isOn);
+    }
+
+    public void Toggle_decel(bool _isOn)
+    {
+        ctrl.ToggleDecel(_isOn);
+    }
+
+    public void Toggle_boost(bool _isOn)
+    {
+        ctrl.ToggleBoost(_isOn);
+    }
+
+    // 내리기: 탄 사람의 pView로 Rpc_rideOut
+    public void OnClick_getOut()
+    {
+        var ride = ctrl as Ride;
+        if (ride && ride.rider)
+            ride.rider.pView.RPC("Rpc_rideOut", PhotonTargets.All, ride.pView.viewID);
+    }
+
+    // 탈 때와 내릴 때: 이 조종을 끄고 _to가 _ctrl을 조종
+    public void HandOver(UiControl _to, Controllable _ctrl)
+    {
+        enabled = false;
+        Toggle(false);
+        _to.enabled = true;
+        _to.Toggle(true);
+        _to.Init(_ctrl, null, null);
     }
     #endregion
 

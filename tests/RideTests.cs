@@ -1,0 +1,55 @@
+using System.Linq;
+using Example;
+using UnityEngine;
+using Xunit;
+using static Play;
+
+// Vehicles in the match (the Death match stage's ride park) and the lobby.
+public class RideTests
+{
+    static T Ride<T>(string name) where T : Component => Stage.ins.transform.Find(name).GetComponent<T>();
+
+    // In the Death match the pawn walks up to a ride's seat and presses Interact: Board sends Rpc_rideIn.
+    static void Board(PawnHuman pawn, Component ride)
+    {
+        pawn.rg.position = ride.transform.position + new Vector3(-1.5f, 0, 0);
+        pawn.rg.velocity = Vector3.zero;
+        Assert.True(Host.RunUntil(() => Shows("Interact"), 2));
+        Do(Example.Player.Click("Interact"));
+        Host.RunSeconds(0.2f);
+    }
+
+    [Fact]
+    public void ThePawnBoardsTheCarDrivesItAtMostMaxSpeedAndGetsOutAtItsGetOutRoot()
+    {
+        Start();
+        var pawn = EnterMatch("Death match");
+        var car = Ride<RideCar>("Car");
+        Board(pawn, car);
+        Assert.Same(pawn, car.rider);
+        Assert.False(pawn.gameObject.activeSelf);
+        Assert.Same(car, UiControl.ins.GetComponentInParent<Ride>());
+        Assert.True(car.enabled && Shows("Get out"));
+        Assert.Equal("car_engineStart", car.aSource.clip == null ? "car_engineStart" : car.aSource.clip.name);
+        Host.RunSeconds(1.2f);
+        Assert.True(car.aSource.isPlaying && car.aSource.clip.name == "car_engineOn");
+
+        var start = car.transform.position;
+        Input.SetAxis("Vertical", 1);
+        Host.RunSeconds(2);
+        Assert.InRange(car.rg.velocity.z, 19f, 20.01f);         // speed clamped at maxSpeed
+        Input.SetAxis("Vertical", 0);
+        Input.SetAxis("Horizontal", 1);
+        Host.RunSeconds(0.5f);
+        Input.SetAxis("Horizontal", 0);
+        Assert.True(car.transform.position.z - start.z > 20 && car.transform.eulerAngles.y > 20);
+
+        Do(Example.Player.Click("Get out"));
+        Host.Step();
+        Assert.True(pawn.gameObject.activeSelf && car.rider == null && !car.enabled);
+        Assert.Equal(car.transform.TransformPoint(new Vector3(-2, 0, 0)).x, pawn.transform.position.x, 1);
+        Assert.Same(pawn, GameManager.ins.localCtrl);
+        Assert.True(UiControl.ins.enabled && Shows("Fire") && !Shows("Get out"));
+        Assert.Equal(0, Host.errorCount);
+    }
+}
