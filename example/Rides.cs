@@ -20,7 +20,7 @@ namespace Example
     {
         public const string CarPath = "Rides/Car", FlightPath = "Rides/Flight", HoverPath = "Rides/Hovercraft", SpiderPath = "Rides/HovercraftSpider";
         public const string GunPath = "Things/VehicleGun", LauncherPath = "Things/VehicleMissile", MissilePath = "Shots/GuidedMissile";
-        public static readonly Vector3 CarPos = new Vector3(-50, 0, -40), FlightPos = new Vector3(60, 150, -100), DronePos = new Vector3(60, 150, 0),
+        public static readonly Vector3 CarPos = new Vector3(-50, 0, -40), FlightPos = new Vector3(60, 0, -100), DronePos = new Vector3(60, 0, 0),
             HoverPos = new Vector3(20, 0, -20), SpiderPos = new Vector3(30, 0, -20), TurretPos = new Vector3(-30, 0, -20);
 
         public static RideCar Car { get; private set; }
@@ -53,7 +53,7 @@ namespace Example
         {
             var t = st.transform;
             Place(Car, t, CarPos, Quaternion.identity);
-            Place(Flight, t, FlightPos, Quaternion.Euler(20, 0, 0));
+            Place(Flight, t, FlightPos, Quaternion.identity);
             var drone = Place(Flight, t, DronePos, Quaternion.identity);
             drone.name = "drone";
             drone.gameObject.tag = "R";

@@ -19,7 +19,7 @@ public class RideFlight : Ride {
     float gravity;
 
     void Start() {
-        isLocal = IsLocal() || rider && rider.isLocal;
+        isLocal = IsLocal();
         state = State.Fly;
         maxSpeed /= 3.6f;
         if (s.thingSs == null) {

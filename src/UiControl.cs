@@ -228,6 +228,8 @@ public class UiControl : SerializedMonoBehaviour
         _to.enabled = true;
         _to.Toggle(true);
         _to.Init(_ctrl, null, null);
+        if (UiMarkManager.ins && _to.curCam != null)
+            UiMarkManager.ins.OnLocalCtrlSpawned(_to.curCam.cam, 10);     // 마크는 지금 쓰는 카메라로
     }
     #endregion
 

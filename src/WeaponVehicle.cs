@@ -28,6 +28,7 @@ public class WeaponVehicle : WeaponBase {
 
     public override SlotItem InitInstance(Controllable _owner, SlotItemS _s) {
         base.InitInstance(_owner, _s);
+        if (!tr.IsChildOf(_owner.tr)) { JMethod.AttachTo(gameObject, _owner.tr, Vector3.zero, Vector3.zero, Vector3.one); }
         isLocalCtrl = _owner.isLocal;
         if (isLocalCtrl) {
             var reloadTime = StatStatic.Get(s.stats, StatType.ReloadTime);

@@ -53,3 +53,37 @@ public class RideTests
         Assert.Equal(0, Host.errorCount);
     }
 }
+
+public class FlightTests
+{
+    [Fact]
+    public void TheBoardedFlightLocksOnTheDroneItsGuidedMissileExplodesThereAndItDiesAtZeroHp()
+    {
+        Start();
+        var pawn = EnterMatch("Death match");
+        var flight = Stage.ins.transform.Find("Flight").GetComponent<RideFlight>();
+        var drone = Stage.ins.transform.Find("drone").GetComponent<RideFlight>();
+        pawn.rg.position = flight.transform.position + new Vector3(-2, 0, 0);
+        Assert.True(Host.RunUntil(() => Shows("Interact"), 2));
+        Do(Example.Player.Click("Interact"));
+        Host.RunSeconds(0.5f);
+        Assert.True(Shows("Get out") && flight.enabled && flight.state == Controllable.State.Fly);
+
+        // the drone ahead comes into the lock-on cone and is locked on; the guided missile flies to it and explodes there
+        Assert.True(Host.RunUntil(() => Shows("Locked On"), 8));
+        Assert.Same(drone, LockOnMark.lockedOnActor);
+        Do(Example.Player.Press("Missile"));
+        Example.Player.Release("Missile");
+        Assert.True(Host.RunUntil(() => Object.FindObjectsOfType<Transform>().Any(t => t.name.StartsWith("fx_missileHit") && Vector3.Distance(t.position, drone.transform.position) < 12), 5));
+
+        Do(Example.Player.Click("Evade"));
+        Assert.Equal(Controllable.State.Evade, flight.state);
+        var cam = (CamFlightTps)UiControl.ins.curCam;
+        flight.SendMessage("OnHit", new DmgInfo { dmg = 60 });
+        Host.RunSeconds(0.3f);
+        Assert.True(cam.shakePos > 0 && flight.hp.c == 40);
+        flight.SendMessage("OnHit", new DmgInfo { dmg = 60 });
+        Host.Step();
+        Assert.True(flight.state == Controllable.State.Dead && !flight.enabled && !UiControl.ins.enabled);
+    }
+}
