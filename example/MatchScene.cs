@@ -21,7 +21,7 @@ namespace Example
             Stages.Add(StagePrefab(BattleRoyal, "Battle royal", Stage.Mode.BattleRoyal));
         }
 
-        static void Build()
+        public static void Build()
         {
             TitleScene.JuiCanvas();
             var cam = Add<Camera>("SceneCam");
@@ -51,7 +51,7 @@ namespace Example
         }
 
         // A stage prefab with its spawn roots per faction, registered at its Resources path.
-        static Stage StagePrefab(string path, string title, Stage.Mode mode) => Asset(() =>
+        public static Stage StagePrefab(string path, string title, Stage.Mode mode) => Asset(() =>
         {
             var st = Add<Stage>(path.Substring(path.IndexOf('/') + 1));
             st.name = st.gameObject.name;

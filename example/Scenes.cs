@@ -15,6 +15,7 @@ namespace Example
             Effects.Register();
             Rides.Register();
             MatchScene.Register();
+            LobbyScene.Register();
             Host.RegisterScene(TitleScene.Name, TitleScene.Build);
         }
     }

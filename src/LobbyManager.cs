@@ -50,6 +50,7 @@ public class LobbyManager : MonoBehaviour {
     if(_ride == null) {
       selectedRide = Instantiate(currSelectedRideS.p);
       rides.Add(selectedRide);
+      selectedRide.s.p = Resources.Load<Ride>(selectedRide.s.path);
       print("나의 라이드일 경우에 Userㅇ 등록");
       User.ins.ride = selectedRide;
     } else {
@@ -86,6 +87,7 @@ public class LobbyManager : MonoBehaviour {
       if (ride == null) {
         selectedRide = Instantiate(pawn_ridesShop.s.rideSs[(idx + 1)].p);
         rides.Add(selectedRide);
+        selectedRide.s.p = Resources.Load<Ride>(selectedRide.s.path);
       } else {
         ride.gameObject.SetActive(true);
         selectedRide = ride;
@@ -105,6 +107,7 @@ public class LobbyManager : MonoBehaviour {
       if (ride == null) {
         selectedRide = Instantiate(pawn_ridesShop.s.rideSs[(idx - 1)].p);
         rides.Add(selectedRide);
+        selectedRide.s.p = Resources.Load<Ride>(selectedRide.s.path);
       } else {
         ride.gameObject.SetActive(true);
         selectedRide = ride;

@@ -56,6 +56,10 @@ public class Ride : Controllable {
         }
         rider = null;
     }
+    public override List<SlotItemS> GetSiSs() {
+        SlotItemStatic.LinkPrefab(s.thingSs, this);
+        return s.thingSs;
+    }
     void UpdateThings() {
         for (int a = 0; a < slotItems.Count; a++) {
             SlotItem si = slotItems[a];

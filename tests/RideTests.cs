@@ -87,3 +87,59 @@ public class FlightTests
         Assert.True(flight.state == Controllable.State.Dead && !flight.enabled && !UiControl.ins.enabled);
     }
 }
+
+public class LobbyTests
+{
+    // The lobby stage, as the title's stage select goes on to it: SceneControl takes the stage and changes to its scene.
+    static void EnterLobby()
+    {
+        Start();
+        SceneControl.ins.stage = SceneControl.ins.stageInfos.Find(x => x.mode == Stage.Mode.Lobby);
+        SceneControl.ins.ChangeScene(SceneControl.ins.stage.sceneName);
+        Assert.True(Host.RunUntil(() => GameManager.ins && GameManager.ins.localCtrl, 30));
+    }
+
+    [Fact]
+    public void TheLobbyShowsTheFirstRideCyclesThemAndOpensTheRideDetail()
+    {
+        EnterLobby();
+        var lm = Object.FindObjectOfType<LobbyManager>();
+        Assert.Equal("Car", lm.selectedRide.fullName.en);
+        Assert.Same(lm.selectedRide, User.ins.ride);
+        var car = lm.selectedRide;
+        Do(Example.Player.Click("Prev ride"));                  // already the first
+        Assert.Same(car, lm.selectedRide);
+        Do(Example.Player.Click("Next ride"));
+        Assert.Equal("Flight", lm.selectedRide.fullName.en);
+        Assert.False(car.gameObject.activeSelf);
+        Do(Example.Player.Click("Next ride"));                  // already the last
+        Do(Example.Player.Click("Prev ride"));
+        Assert.Same(car, lm.selectedRide);
+        Assert.True(car.gameObject.activeSelf);
+        Do(Example.Player.Click("Next ride"));
+
+        Do(Example.Player.Click("Ride detail"));
+        Assert.True(UiPlayer.ins.r.root.activeSelf);
+        Assert.Equal(new[] { "Vehicle gun", "Guided missile" }, Object.FindObjectsOfType<UiSlotItem>().Select(u => u.siS.p.fullName.en).OrderByDescending(n => n).ToArray());
+        Do(Example.Player.Click("btn_closeInven"));
+        foreach (var shop in new[] { "Things shop", "Rides shop", "Pawns shop", "Upgrade" }) Do(Example.Player.Click(shop));
+        Assert.Equal(0, Host.errorCount);
+    }
+
+    [Fact]
+    public void TheMultiPortalListsTheStagesAndALockedOneShowsItsLock()
+    {
+        EnterLobby();
+        Do(Example.Player.Click("Single"));                     // one stage, inside a room: nothing opens
+        Assert.False(UiStageSelect.ins.isOn);
+        Do(Example.Player.Click("Multi"));
+        Assert.True(UiStageSelect.ins.isOn);
+        var rows = Object.FindObjectsOfType<UiPortalLi>();
+        Assert.Equal(3, rows.Length);
+        Assert.True(Shows("Death match") && Shows("Team death match") && Shows("Battle royal") && Shows("Lv.1 ~ Lv.99") && Shows("Rooms : 0"));
+        Assert.False(rows.First(r => r.stage.name == "DeathMatch").img_lock.gameObject.activeSelf);
+        Assert.True(rows.First(r => r.stage.name == "BattleRoyal").img_lock.gameObject.activeSelf);   // stage 1, the pawn's stageIdx is 0
+        Do(Example.Player.Click("Death match"));
+        Assert.False(UiStageSelect.ins.isOn);
+    }
+}
