@@ -262,7 +262,7 @@ namespace Example
             return m;
         });
 
-        static PawnS HoverS() => new PawnS { path = HoverPath, faction = Faction.R, statSs = new List<StatS> { new StatS { t = StatType.Hp, m = 100, c = 100 } },
+        public static PawnS HoverS(string path) => new PawnS { path = path, faction = Faction.R, statSs = new List<StatS> { new StatS { t = StatType.Hp, m = 100, c = 100 } },
             thingSs = new List<SlotItemS>(), rideSs = new List<RideS>(), skillSs = new List<SlotItemS>(), buffSs = new List<BuffS>() };
 
         // The hovercrafts are pawns driven like rides: a ride's control with the hovercraft's cockpit cam.
@@ -296,10 +296,10 @@ namespace Example
             Add<UiMarkController>("mark", go.transform);
             var h = go.AddComponent<T>();
             h.fullName = new JLang.Data(name, name);
-            h.path = name;
+            h.path = "Rides/" + name;
             h.slots = new List<Slot>();
             h.btnThings = new List<Thing> { null, null };
-            h.s = HoverS();
+            h.s = HoverS(h.path);
             var camRoot = Go("camRoot", go.transform).transform;
             camRoot.localPosition = new Vector3(0, 1.5f, 0);
             Add<Camera>("cam", camRoot);

@@ -26,6 +26,7 @@ public class Pawn : Controllable
             if (isLocal)
             {
                 s = User.ins.s.pawnSs[0];
+                GameManager.ins.uiCtrls[GameManager.CtrlType.humanFps].HandOver(GetComponentInChildren<UiControl>(), this);
             }
             JMethod.ChangeTagsRecursively(tr, s.faction.ToString());
         }

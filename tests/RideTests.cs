@@ -4,13 +4,13 @@ using UnityEngine;
 using Xunit;
 using static Play;
 
-// Vehicles in the match (the Death match stage's ride park) and the lobby.
-public class RideTests
+// The Death match stage's ride park.
+public static class RidePark
 {
-    static T Ride<T>(string name) where T : Component => Stage.ins.transform.Find(name).GetComponent<T>();
+    public static T Ride<T>(string name) where T : Component => Stage.ins.transform.Find(name).GetComponent<T>();
 
-    // In the Death match the pawn walks up to a ride's seat and presses Interact: Board sends Rpc_rideIn.
-    static void Board(PawnHuman pawn, Component ride)
+    // In the Death match the pawn walks up to a ride's seat (or a chair) and presses Interact: Board sends Rpc_rideIn.
+    public static void Board(PawnHuman pawn, Component ride)
     {
         pawn.rg.position = ride.transform.position + new Vector3(-1.5f, 0, 0);
         pawn.rg.velocity = Vector3.zero;
@@ -18,14 +18,19 @@ public class RideTests
         Do(Example.Player.Click("Interact"));
         Host.RunSeconds(0.2f);
     }
+}
+
+// Vehicles in the match and the lobby.
+public class RideTests
+{
 
     [Fact]
     public void ThePawnBoardsTheCarDrivesItAtMostMaxSpeedAndGetsOutAtItsGetOutRoot()
     {
         Start();
         var pawn = EnterMatch("Death match");
-        var car = Ride<RideCar>("Car");
-        Board(pawn, car);
+        var car = RidePark.Ride<RideCar>("Car");
+        RidePark.Board(pawn, car);
         Assert.Same(pawn, car.rider);
         Assert.False(pawn.gameObject.activeSelf);
         Assert.Same(car, UiControl.ins.GetComponentInParent<Ride>());
@@ -61,12 +66,9 @@ public class FlightTests
     {
         Start();
         var pawn = EnterMatch("Death match");
-        var flight = Stage.ins.transform.Find("Flight").GetComponent<RideFlight>();
-        var drone = Stage.ins.transform.Find("drone").GetComponent<RideFlight>();
-        pawn.rg.position = flight.transform.position + new Vector3(-2, 0, 0);
-        Assert.True(Host.RunUntil(() => Shows("Interact"), 2));
-        Do(Example.Player.Click("Interact"));
-        Host.RunSeconds(0.5f);
+        var flight = RidePark.Ride<RideFlight>("Flight");
+        var drone = RidePark.Ride<RideFlight>("drone");
+        RidePark.Board(pawn, flight);
         Assert.True(Shows("Get out") && flight.enabled && flight.state == Controllable.State.Fly);
 
         // the drone ahead comes into the lock-on cone and is locked on; the guided missile flies to it and explodes there
@@ -141,5 +143,61 @@ public class LobbyTests
         Assert.True(rows.First(r => r.stage.name == "BattleRoyal").img_lock.gameObject.activeSelf);   // stage 1, the pawn's stageIdx is 0
         Do(Example.Player.Click("Death match"));
         Assert.False(UiStageSelect.ins.isOn);
+    }
+}
+
+public class SeatTests
+{
+    [Fact]
+    public void ThePawnSitsOnTheTurretChairAndItsInputTurnsTheTurretsYawAndPitchRoots()
+    {
+        Start();
+        var pawn = EnterMatch("Death match");
+        var turret = RidePark.Ride<RideTurret>("turret");
+        RidePark.Board(pawn, turret);
+        Host.RunSeconds(1);
+        Assert.Same(turret.GetComponentInChildren<Chair>().rootOnSit, pawn.transform.parent);
+        Assert.False(pawn.enabled || UiControl.ins.enabled);
+        Assert.Same(pawn.control, turret.control);
+
+        Input.SetAxis("Horizontal", 1);
+        Host.RunSeconds(0.5f);
+        Input.SetAxis("Horizontal", 0);
+        Input.SetAxis("Vertical", 1);
+        Host.RunSeconds(0.3f);
+        Input.SetAxis("Vertical", 0);
+        Assert.InRange(turret.yAxisRoot.localEulerAngles.y, 20f, 60f);       // 100 degrees a second of stick
+        Assert.InRange(turret.xAxisRoot.localEulerAngles.x, 300f, 345f);     // pushed forward: the barrel tips down
+        Assert.True(pawn.transform.position == turret.GetComponentInChildren<Chair>().rootOnSit.position);
+        Assert.Equal(0, Host.errorCount);
+    }
+}
+
+public class HovercraftTests
+{
+    // The user's first pawn is a hovercraft: it spawns in the match as the local pawn and takes its own control.
+    [Theory]
+    [InlineData(Rides.HoverPath)]
+    [InlineData(Rides.SpiderPath)]
+    public void TheHovercraftHoversThrustsAndSteersAndItsCockpitCamLeansIntoTheTurn(string path)
+    {
+        Start();
+        User.ins.s.pawnSs[0] = Rides.HoverS(path);
+        Do(Example.Player.Click("Death match"));
+        Assert.True(Host.RunUntil(() => GameManager.ins && GameManager.ins.localCtrl, 30));
+        var h = (Pawn)GameManager.ins.localCtrl;
+        Assert.Equal(path, h.s.path);
+        Host.RunSeconds(2);
+        Assert.InRange(h.transform.position.y, 0.3f, 4f);                     // held above the ground
+        var start = h.transform.position;
+        Input.SetAxis("Vertical", 1);
+        Input.SetAxis("Horizontal", 1);
+        Host.RunSeconds(1);
+        var cam = h.GetComponentInChildren<Camera>().transform.parent;
+        Assert.InRange(cam.localEulerAngles.z, 5f, 31f);
+        Input.SetAxis("Vertical", 0);
+        Input.SetAxis("Horizontal", 0);
+        Assert.True(Vector3.Distance(start, h.transform.position) > 1f && h.transform.eulerAngles.y > 5f);
+        Assert.Equal(0, Host.errorCount);
     }
 }
