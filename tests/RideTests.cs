@@ -87,6 +87,8 @@ public class FlightTests
         flight.SendMessage("OnHit", new DmgInfo { dmg = 60 });
         Host.Step();
         Assert.True(flight.state == Controllable.State.Dead && !flight.enabled && !UiControl.ins.enabled);
+        Host.RunSeconds(10);                                     // it spins down and blows up
+        Assert.Equal(0, Host.errorCount);
     }
 }
 
