@@ -57,7 +57,6 @@ namespace Example
             var drone = Place(Flight, t, DronePos, Quaternion.identity);
             drone.name = "drone";
             drone.gameObject.tag = "R";
-            drone.enabled = true;                              // flying on its own: Start sets its hp
             Place(Resources.Load<Pawn>(HoverPath), t, HoverPos, Quaternion.identity);
             Place(Resources.Load<Pawn>(SpiderPath), t, SpiderPos, Quaternion.identity);
             TurretSeat(t);
@@ -175,6 +174,7 @@ namespace Example
             var trail = Add<TrailRenderer>("trail", body.transform);
             body.boosts = new[] { new BodyFlight.Boost { ptc = boost } };
             body.trails = new[] { new BodyFlight.Trail { trail = trail } };
+            f.enabled = true;                                   // flying from the start: a player's own flight runs its local Start
             var uc = f.GetComponentInChildren<UiControl>();
             uc.curCam = new CamFlightTps { camRoot = camRoot, offset = camRoot.localPosition };
             Hold(hud, "Fire", uc, "OnClick_btn0Down", "OnClick_btn0Up", 0, 0);
@@ -222,7 +222,7 @@ namespace Example
             var stats = new List<StatS>();
             void Stat(StatType t, float v) => stats.Add(new StatS { t = t, r = new StatR { t = t, i = v }, m = v, c = v });
             Stat(StatType.Power, magazine ? 50 : 5);
-            Stat(StatType.AtkInterval, 0.1f);
+            Stat(StatType.AtkInterval, magazine ? 0.5f : 0.05f);   // the gun fires faster than it cools (a tenth a 0.1 s)
             Stat(StatType.AccuracyFactor, 0.5f);
             if (magazine) { Stat(StatType.MagCapa, 2); Stat(StatType.ReloadTime, 2); }
             else { Stat(StatType.HeatCapa, 10); Stat(StatType.HeatDelay, 1); }

@@ -47,6 +47,7 @@ public class RideFlight : Ride {
             StartCoroutine("IEnum_checkLockedOn");
             StartCoroutine("IEnum_updateHud");
             print("fix");
+            GameManager.ins.uiCtrls[GameManager.CtrlType.humanFps].HandOver(GetComponentInChildren<UiControl>(), this);
             UiShortCutManager.ins.InitAllShortcuts(this);
         }
         body.tr.SetParent(null);

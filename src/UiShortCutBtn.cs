@@ -159,6 +159,8 @@ public class UiShortCutBtn : MonoBehaviour
                     txt_ammo.text = quantity.val.ToString();
                     break;
                 default:
+                    if (ammoInMag == null)      // 탄창 없는 무기 (탈것의 열 게이지 총)
+                        break;
                     if (ammoQuantity != null)
                     {
                         sb_ammo.Length = 0;

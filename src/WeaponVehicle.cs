@@ -29,6 +29,7 @@ public class WeaponVehicle : WeaponBase {
     public override SlotItem InitInstance(Controllable _owner, SlotItemS _s) {
         base.InitInstance(_owner, _s);
         if (!tr.IsChildOf(_owner.tr)) { JMethod.AttachTo(gameObject, _owner.tr, Vector3.zero, Vector3.zero, Vector3.one); }
+        gameObject.SetActive(true);
         isLocalCtrl = _owner.isLocal;
         if (isLocalCtrl) {
             var reloadTime = StatStatic.Get(s.stats, StatType.ReloadTime);
@@ -42,7 +43,6 @@ public class WeaponVehicle : WeaponBase {
             }
         }
 
-        gameObject.SetActive(true);
         return this;
     }
     public override SlotItem Use(Controllable _ctrl, bool isOn, Actor _to = null, int _idx = 0) {

@@ -203,3 +203,40 @@ public class HovercraftTests
         Assert.Equal(0, Host.errorCount);
     }
 }
+
+public class OwnFlightTests
+{
+    // The player's own flight (spawned by this client, so local): its HUD, the heat of its gun and its missile reload.
+    [Fact]
+    public void TheOwnFlightsHudShowsSpeedAndAccelItsGunOverheatsAndItsMissilesReload()
+    {
+        Start();
+        User.ins.s.pawnSs[0].path = Rides.FlightPath;
+        Do(Example.Player.Click("Death match"));
+        Assert.True(Host.RunUntil(() => GameManager.ins && GameManager.ins.localCtrl, 30));
+        var flight = (RideFlight)GameManager.ins.localCtrl;
+        Host.RunSeconds(0.5f);
+        Assert.True(flight.isLocal && flight.control.enabled && flight.hud.txt_speed.text == "0");
+
+        Assert.True(Example.Player.Press("Accel"));
+        Host.RunSeconds(1);
+        Example.Player.Release("Accel");
+        Assert.InRange(float.Parse(flight.hud.txt_accel.text), 8, 11);
+        Assert.True(Example.Player.Press("Boost"));
+        Host.RunSeconds(0.5f);
+        Example.Player.Release("Boost");
+        Assert.True(float.Parse(flight.hud.txt_accel.text) >= 25);
+
+        Assert.True(Example.Player.Press("Fire"));                   // heats while held, overheats ("H"), cools down
+        Assert.True(Host.RunUntil(() => CrossHair.ins.txt_ammo.text == "H", 5));
+        Example.Player.Release("Fire");
+        Assert.True(Host.RunUntil(() => CrossHair.ins.txt_ammo.text == "", 3));
+
+        for (int i = 0; i < 2; i++) { Do(Example.Player.Press("Missile")); Example.Player.Release("Missile"); }
+        Assert.True(Host.RunUntil(() => CrossHair.ins.txt_ammo.text == "R", 1));    // the 2-missile magazine is empty
+        Do(Example.Player.Press("Missile"));                                       // refused while reloading
+        Assert.Equal(2, Object.FindObjectsOfType<Missile>().Count(m => m.gameObject.activeSelf));
+        Assert.True(Host.RunUntil(() => CrossHair.ins.txt_ammo.text == "2", 3));
+        Assert.Equal(0, Host.errorCount);
+    }
+}
