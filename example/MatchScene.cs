@@ -21,7 +21,7 @@ namespace Example
             Stages.Add(StagePrefab(BattleRoyal, "Battle royal", Stage.Mode.BattleRoyal));
         }
 
-        static void Build()
+        public static void Build()
         {
             TitleScene.JuiCanvas();
             var cam = Add<Camera>("SceneCam");
@@ -30,6 +30,7 @@ namespace Example
             MatchHud.Build(gm);
             Effects.AddToMatch();
             TitleExtras.Npc();
+            Rides.AddToMatch();
             // The battle royal round: waiting, ready, playing, finish (seconds each).
             gm.stateInfos[Stage.Mode.BattleRoyal] = new List<GameManager.StateInfo> {
                 new GameManager.StateInfo { state = GameManager.State.Waiting, duration = 5 },
@@ -59,7 +60,7 @@ namespace Example
         }
 
         // A stage prefab with its spawn roots per faction, registered at its Resources path.
-        static Stage StagePrefab(string path, string title, Stage.Mode mode) => Asset(() =>
+        public static Stage StagePrefab(string path, string title, Stage.Mode mode) => Asset(() =>
         {
             var st = NewStage(path.Substring(path.IndexOf('/') + 1), mode, path, Name, new JLang.Data(title, title));
             st.sound_bgm = new Stage.Sound { aClip = Clip("bgm_" + st.name), vol = 0.5f };
@@ -90,6 +91,7 @@ namespace Example
             Effects.AddToStage(st);
             if (mode == Stage.Mode.DeathMatch) Playground.AddTo(st);
             if (mode == Stage.Mode.DeathMatch) Shop.AddTo(st);
+            if (mode == Stage.Mode.DeathMatch) Rides.AddTo(st);
             Host.AddResource(path, st.gameObject);
             return st;
         });

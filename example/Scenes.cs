@@ -14,7 +14,9 @@ namespace Example
             Weapons.Register();
             Items.Register();
             Effects.Register();
+            Rides.Register();
             MatchScene.Register();
+            LobbyScene.Register();
             TitleExtras.Register();
             RaceScene.Register();
             Platformer2DScene.Register();

@@ -36,6 +36,7 @@ namespace Example
                 thingSs = new List<SlotItemS> { Stock(Weapons.RpgPath, 1, 60), Stock(Items.BreadPath, 5, 15), Stock(Weapons.RocketsPath, 3, 30) },
                 skillSs = new List<SlotItemS>(),
             };
+            trader.gameObject.AddComponent<Rigidbody>().isKinematic = true;      // a pawn's body, standing
             trader.gameObject.AddComponent<PawnNpc>();
             Add<UiMarkController>("mark", trader.transform).displayedName = "Trader";
             Counter("interact", trader.transform, Vector3.zero, UiPlayer.Type.Transaction);

@@ -37,6 +37,7 @@ public class Ride : Controllable {
         if (_rider.isLocal) {
             enabled = true;
             print("fix");
+            _rider.control.HandOver(GetComponentInChildren<UiControl>(), this);
             rg.isKinematic = false;
         }
     }
@@ -51,8 +52,13 @@ public class Ride : Controllable {
             control.curCam.camRoot.gameObject.SetActive(false);
             rg.isKinematic = true;
             print("fix");
+            control.HandOver(rider.control, rider);
         }
         rider = null;
+    }
+    public override List<SlotItemS> GetSiSs() {
+        SlotItemStatic.LinkPrefab(s.thingSs, this);
+        return s.thingSs;
     }
     void UpdateThings() {
         for (int a = 0; a < slotItems.Count; a++) {

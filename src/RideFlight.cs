@@ -20,12 +20,12 @@ public class RideFlight : Ride {
 
     void Start() {
         isLocal = IsLocal();
-        SlotItemStatic.LinkPrefab(s.thingSs, this);
         state = State.Fly;
         maxSpeed /= 3.6f;
         if (s.thingSs == null) {
             return;
         }
+        SlotItemStatic.LinkPrefab(s.thingSs, this);
         for (int a = 0; a < s.thingSs.Count; a++) {
             if(s.thingSs[a].uiSlotIdx >= 0 && s.thingSs[a].uiSlotIdx<slots.Count) {
                 Slot findset = slots[s.thingSs[a].uiSlotIdx];
@@ -47,6 +47,7 @@ public class RideFlight : Ride {
             StartCoroutine("IEnum_checkLockedOn");
             StartCoroutine("IEnum_updateHud");
             print("fix");
+            GameManager.ins.uiCtrls[GameManager.CtrlType.humanFps].HandOver(GetComponentInChildren<UiControl>(), this);
             UiShortCutManager.ins.InitAllShortcuts(this);
         }
         body.tr.SetParent(null);
@@ -57,6 +58,7 @@ public class RideFlight : Ride {
         t += Time.fixedDeltaTime;
         if (t > 0.1f) {
             relVel = tr.InverseTransformVector(rg.velocity);
+            relAngVel = tr.InverseTransformDirection(rg.angularVelocity);
             t = 0;
             if (isOnBoost) {
                 if (relVel.z < maxSpeed * 1.5f) {

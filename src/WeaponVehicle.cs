@@ -28,6 +28,8 @@ public class WeaponVehicle : WeaponBase {
 
     public override SlotItem InitInstance(Controllable _owner, SlotItemS _s) {
         base.InitInstance(_owner, _s);
+        if (!tr.IsChildOf(_owner.tr)) { JMethod.AttachTo(gameObject, _owner.tr, Vector3.zero, Vector3.zero, Vector3.one); }
+        gameObject.SetActive(true);
         isLocalCtrl = _owner.isLocal;
         if (isLocalCtrl) {
             var reloadTime = StatStatic.Get(s.stats, StatType.ReloadTime);
@@ -41,7 +43,6 @@ public class WeaponVehicle : WeaponBase {
             }
         }
 
-        gameObject.SetActive(true);
         return this;
     }
     public override SlotItem Use(Controllable _ctrl, bool isOn, Actor _to = null, int _idx = 0) {
@@ -112,6 +113,7 @@ public class WeaponVehicle : WeaponBase {
         for (int i = 0; i < fireRoots.Length; i++) {
             randRot = Quaternion.Euler(UnityEngine.Random.insideUnitSphere * accuracyFactor.c);
             shot = PoolManager.ins.GetShot(p_shot, fireRoots[i].position, fireRoots[i].rotation * randRot);
+            shot.Init(new DmgInfo { dmg = power.c, p = p_shot, from = (Controllable)s.owner, to = _to, offensePoint = offensePoint });
             
             if (p_muzzlePtc) { muzzlePtcs[i].Play(); }
             aSource_shot.PlayOneShot(ac_fire);

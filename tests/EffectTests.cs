@@ -97,7 +97,7 @@ public class EffectTests
         var pawn = EnterMatch("Death match");
         var lod = pawn.body.GetComponent<VisibilityCheck_lod>();
         var meshes = pawn.body.GetComponentsInChildren<SkinnedMeshRenderer>();
-        CamEffect.ins.GetComponent<Camera>().enabled = false;          // an onlooker's camera instead of the player's
+        foreach (var c in Object.FindObjectsOfType<Camera>()) c.enabled = false;   // an onlooker's camera instead of the scene's
         var eye = new GameObject("onlooker", typeof(Camera)).transform;
         eye.position = pawn.body.transform.position + new Vector3(0, 1, -5);
         Host.Step();
