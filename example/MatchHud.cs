@@ -21,7 +21,6 @@ namespace Example
             Set(sim, "slotTypeInfos", slotTypes);
             Add<PoolManager>("PoolManager");
             Set(Add<GameSoundManager>("GameSoundManager"), "aClips_shell", new[] { Clip("shell") });
-            Add<QuestManager>("QuestManager");
             Add<AniManager>("AniManager");
             Add<ACurveManager>("ACurveManager").zozzz = new AnimationCurve(new Keyframe(0, 0), new Keyframe(0.1f, 1), new Keyframe(0.3f, 0), new Keyframe(1, 0));
 
@@ -35,6 +34,7 @@ namespace Example
             foreach (ChatType c in System.Enum.GetValues(typeof(ChatType))) styles[c] = new ChatStyle { nameColor = Color.yellow, msgColor = Color.white };
             Ui("InputField_chat", chat.transform).AddComponent<InputField>().onEndEdit.AddPersistentListener(chat, "OnEndEdit");
             Inventory(canvas);
+            Interactables.QuestHud(canvas);
             ShortCuts(canvas);
             var marks = Add<UiMarkManager>("UiMarkManager", canvas);
             Set(marks, "root", marks.transform);

@@ -23,7 +23,7 @@ namespace Example
 
         static void Build()
         {
-            TitleScene.JuiCanvas();
+            Interactables.AddToJui(TitleScene.JuiCanvas());
             var cam = Add<Camera>("SceneCam");
             EventSystem();
             var gm = Go("GameManager").AddComponent<PhotonView>().gameObject.AddComponent<GameManager>();
@@ -85,6 +85,7 @@ namespace Example
             }
             Effects.AddToStage(st);
             if (mode == Stage.Mode.DeathMatch) Playground.AddTo(st);
+            Interactables.AddTo(st);
             Host.AddResource(path, st.gameObject);
             return st;
         });

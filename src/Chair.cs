@@ -34,6 +34,7 @@ public class Chair : Interactable
         human.enabled = false;
         human.control.enabled = false;
 
+        ride.control = human.control;
         ride.control.curCam = human.control.curCam;
         Transform humanCamTr = human.control.curCam.camTr;
 

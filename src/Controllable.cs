@@ -328,7 +328,7 @@ public class Controllable : Actor, IDestroyable, ITransactable
                 Ray ray = control.curCam.cam.ScreenPointToRay(Input.mousePosition);
 
                 RaycastHit hit;
-                if (Physics.Raycast(ray, out hit, 30, 1 << 20))
+                if (Physics.Raycast(ray, out hit, 30, 1 << 10))
                 {
                     isItrClicked = true;
                 }

@@ -105,15 +105,15 @@ public class UiControl : SerializedMonoBehaviour
         for (int i = 0; i < cols.Length && itr == null; i++)
             itr = cols[i].GetComponentInParent<Interactable>();
 
-        if (itr == nearItr)
-            return;
-
-        if (nearItr)
-            nearItr.Toggle(false);
-        nearItr = itr;
-        if (nearItr)
-            nearItr.Toggle(true);
-        r.btn_interact.SetActive(nearItr != null);
+        if (itr != nearItr)
+        {
+            if (nearItr)
+                nearItr.Toggle(false);
+            nearItr = itr;
+            if (nearItr)
+                nearItr.Toggle(true);
+        }
+        r.btn_interact.SetActive(nearItr != null);      // Interactable.OnInteract가 끈 버튼도 다시 켬
     }
 
     public void Toggle(bool _isOn)

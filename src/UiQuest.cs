@@ -246,7 +246,7 @@ public class UiQuest : MonoBehaviour
                 {
                     if (i < reward.thingInfos.Count)
                     {
-                        SlotItemS s = (SlotItemS)reward.thingInfos[i].thing.s.Clone();
+                        SlotItemS s = reward.thingInfos[i].thing.s.Duplicate();
                         s.p = reward.thingInfos[i].thing;
                         if (ActorStatic.Get(s.datas, ActorData.Type.Quantity) != null)
                         {
@@ -271,6 +271,8 @@ public class UiQuest : MonoBehaviour
         switch (questPopupMode)
         {
             case QuestPopupMode.Receive:
+                if (questReceiver.s.questSs == null)
+                    questReceiver.s.questSs = new List<QuestS>();
                 var q = questReceiver.s.questSs.Find(x=>x.id == quest.id);
                 if (q != null)
                 {
@@ -295,9 +297,6 @@ public class UiQuest : MonoBehaviour
 
                     if (!quest.isStageQuest)
                     {
-                        if (questReceiver.s.questSs == null)
-                            questReceiver.s.questSs = new List<QuestS>();
-
                         questReceiver.s.questSs.Insert(0, s);
 
                         User.ins.SaveAllAndSync();

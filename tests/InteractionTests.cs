@@ -1,0 +1,122 @@
+using System.Linq;
+using Example;
+using UnityEngine;
+using Xunit;
+using static Play;
+
+// Interacting with the Death match stage's yard by the HUD's interact button, the herbalist's quest, loot and reset.
+public class InteractionTests
+{
+    // ---- interacting ----
+
+    [Fact]
+    public void TheInteractButtonTalksTakesAndTogglesWhatIsNearAndSeveralInteractionsGiveTheSelectPopup()
+    {
+        Start();
+        var pawn = EnterMatch("Death match");
+        Assert.False(Shows("Interact"));
+        At(pawn, Interactables.VillagerPos);
+        Do(Example.Player.Click("Interact"));
+        Assert.True(Shows("???") && Shows("Chat") && Shows("Talk"));
+        Do(Example.Player.Click("Chat"));
+        Assert.True(Host.RunUntil(() => Shows("Hello there."), 5));
+        Assert.True(Host.RunUntil(() => !Shows("Hello there.") && Shows("Interact"), 5));    // the dialog over
+        Do(Example.Player.Click("Interact"));
+        Do(Example.Player.Click("Talk"));
+        Assert.True(Host.RunUntil(() => Shows("Nice day.") || Shows("Mind the pool."), 5));
+
+        var herb = Object.FindObjectsOfType<Thing>().First(t => t.path == Interactables.HerbPath);
+        At(pawn, herb.transform.localPosition);
+        Interact();
+        Assert.True(Shows("Processing"));
+        Host.RunSeconds(1);
+        Assert.False(herb);
+        Assert.Equal(1, pawn.s.thingSs.Single(s => s.path == Interactables.HerbPath).GetQuantity());
+
+        var lamp = Host.Find<Transform>("lamp_light").gameObject;
+        TurnsOffAndOn(pawn, Interactables.LampSwitchPos, () => lamp.activeSelf);
+        var steam = Object.FindObjectOfType<Steam>();
+        TurnsOffAndOn(pawn, Interactables.ValvePos, () => steam.enabled && steam.ptcs[0].isPlaying);
+        var gate = Host.Find<Transform>("yard_gate").gameObject;
+        TurnsOffAndOn(pawn, Interactables.LeverPos, () => gate.activeSelf);
+        foreach (var p in new[] { Interactables.BellPos, Interactables.BoardPos }) { At(pawn, p); Interact(); Host.RunSeconds(1.5f); }
+        Assert.Equal(0, Host.errorCount);
+    }
+
+    [Fact]
+    public void AnAnvilTooHeavyIsNotTakenAndStaysWhereItLies()
+    {
+        Start();
+        var pawn = EnterMatch("Death match");
+        var anvil = Object.FindObjectsOfType<Thing>().First(t => t.path == Interactables.AnvilPath);
+        At(pawn, anvil.transform.localPosition);
+        Interact(); Host.RunSeconds(1);
+        Assert.True(anvil);
+        Assert.DoesNotContain(pawn.s.thingSs, s => s.path == Interactables.AnvilPath);
+    }
+
+    [Fact]
+    public void AHeldCrateFloatsBeforeTheCameraTurnsWhenClickedAndDraggedAndIsThrownByTheFireButton()
+    {
+        Start();
+        var pawn = EnterMatch("Death match");
+        var crate = Host.Find<Transform>("crate_hold").gameObject;
+        Assert.True(Host.RunUntil(() => pawn.canChangeSI, 3));
+        Do(Example.Player.Click("btn_shortcut2"));          // the pistol in hand: the first person camera rides on the pawn
+        Assert.True(Host.RunUntil(() => pawn.btnThings[0].type == Thing.Type.Pistol && pawn.canChangeSI, 3));
+        At(pawn, crate.transform.localPosition);
+        Interact(); Host.RunSeconds(1.5f);
+        Assert.Equal(10, crate.layer);
+        var cam = pawn.control.curCam.camTr;
+        Assert.True(Vector3.Distance(crate.transform.position, cam.position + cam.forward * 3) < 1f);
+
+        var rot = crate.transform.rotation;
+        Input.SetMousePosition(new Vector3(640, 360));
+        Input.SetMouseButton(0, true);
+        Input.SetAxis("Mouse X", 1);
+        Host.RunFrames(5);
+        Input.SetAxis("Mouse X", 0);
+        Input.SetMouseButton(0, false);
+        Host.Step();
+        Assert.True(Quaternion.Angle(rot, crate.transform.rotation) > 10);
+
+        Assert.True(Example.Player.Press("Fire")); Host.Step();
+        float held = Vector3.Distance(crate.transform.position, pawn.transform.position);
+        Assert.True(Example.Player.Release("Fire")); Host.RunSeconds(1);
+        Assert.True(crate.GetComponent<Rigidbody>().useGravity);
+        Assert.True(Vector3.Distance(crate.transform.position, pawn.transform.position) > held + 1);
+    }
+
+    [Fact]
+    public void SittingOnTheBenchPutsThePawnOnItsSeatAndTheSeatTakesTheInput()
+    {
+        Start();
+        var pawn = EnterMatch("Death match");
+        var bench = Object.FindObjectOfType<Chair>();
+        At(pawn, bench.transform.localPosition);
+        Interact(); Host.RunSeconds(1.5f);
+        Assert.Same(bench.rootOnSit, pawn.transform.parent);
+        Assert.False(pawn.enabled);
+        Assert.Same(UiControl.ins, bench.ride.control);
+        Assert.Equal(0, Host.errorCount);
+    }
+
+    // Stands the pawn 1.5 m south of a stage position and lets UiControl find what is near.
+    static void At(PawnHuman pawn, Vector3 pos)
+    {
+        pawn.transform.position = Stage.ins.transform.TransformPoint(new Vector3(pos.x, 0, pos.z - 1.5f));
+        Host.RunFrames(3);
+    }
+
+    // Interacting once turns it off, once more (when the button is back) on again.
+    static void TurnsOffAndOn(PawnHuman pawn, Vector3 pos, System.Func<bool> isOn)
+    {
+        At(pawn, pos);
+        Interact(); Host.RunSeconds(1);
+        Assert.False(isOn());
+        Host.RunSeconds(1); Interact(); Host.RunSeconds(1);
+        Assert.True(isOn());
+    }
+
+    static void Interact() => Do(Example.Player.Click("Interact"));
+}
