@@ -36,8 +36,8 @@ namespace Example
             var herbalist = Npc("Herbalist", t, HerbalistPos, Talk(true, "Fine weather.", "Herbs heal, friend."));
             var villager = Npc("Villager", t, VillagerPos, Talk(false, "Hello there."), Talk(true, "Nice day.", "Mind the pool."));
             ((Interaction.Talk)villager.interactions[0]).overridedTitle = new JLang.Data("Chat", "잡담");
-            for (int i = 0; i < 3; i++) Take(Item(HerbPath, "Herb", "약초", 0.1f, true, t), HerbPos + new Vector3(-i, 0, 0));
-            Take(Item(AnvilPath, "Anvil", "모루", 50, false, t), AnvilPos);
+            for (int i = 0; i < 3; i++) Item(HerbPath, "Herb", "약초", 0.1f, true, t).transform.localPosition = HerbPos + new Vector3(-i, 0, 0);
+            Item(AnvilPath, "Anvil", "모루", 50, false, t).transform.localPosition = AnvilPos;
 
             var crate = Spot("crate_hold", t, CratePos, Vector3.one, false);
             crate.gameObject.AddComponent<Rigidbody>().mass = 5;
@@ -154,19 +154,15 @@ namespace Example
                 th.statRs = new List<StatR> { new StatR { t = StatType.Mass, i = mass } };
                 if (parent == null) Host.AddResource(path, th.gameObject);
                 th.s = Weapons.S(path, Weapons.Inventory);
+                th.gameObject.layer = Playground.Platforms;     // lying in the world it is taken by the interact button
+                Box(th.gameObject, new Vector3(0.5f, 0.5f, 0.5f), true);
+                var take = new Interaction.Take { requiredTime = 0.5f };
+                Set(take, "thing", th);
+                th.gameObject.AddComponent<Interactable>().interactions.Add(take);
+                if (parent == null) th.gameObject.AddComponent<PhotonView>();   // PawnHuman.DumpSiS drops it as a scene object
                 return th;
             };
             return parent == null ? Asset(build) : build();
-        }
-
-        static void Take(Thing th, Vector3 pos)
-        {
-            th.gameObject.layer = Playground.Platforms;
-            th.transform.localPosition = pos;
-            Box(th.gameObject, new Vector3(0.5f, 0.5f, 0.5f), true);
-            var take = new Interaction.Take { requiredTime = 0.5f };
-            Set(take, "thing", th);
-            th.gameObject.AddComponent<Interactable>().interactions.Add(take);
         }
 
         // A bench to sit on: the Chair (with no interactions of its own) and the seat's Ride.

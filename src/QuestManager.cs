@@ -7,8 +7,8 @@ public class QuestManager : MonoBehaviour
 {
     public static QuestManager ins;
 
-    [HideInInspector]
-    public QuestS questS;                       // 진행중인 퀘스트
+    [System.NonSerialized]
+    public QuestS questS;                       // 진행중인 퀘스트 (직렬화되면 빈 QuestS가 생겨 퀘스트를 못 받음)
     [HideInInspector]
     public Interactable questCaster;            // 퀘스트를 주는 npc
     [HideInInspector]
@@ -133,7 +133,10 @@ public class QuestManager : MonoBehaviour
             if (siS.GetQuantity() > data.targetCnt)
                 siS.AddQuantity(-data.targetCnt);
             else
-                pawn.DumpSiS(siS);
+            {
+                pawn.s.thingSs.Remove(siS);     // 건네줌 (DumpSiS는 땅에 떨어뜨린다)
+                pawn.curThingsMass -= siS.GetMass();
+            }
 
             _interactable.interactions.Remove(give);
             CompleteStep();

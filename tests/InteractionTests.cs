@@ -101,6 +101,89 @@ public class InteractionTests
         Assert.Equal(0, Host.errorCount);
     }
 
+    // ---- quests ----
+
+    [Fact]
+    public void TheHerbalistsErrandIsReceivedEachStepAdvancesAndCompletingItPaysGoldExpAndGems()
+    {
+        Start();
+        var pawn = EnterMatch("Death match");
+        At(pawn, Interactables.HerbalistPos);
+        for (int i = 0; i < 2; i++)                         // declined first (the offer stays), then accepted
+        {
+            Interact();
+            Do(Example.Player.Click("Quest (The herbalist's errand)"));
+            Assert.True(Host.RunUntil(() => Shows("Accept"), 10));
+            Assert.True(Shows("Help the herbalist gather herbs.") && Shows("50G") && Shows("150") && Shows("Gem") && Shows("X2"));
+            Do(Example.Player.Click(i == 0 ? "Decline" : "Accept"));
+            if (i == 0) Assert.Empty(pawn.s.questSs);
+            Host.RunSeconds(1);
+        }
+        Assert.Equal(Interactables.QuestId, pawn.s.questSs.Single().id);
+        Assert.True(Host.RunUntil(() => Shows("Go to the well"), 3));
+
+        At(pawn, Interactables.WellPos);
+        Assert.True(Host.RunUntil(() => Shows("Ask the villager"), 5));
+        At(pawn, Interactables.VillagerPos);
+        Interact();
+        Do(Example.Player.Click("Ask the villager"));
+        Assert.True(Host.RunUntil(() => Shows("Pick herbs") && Shows("Herb 0/3"), 10));
+
+        foreach (var herb in Object.FindObjectsOfType<Thing>().Where(t => t.path == Interactables.HerbPath).ToArray())
+        {
+            At(pawn, herb.transform.localPosition);
+            Interact(); Host.RunSeconds(1.5f);
+        }
+        Assert.True(Host.RunUntil(() => Shows("Knock down the scarecrows") && Shows("Scarecrow 0/2"), 5));
+
+        Assert.True(Host.RunUntil(() => pawn.canChangeSI, 3));
+        Do(Example.Player.Click("btn_shortcut2"));
+        Assert.True(Host.RunUntil(() => pawn.btnThings[0].type == Thing.Type.Pistol && pawn.canChangeSI, 3));
+        At(pawn, Interactables.ScarecrowPos - new Vector3(0, 0, 3));
+        for (int i = 0; i < 2; i++)
+        {
+            Assert.True(Example.Player.Press("Fire")); Host.Step();
+            Assert.True(Example.Player.Release("Fire")); Host.RunSeconds(1);
+        }
+        Assert.True(Host.RunUntil(() => Shows("Bring the herbs"), 5));
+
+        At(pawn, Interactables.HerbalistPos);
+        Interact();
+        Do(Example.Player.Click("Deliver"));
+        Assert.True(Host.RunUntil(() => Shows("Errand done"), 10));
+        Assert.True(Shows("The herbalist thanks you."));
+        Assert.DoesNotContain(pawn.s.thingSs, s => s.path == Interactables.HerbPath);
+        Assert.Equal(2, pawn.s.thingSs.Single(s => s.path == Interactables.GemPath).GetQuantity());
+        Assert.Equal(1, Resources.Load<Thing>(Interactables.GemPath).s.GetQuantity());    // the prefab's own stays
+        Assert.Equal(50f, pawn.s.gold);
+        Assert.Equal(2, pawn.s.lv);
+        Assert.True(pawn.s.questSs[0].isCompleted);
+        Do(Example.Player.Click("Accept"));
+
+        UiPlayer.ins.ToggleOn(UiPlayer.Type.Character, null);     // the Character tab (UiPlayerInfoManager) opens the journal
+        Host.Step();
+        Assert.True(Shows("The herbalist's errand(Complete)"));
+        Assert.Equal(0, Host.errorCount);
+    }
+
+    // ---- loot and reset ----
+
+    [Fact]
+    public void ABattleRoyalRoundFillsTheBoxesButNotTheLockedChestAndResetsThePawnsItemsToTheHand()
+    {
+        Start();
+        Assert.True(User.ins.s.pawnSs[0].thingSs.Count > 1);
+        Do(Example.Player.Click("Quick start"));
+        Assert.True(Host.RunUntil(() => GameManager.ins && GameManager.ins.localCtrl && GameManager.ins.localCtrl.btnThings[0], 30));
+        var boxes = Object.FindObjectsOfType<Container>();
+        Assert.Equal(3, boxes.Length);
+        Assert.Equal(2, boxes.Where(b => b.isResetBySceneSetter).Sum(b => b.thingSs.Sum(t => t.GetQuantity())));
+        Assert.Empty(boxes.Single(b => !b.isResetBySceneSetter).thingSs);
+        var pawn = (PawnHuman)GameManager.ins.localCtrl;
+        Assert.Equal(HumanPrefab.HandPath, pawn.s.thingSs.Single().path);
+        Assert.Equal(Thing.Type.Hand, pawn.btnThings[0].type);
+    }
+
     // Stands the pawn 1.5 m south of a stage position and lets UiControl find what is near.
     static void At(PawnHuman pawn, Vector3 pos)
     {
