@@ -17,7 +17,7 @@ namespace Example
         public const string HerbPath = "Things/Herb", GemPath = "Things/Gem", AnvilPath = "Things/Anvil";
         public const int QuestId = 1;
         public static readonly Vector3 HerbalistPos = new Vector3(-20, 0, -15), VillagerPos = new Vector3(-14, 0, -15), HerbPos = new Vector3(-26, 0, -12),
-            AnvilPos = new Vector3(-34, 0, -12), CratePos = new Vector3(-20, 0.5f, -22), LampSwitchPos = new Vector3(-14, 0, -22), ValvePos = new Vector3(-12, 0, -27),
+            AnvilPos = new Vector3(-34, 0, -12), CratePos = new Vector3(-17, 0.5f, -22), LampSwitchPos = new Vector3(-14, 0, -22), ValvePos = new Vector3(-12, 0, -27),
             LeverPos = new Vector3(-14, 0, -32), BellPos = new Vector3(-20, 0, -30), BoardPos = new Vector3(-24, 0, -30), BenchPos = new Vector3(-34, 0, -22),
             WellPos = new Vector3(-26, 0, -38), ScarecrowPos = new Vector3(-40, 0, -32);
 

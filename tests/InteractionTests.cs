@@ -61,24 +61,24 @@ public class InteractionTests
         Start();
         var pawn = EnterMatch("Death match");
         var crate = Host.Find<Transform>("crate_hold").gameObject;
-        Assert.True(Host.RunUntil(() => pawn.canChangeSI, 3));
-        Do(Example.Player.Click("btn_shortcut2"));          // the pistol in hand: the first person camera rides on the pawn
-        Assert.True(Host.RunUntil(() => pawn.btnThings[0].type == Thing.Type.Pistol && pawn.canChangeSI, 3));
         At(pawn, crate.transform.localPosition);
-        Interact(); Host.RunSeconds(1.5f);
+        Interact(); Host.RunSeconds(3);
         Assert.Equal(10, crate.layer);
         var cam = pawn.control.curCam.camTr;
         Assert.True(Vector3.Distance(crate.transform.position, cam.position + cam.forward * 3) < 1f);
 
         var rot = crate.transform.rotation;
+        var pawnRot = pawn.transform.rotation;
         Input.SetMousePosition(new Vector3(640, 360));
         Input.SetMouseButton(0, true);
+        Host.Step();                                        // clicked on the crate, then dragged
         Input.SetAxis("Mouse X", 1);
         Host.RunFrames(5);
         Input.SetAxis("Mouse X", 0);
         Input.SetMouseButton(0, false);
         Host.Step();
-        Assert.True(Quaternion.Angle(rot, crate.transform.rotation) > 10);
+        Assert.True(Quaternion.Angle(rot, crate.transform.rotation) > 10);     // the crate turns, not the pawn's look
+        Assert.True(Quaternion.Angle(pawnRot, pawn.transform.rotation) < 1);
 
         Assert.True(Example.Player.Press("Fire")); Host.Step();
         float held = Vector3.Distance(crate.transform.position, pawn.transform.position);
@@ -184,10 +184,10 @@ public class InteractionTests
         Assert.Equal(Thing.Type.Hand, pawn.btnThings[0].type);
     }
 
-    // Stands the pawn 1.5 m south of a stage position and lets UiControl find what is near.
+    // Stands the pawn (and its body, which leads it by root motion) 1.5 m south of a stage position and lets UiControl find what is near.
     static void At(PawnHuman pawn, Vector3 pos)
     {
-        pawn.transform.position = Stage.ins.transform.TransformPoint(new Vector3(pos.x, 0, pos.z - 1.5f));
+        pawn.transform.position = pawn.body.transform.position = Stage.ins.transform.TransformPoint(new Vector3(pos.x, 0, pos.z - 1.5f));
         Host.RunFrames(3);
     }
 
