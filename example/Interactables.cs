@@ -19,7 +19,7 @@ namespace Example
         public static readonly Vector3 HerbalistPos = new Vector3(-20, 0, -15), VillagerPos = new Vector3(-14, 0, -15), HerbPos = new Vector3(-26, 0, -12),
             AnvilPos = new Vector3(-34, 0, -12), CratePos = new Vector3(-17, 0.5f, -22), LampSwitchPos = new Vector3(-14, 0, -22), ValvePos = new Vector3(-12, 0, -27),
             LeverPos = new Vector3(-14, 0, -32), BellPos = new Vector3(-20, 0, -30), BoardPos = new Vector3(-24, 0, -30), BenchPos = new Vector3(-34, 0, -22),
-            WellPos = new Vector3(-26, 0, -38), ScarecrowPos = new Vector3(-40, 0, -32);
+            WellPos = new Vector3(-26, 0, -38), ScarecrowPos = new Vector3(-40, 0, -32), FencePos = new Vector3(-44, 0, -25);
 
         public static void AddTo(Stage st)
         {
@@ -61,6 +61,9 @@ namespace Example
             lever.e_onOff.AddPersistentListener(gate, "SetActive", true);
             Spot("gateLever", t, LeverPos, Vector3.one, true).interactions.Add(lever);
             Bench(t);
+            var fence = Go("fence", t);                      // the yard's west side
+            fence.transform.localPosition = FencePos;
+            Box(fence, new Vector3(0.3f, 2, 34), false);
 
             var well = Go("well", t).transform;
             well.localPosition = WellPos;
