@@ -107,6 +107,7 @@ public class InteractionTests
     public void TheHerbalistsErrandIsReceivedEachStepAdvancesAndCompletingItPaysGoldExpAndGems()
     {
         Start();
+        User.ins.s.pawnSs[0].questSs = null;                // a pawn saved before it ever had a quest
         var pawn = EnterMatch("Death match");
         At(pawn, Interactables.HerbalistPos);
         for (int i = 0; i < 2; i++)                         // declined first (the offer stays), then accepted
@@ -116,7 +117,7 @@ public class InteractionTests
             Assert.True(Host.RunUntil(() => Shows("Accept"), 10));
             Assert.True(Shows("Help the herbalist gather herbs.") && Shows("50G") && Shows("150") && Shows("Gem") && Shows("X2"));
             Do(Example.Player.Click(i == 0 ? "Decline" : "Accept"));
-            if (i == 0) Assert.Empty(pawn.s.questSs);
+            if (i == 0) Assert.Null(pawn.s.questSs);
             Host.RunSeconds(1);
         }
         Assert.Equal(Interactables.QuestId, pawn.s.questSs.Single().id);
