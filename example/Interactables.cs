@@ -30,13 +30,13 @@ namespace Example
             if (st.mode != Stage.Mode.DeathMatch) return;
 
             var t = st.transform;
-            var herb = Item(HerbPath, "Herb", "약초", 0.1f, true, null);
-            Item(GemPath, "Gem", "보석", 0.1f, true, null);
+            var herb = Item(HerbPath, "Herb", "약초", 0.02f, true, null);
+            Item(GemPath, "Gem", "보석", 0.02f, true, null);
             var anvil = Item(AnvilPath, "Anvil", "모루", 50, false, null);
             var herbalist = Npc("Herbalist", t, HerbalistPos, Talk(true, "Fine weather.", "Herbs heal, friend."));
             var villager = Npc("Villager", t, VillagerPos, Talk(false, "Hello there."), Talk(true, "Nice day.", "Mind the pool."));
             ((Interaction.Talk)villager.interactions[0]).overridedTitle = new JLang.Data("Chat", "잡담");
-            for (int i = 0; i < 3; i++) Item(HerbPath, "Herb", "약초", 0.1f, true, t).transform.localPosition = HerbPos + new Vector3(-i, 0, 0);
+            for (int i = 0; i < 3; i++) Item(HerbPath, "Herb", "약초", 0.02f, true, t).transform.localPosition = HerbPos + new Vector3(-i, 0, 0);
             Item(AnvilPath, "Anvil", "모루", 50, false, t).transform.localPosition = AnvilPos;
 
             var crate = Spot("crate_hold", t, CratePos, Vector3.one, false);

@@ -83,9 +83,9 @@ namespace Example
                 Set(reseter, "infos", new List<SlotItemReseter.Info> { new SlotItemReseter.Info { si = HumanPrefab.Hand, qunatity = 1, uiSlotIdx = 0, btnIdx = 0 } });
                 Set(st, "siReseter", reseter);
             }
+            Interactables.AddTo(st);
             Effects.AddToStage(st);
             if (mode == Stage.Mode.DeathMatch) Playground.AddTo(st);
-            Interactables.AddTo(st);
             Host.AddResource(path, st.gameObject);
             return st;
         });
