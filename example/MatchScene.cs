@@ -23,7 +23,7 @@ namespace Example
 
         public static void Build()
         {
-            TitleScene.JuiCanvas();
+            Interactables.AddToJui(TitleScene.JuiCanvas());
             var cam = Add<Camera>("SceneCam");
             EventSystem();
             var gm = Go("GameManager").AddComponent<PhotonView>().gameObject.AddComponent<GameManager>();
@@ -88,6 +88,7 @@ namespace Example
                 Set(reseter, "infos", new List<SlotItemReseter.Info> { new SlotItemReseter.Info { si = HumanPrefab.Hand, qunatity = 1, uiSlotIdx = 0, btnIdx = 0 } });
                 Set(st, "siReseter", reseter);
             }
+            Interactables.AddTo(st);
             Effects.AddToStage(st);
             if (mode == Stage.Mode.DeathMatch) Playground.AddTo(st);
             if (mode == Stage.Mode.DeathMatch) Shop.AddTo(st);

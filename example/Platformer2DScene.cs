@@ -90,6 +90,7 @@ namespace Example
             var st = MatchScene.NewStage("Platformer2D", Stage.Mode.Domination, StagePath, Name, new JLang.Data("2D platformer", "2D 플랫포머"));
             st.idx = 4;
             st.allowedLv = new MinMax(1, 10);
+            Interactables.AddTo(st);                                       // its QuestManager and ResourceManager
             st.sound_bgm = new Stage.Sound { aClip = Clip("bgm_platformer"), vol = 0.5f };
             st.sound_ambient = new Stage.Sound { aClip = Clip("ambient_platformer"), vol = 0.3f };
             st.allowedFactions = new List<Faction> { Faction.A, Faction.R };

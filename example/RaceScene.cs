@@ -83,6 +83,7 @@ namespace Example
             st.maxPlayerCnt = 4;
             st.allowedFactions = new List<Faction> { Faction.A };
             st.allowedLv = new MinMax(1, 10);
+            Interactables.AddTo(st);                                       // its QuestManager and ResourceManager
             st.sound_bgm = new Stage.Sound { aClip = Clip("bgm_race"), vol = 0.5f };
             st.sound_ambient = new Stage.Sound { aClip = Clip("ambient_race"), vol = 0.3f };
             var track = Go("track", st.transform).AddComponent<BoxCollider>();

@@ -7,8 +7,8 @@ public class QuestManager : MonoBehaviour
 {
     public static QuestManager ins;
 
-    [HideInInspector]
-    public QuestS questS;                       // 진행중인 퀘스트
+    [System.NonSerialized]
+    public QuestS questS;                       // 진행중인 퀘스트 (직렬화되면 빈 QuestS가 생겨 퀘스트를 못 받음)
     [HideInInspector]
     public Interactable questCaster;            // 퀘스트를 주는 npc
     [HideInInspector]
@@ -99,7 +99,7 @@ public class QuestManager : MonoBehaviour
     public void StartCheckQuestGather(QuestStep.Gather _step, Pawn _pawn)
     {
         SetStep(_step, _pawn);
-        UpdateGather();
+        StartCoroutine(IEnum_checkGather());
     }
 
     public void StartCheckQuestKill(QuestStep.Kill _step, Pawn _pawn)
@@ -133,7 +133,10 @@ public class QuestManager : MonoBehaviour
             if (siS.GetQuantity() > data.targetCnt)
                 siS.AddQuantity(-data.targetCnt);
             else
-                pawn.DumpSiS(siS);
+            {
+                pawn.s.thingSs.Remove(siS);     // 건네줌 (DumpSiS는 땅에 떨어뜨린다)
+                pawn.curThingsMass -= siS.GetMass();
+            }
 
             _interactable.interactions.Remove(give);
             CompleteStep();
@@ -226,6 +229,16 @@ public class QuestManager : MonoBehaviour
 
         if (gather.datas.TrueForAll(d => questS.cnts[d.thing.s.path] >= d.targetCnt))
             CompleteStep();
+    }
+
+    // Take 처럼 Transaction을 거치지 않고 얻은 것도 센다
+    IEnumerator IEnum_checkGather()
+    {
+        while (!isStepCompleted)
+        {
+            UpdateGather();
+            yield return new WaitForSeconds(0.5f);
+        }
     }
 
     IEnumerator IEnum_checkMoveTo(QuestStep.MoveTo _step)
