@@ -77,7 +77,7 @@ namespace Example
             new StatR { t = StatType.StaminaRegen, i = 10, f = 0.5f },
         };
 
-        static PawnHuman Human() => Asset(() =>
+        internal static PawnHuman Human() => Asset(() =>
         {
             var h = Add<Rigidbody>("PawnHuman").gameObject;
             var t = h.transform;

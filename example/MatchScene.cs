@@ -85,6 +85,7 @@ namespace Example
             }
             Effects.AddToStage(st);
             if (mode == Stage.Mode.DeathMatch) Playground.AddTo(st);
+            Bots.AddTo(st);
             Host.AddResource(path, st.gameObject);
             return st;
         });

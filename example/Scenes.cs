@@ -13,6 +13,7 @@ namespace Example
             HumanPrefab.Register();
             Weapons.Register();
             Effects.Register();
+            Bots.Register();
             MatchScene.Register();
             Host.RegisterScene(TitleScene.Name, TitleScene.Build);
         }

@@ -195,11 +195,22 @@ public class Actor : SerializedMonoBehaviour
 
         if (pView == null) return null;
 
+        int lv = UnityEngine.Random.Range(minLv, maxLv + 1);
+        float con = UnityEngine.Random.Range(minCon, maxCon);
+        object[] data = new object[] { lv, con };
+
         if (this is Destroyable)
         {
-            return null;
+            return PhotonNetwork.InstantiateSceneObject(path, pos, rot, 0, data).GetComponent<Actor>();
         }
 
-        return null;
+        if (this is Pawn)
+        {
+            PawnS s = ((Pawn)this).s.Duplicate();
+            s.lv = lv;
+            data = new object[] { JsonConvert.SerializeObject(s) };
+        }
+
+        return PhotonNetwork.InstantiateSceneObject(path, pos, rot, 0, data).GetComponent<Actor>();
     }
 }

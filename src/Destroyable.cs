@@ -31,7 +31,7 @@ public class Destroyable : Actor, IDestroyable
         uiMarkCtrl = GetComponent<UiMarkController>();
     }
 
-    void Start()
+    protected virtual void Start()
     {
         _hp.m = _hp.c;
         initHpR = 1f / _hp.m;

@@ -30,7 +30,6 @@ public class DetectorDistAngRay : Detector
                 {
                     largestDot = dot;
                     detectedActor = a;
-                    break;
                 }
             }
         }
@@ -53,9 +52,9 @@ public class DetectorDistAngRay : Detector
                 if (t0_detecionLost < 0)
                 {
                     t0_detecionLost = t_detecionLost;
+                    e_detectionLost.Invoke(target);
                     target = null;
                     lastDetectedActor = detectedActor;
-                    e_detectionLost.Invoke(target);
                 }
             }
         }

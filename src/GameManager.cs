@@ -983,6 +983,7 @@ public class GameManager : SerializedMonoBehaviour
                 break;
         }
 
+        foreach (Spawner spawner in FindObjectsOfType<Spawner>()) spawner.Init(spawner.s);
         enabled = true;
     }
 

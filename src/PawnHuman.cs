@@ -312,9 +312,12 @@ public class PawnHuman : Pawn
         pView.RPC(nameof(Rpc_onRespawned), PhotonTargets.All);
         pView.RPC(nameof(Rpc_toggle), PhotonTargets.All, true);
 
-        UiMarkManager.ins.OnLocalCtrlSpawned(fpsCam.cam, 10);
-        UiControl.ins.isUpdateLocalInput = true;
-        UiControl.ins.Toggle(true);
+        if (isLocal)
+        {
+            UiMarkManager.ins.OnLocalCtrlSpawned(fpsCam.cam, 10);
+            UiControl.ins.isUpdateLocalInput = true;
+            UiControl.ins.Toggle(true);
+        }
 
         s.statSs = StatStatic.UpdateStatSs(s.statSs, statRs);
     }
@@ -1467,6 +1470,12 @@ public class PawnHuman : Pawn
                 if (pView.isSceneView)
                 {
                     ai.enabled = false;
+                    yield return new WaitForSeconds(7);     // 봇도 플레이어처럼 리스폰.
+                    Respawn();
+                    btnThings[0] = null;                    // 해제된 무기 대신 AI가 다시 장착한다.
+                    ai.enabled = true;
+                    ai.StartCoroutine("IEnum_fsm");
+                    ai.StartCoroutine("IEnum_engage");
                 }
                 else
                 {

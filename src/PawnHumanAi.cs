@@ -414,6 +414,9 @@ public class PawnHumanAi : Ai
                                             }
                                             break;
                                         }
+                                    case Thing.Type.FpsFist:
+                                    case Thing.Type.FpsMelee:
+                                    case Thing.Type.FpsKnife:
                                     case Thing.Type.Hand:
                                     case Thing.Type.Melee:
                                     case Thing.Type.Knife:

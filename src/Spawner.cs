@@ -22,11 +22,7 @@ public class Spawner : MonoBehaviour {
 				for (int i = 0; i < s.spawnInfos.Length; i++) {
 					SpawnInfo info = s.spawnInfos[i];
 					
-					for (int j = 0; j < info.actors.Count; j++) {
-						if (info.actors[j] == null) {
-							info.actors.RemoveAt(j);
-						}
-					}
+					info.actors.RemoveAll(x => x == null);
 					
 					if (info.actors.Count < info.targetCnt) {
 						List<int> rands = new List<int>();
@@ -41,7 +37,7 @@ public class Spawner : MonoBehaviour {
 								Actor actor = info.actor.Instantiate(root.position, root.rotation * info.actor.transform.rotation, 
 									info.minLv, info.maxLv, info.minCon, info.maxCon);
 								
-								pView.RPC("Rpc_syncSpawnInfos", PhotonTargets.Others, JsonUtility.ToJson(this));
+								pView.RPC("Rpc_syncSpawnInfos", PhotonTargets.Others, JsonUtility.ToJson(s));
 								
 								info.actors.Add(actor);
 								break;

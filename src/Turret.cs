@@ -26,14 +26,16 @@ public class Turret : Destroyable
     [SerializeField]
     Transform fireRoot;
 
-    void Start()
+    protected override void Start()
     {
+        base.Start();
         if (p_shot)
         {
 
         } else
         {
-            weapon = Instantiate(weaponS.p) as WeaponBase;
+            weapon = Instantiate(Resources.Load<SlotItem>(weaponS.path)) as WeaponBase;
+            weapon.InitInstance(ctrl, weaponS);
             JMethod.AttachTo(weapon.gameObject, weaponRoot, Vector3.zero, Vector3.zero, Vector3.one);
 
         }

@@ -99,6 +99,7 @@ public class Turret2Axis : Controllable
     public void OnTargetDetected(Actor _actor)
     {
         target = _actor.tr;
+        StopCoroutine("IEnum_shot");
         StartCoroutine("IEnum_shot");
 
         spotLight.color = color_activated;
@@ -107,6 +108,8 @@ public class Turret2Axis : Controllable
         aSource.Play();
     }
 
+
+    public void OnTargetLost(Actor a) { OnTargetDetectionLost(a); }
 
     public void OnTargetDetectionLost(Actor _actor)
     {
@@ -132,11 +135,8 @@ public class Turret2Axis : Controllable
         }
 
 
-        if (hp.c > 0f)
-        {
-            hp.c -= d.dmg;
-        }
-        else
+        hp.c -= d.dmg;
+        if (hp.c <= 0f)
         {
             print("boom!");
             Destroy(gameObject);

@@ -112,6 +112,7 @@ public class WeaponVehicle : WeaponBase {
         for (int i = 0; i < fireRoots.Length; i++) {
             randRot = Quaternion.Euler(UnityEngine.Random.insideUnitSphere * accuracyFactor.c);
             shot = PoolManager.ins.GetShot(p_shot, fireRoots[i].position, fireRoots[i].rotation * randRot);
+            shot.Init(new DmgInfo{dmg = power.c, p = p_shot, from = (Controllable)s.owner, to = _to, offensePoint = offensePoint});
             
             if (p_muzzlePtc) { muzzlePtcs[i].Play(); }
             aSource_shot.PlayOneShot(ac_fire);

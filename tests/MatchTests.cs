@@ -84,6 +84,8 @@ public class MatchTests
     {
         Start();
         Do(Example.Player.Click("Quick start"));
+        Assert.True(Host.RunUntil(() => Stage.ins, 10));
+        Stage.ins.isSpawnBots = false;                       // this round without bots (BotTests has them)
         var states = new System.Collections.Generic.List<GameManager.State>();
         bool zoneWasOn = false;
         Assert.True(Host.RunUntil(() =>
