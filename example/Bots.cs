@@ -9,13 +9,13 @@ namespace Example
     // (Resources "Actors/Turret": a Destroyable Turret with a DetectorDistAngRay and the gun it loads from weaponS), the
     // two-axis turret (Turret2Axis with a DetectorOnlyDistance, a spot light and sounds) and the Spawner that keeps the
     // turrets up. AddTo puts them into the stages: bots fill the battle royal rooms (Stage.isSpawnBots, maxPlayerCnt)
-    // and loot its boxes; the death match stage's far corner holds the turrets (nothing there brings bots: GameManager
-    // spawns them only in a battle royal round).
+    // and loot its boxes; the death match stage's far end behind the spawn roots (z -60 to -90) holds the turrets
+    // (nothing there brings bots: GameManager spawns them only in a battle royal round).
     public static class Bots
     {
         public const string SurvivorPath = "survivor", TurretPath = "Actors/Turret", TurretGunPath = "Things/TurretGun", MachineGunPath = "Things/MachineGun";
         public const int Pawns = 1 << 8;
-        public static readonly Vector3 TurretPos = new Vector3(-70, 0, -80), Turret2AxisPos = new Vector3(-40, 0, -80);
+        public static readonly Vector3 TurretPos = new Vector3(0, 0, -90), Turret2AxisPos = new Vector3(10, 0, -60);
 
         public static PawnHuman Survivor { get; private set; }
         public static Turret Turret { get; private set; }
@@ -54,7 +54,7 @@ namespace Example
         static Transform[] Roots(Transform parent, Vector3 pos, int n)
         {
             var l = new Transform[n];
-            for (int i = 0; i < n; i++) (l[i] = Go("spawnRoot" + i, parent).transform).localPosition = pos + new Vector3(i * 8, 0, 0);
+            for (int i = 0; i < n; i++) (l[i] = Go("spawnRoot" + i, parent).transform).localPosition = pos + new Vector3(i * 20, 0, 0);
             return l;
         }
 

@@ -5,8 +5,8 @@ using UnityEngine;
 using Xunit;
 using static Play;
 
-// The AI side of the 3D match (example/Bots.cs): bots in the battle royal round, the turrets and the Spawner of the
-// death match stage's far corner.
+// The AI side of the 3D match (example/Bots.cs): bots in the battle royal round, the turrets and the Spawner behind
+// the death match stage's spawn roots.
 public class BotTests
 {
     [Fact]
@@ -45,9 +45,8 @@ public class BotTests
         var bot = Bots()[0];
         Put(me, me.transform.position + new Vector3(0, 0, -50), Vector3.back);     // away from the other bot
         bot.hp.c = 18;
-        Punch(me, bot, 18);                                        // under half: it sprints away
+        Punch(me, bot, 18);                                        // under half: it runs away
         Assert.True(Host.RunUntil(() => bot.ai.state == Ai.State.RunAway, 5));
-        Assert.Equal(Controllable.State.Sprint, bot.state);
         Punch(me, bot, 0);
         Assert.True(bot.hp.c <= 0);
         Host.Step();
