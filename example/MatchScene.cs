@@ -93,6 +93,7 @@ namespace Example
             if (mode == Stage.Mode.DeathMatch) Playground.AddTo(st);
             if (mode == Stage.Mode.DeathMatch) Shop.AddTo(st);
             if (mode == Stage.Mode.DeathMatch) Rides.AddTo(st);
+            Bots.AddTo(st);
             Host.AddResource(path, st.gameObject);
             return st;
         });

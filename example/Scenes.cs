@@ -15,6 +15,7 @@ namespace Example
             Items.Register();
             Effects.Register();
             Rides.Register();
+            Bots.Register();
             MatchScene.Register();
             LobbyScene.Register();
             TitleExtras.Register();

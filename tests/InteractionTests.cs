@@ -175,10 +175,12 @@ public class InteractionTests
         Start();
         Assert.True(User.ins.s.pawnSs[0].thingSs.Count > 1);
         QuickStart(MatchScene.BattleRoyal);
+        Assert.True(Host.RunUntil(() => Stage.ins, 10));
+        Stage.ins.isSpawnBots = false;                       // no bots looting them first
         Assert.True(Host.RunUntil(() => GameManager.ins && GameManager.ins.localCtrl && GameManager.ins.localCtrl.btnThings[0], 30));
         var boxes = Object.FindObjectsOfType<Container>();
         Assert.Equal(3, boxes.Length);
-        Assert.Equal(2, boxes.Where(b => b.isResetBySceneSetter).Sum(b => b.thingSs.Sum(t => t.GetQuantity())));
+        Assert.Equal(6, boxes.Where(b => b.isResetBySceneSetter).Sum(b => b.thingSs.Sum(t => t.GetQuantity())));   // 2 hands, 2 knives, 2 pistols
         Assert.Empty(boxes.Single(b => !b.isResetBySceneSetter).thingSs);
         var pawn = (PawnHuman)GameManager.ins.localCtrl;
         Assert.Equal(HumanPrefab.HandPath, pawn.s.thingSs.Single().path);

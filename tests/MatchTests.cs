@@ -86,6 +86,8 @@ public class MatchTests
     {
         Start();
         QuickStart(Example.MatchScene.BattleRoyal);
+        Assert.True(Host.RunUntil(() => Stage.ins, 10));
+        Stage.ins.isSpawnBots = false;                       // this round without bots (BotTests has them)
         var states = new System.Collections.Generic.List<GameManager.State>();
         bool zoneWasOn = false;
         Assert.True(Host.RunUntil(() =>
