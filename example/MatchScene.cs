@@ -46,7 +46,9 @@ namespace Example
             Set(zone, "uiCompass", Object.FindObjectOfType<UiCompass>());
             Set(sb, "saftyZone", zone);
             var freeCam = Add<FreeCam>("FreeCam");
-            Set(freeCam, "camTr", Add<Camera>("freeCamera", freeCam.transform).transform);
+            var freeCamera = Add<Camera>("freeCamera", freeCam.transform).transform;
+            Set(freeCam, "camTr", freeCamera);
+            Button("btn_nextPlayer", Ui("FreeCamCanvas", freeCamera).transform, "Next player", freeCam, "OnClick_showNextPlayer");
             sb.sound_bgm = new Stage.Sound { aClip = Clip("bgm_match"), vol = 0.5f };
             sb.sound_ambient = new Stage.Sound { aClip = Clip("ambient_wind"), vol = 0.3f };
         }

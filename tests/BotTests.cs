@@ -36,6 +36,23 @@ public class BotTests
     }
 
     [Fact]
+    public void ThePlayerDeadInTheRoundWatchesTheBotsThroughTheFreeCamAndItsNextPlayerButton()
+    {
+        Start();
+        QuickStart(MatchScene.BattleRoyal);
+        Assert.True(Host.RunUntil(() => GameManager.ins && GameManager.ins.state == GameManager.State.Playing, 45));
+        var me = (PawnHuman)GameManager.ins.localCtrl;
+        me.OnHit(new DmgInfo { dmg = 1000 });
+        Assert.True(Host.RunUntil(() => FreeCam.ins.enabled, 5));
+        Transform Watched() => (Transform)Inspector.Get(FreeCam.ins, "target");
+        var first = Watched();
+        Assert.Contains(Bots(), b => b.body.tr == first);
+        Do(Player.Click("Next player"));
+        Assert.NotSame(first, Watched());
+        Assert.Contains(Bots(), b => b.body.tr == Watched());
+    }
+
+    [Fact]
     public void ThePlayerKillsAHurtBotThatRanAwayAndIsPaidThenTheBotRespawns()
     {
         Start();
