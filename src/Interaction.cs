@@ -161,6 +161,7 @@ public abstract class Interaction
             if (_ctrl.AddSiS(dupS))
             {
                 Object.Destroy(thing.gameObject);
+                QuestManager.ins.OnThingGathered(dupS, dupS.GetQuantity(), _ctrl);
             }
             else
             {

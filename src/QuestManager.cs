@@ -99,7 +99,7 @@ public class QuestManager : MonoBehaviour
     public void StartCheckQuestGather(QuestStep.Gather _step, Pawn _pawn)
     {
         SetStep(_step, _pawn);
-        StartCoroutine(IEnum_checkGather());
+        UpdateGather();
     }
 
     public void StartCheckQuestKill(QuestStep.Kill _step, Pawn _pawn)
@@ -229,16 +229,6 @@ public class QuestManager : MonoBehaviour
 
         if (gather.datas.TrueForAll(d => questS.cnts[d.thing.s.path] >= d.targetCnt))
             CompleteStep();
-    }
-
-    // Take 처럼 Transaction을 거치지 않고 얻은 것도 센다
-    IEnumerator IEnum_checkGather()
-    {
-        while (!isStepCompleted)
-        {
-            UpdateGather();
-            yield return new WaitForSeconds(0.5f);
-        }
     }
 
     IEnumerator IEnum_checkMoveTo(QuestStep.MoveTo _step)
