@@ -24,9 +24,9 @@ namespace UnityEngine
         static void SendVisibility()
         {
             foreach (var go in Host.LiveObjects())
-                foreach (var c in go.components.ToArray())
+                for (int i = 0; i < go.components.Count; i++)
                 {
-                    if (!(c is Renderer r)) continue;
+                    if (!(go.components[i] is Renderer r)) continue;
                     bool v = r.isVisible;
                     if (v == r.wasVisible) continue;
                     r.wasVisible = v;
