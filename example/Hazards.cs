@@ -13,12 +13,9 @@ namespace Example
 
         public static void AddTo(Transform t, Faction faction)
         {
-            var lava = Go("lava", t);
-            lava.transform.localPosition = LavaPos;
-            var col = lava.AddComponent<BoxCollider>();
-            col.size = new Vector3(4, 1, 2);
-            col.center = new Vector3(0, 0.5f, 0);
-            lava.AddComponent<ZoneDead>();
+            var lava = Playground.At("lava", t, LavaPos, Playground.Default);
+            Playground.Box(lava, new Vector3(0, 0.5f, 0), new Vector3(4, 1, 2), false);
+            lava.gameObject.AddComponent<ZoneDead>();
 
             Zone("zone_poison", t, PoisonPos, BuffType.Hit, faction);
             Zone("zone_mud", t, MudPos, BuffType.Slow, faction);
@@ -33,15 +30,10 @@ namespace Example
 
         static void Zone(string name, Transform t, Vector3 pos, BuffType type, Faction faction)
         {
-            var zone = Go(name, t);
+            var zone = Playground.At(name, t, pos, Playground.IgnoreRaycast);
             zone.tag = faction.ToString();
-            zone.layer = Playground.IgnoreRaycast;
-            zone.transform.localPosition = pos;
-            var col = zone.AddComponent<BoxCollider>();
-            col.isTrigger = true;
-            col.size = new Vector3(4, 2, 4);
-            col.center = Vector3.up;
-            Set(zone.AddComponent<ZoneBuff>(), "buffType", type);
+            Playground.Box(zone, Vector3.up, new Vector3(4, 2, 4), true);
+            Set(zone.gameObject.AddComponent<ZoneBuff>(), "buffType", type);
         }
 
         // The BuffManager's table: a poison that takes 10 hp a second for 5 s, and a slow that halves the stamina's

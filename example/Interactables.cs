@@ -124,11 +124,7 @@ namespace Example
             return go.AddComponent<Interactable>();
         }
 
-        static void Box(GameObject go, Vector3 size, bool trigger)
-        {
-            var b = go.AddComponent<BoxCollider>();
-            b.size = size; b.center = new Vector3(0, size.y / 2, 0); b.isTrigger = trigger;
-        }
+        static void Box(GameObject go, Vector3 size, bool trigger) => Playground.Box(go.transform, new Vector3(0, size.y / 2, 0), size, trigger);
 
         // A person: a Controllable with its mark (the quest giver's needs it) and the Interactable named as the quests call it.
         static Interactable Npc(string name, Transform parent, Vector3 pos, params Interaction[] itrs)

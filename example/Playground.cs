@@ -87,7 +87,7 @@ namespace Example
             Set(d, "p_onDestroy", Asset(() => Add<ParticleSystem>("fx_crateDust").transform));
         }
 
-        static Transform At(string name, Transform parent, Vector3 pos, int layer)
+        internal static Transform At(string name, Transform parent, Vector3 pos, int layer)
         {
             var go = Go(name, parent);
             go.layer = layer;
@@ -95,7 +95,7 @@ namespace Example
             return go.transform;
         }
 
-        static BoxCollider Box(Transform tr, Vector3 center, Vector3 size, bool trigger)
+        internal static BoxCollider Box(Transform tr, Vector3 center, Vector3 size, bool trigger)
         {
             var b = tr.gameObject.AddComponent<BoxCollider>();
             b.center = center; b.size = size; b.isTrigger = trigger;
