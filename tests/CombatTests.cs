@@ -278,11 +278,12 @@ public class CombatTests
     // ---- helpers ----
 
     // The pawn walks behind its spawn line, where nothing stands between it and the dummies (the stage's gate
-    // trigger, a collider on layer 0 just ahead of the spawn roots, would take the shots).
+    // trigger, a collider on layer 0 just ahead of the spawn roots, would take the shots), and off the lane of the
+    // ride park's hovercraft, whose hover height decides whether a falling arrow clears it.
     static PawnHuman ToTheRange(PawnHuman pawn)
     {
         var p = pawn.transform.position;
-        pawn.transform.position = new Vector3(p.x, p.y, p.z - 30);
+        pawn.transform.position = new Vector3(p.x - 15, p.y, p.z - 30);
         Host.Step();
         return pawn;
     }

@@ -16,9 +16,11 @@ public static class Play
     }
 
     // A fresh world with its own saved-progress file and the example's scenes registered; returns the file.
+    // Unity's Random is seeded the same each time, so a test's run repeats.
     public static string Fresh()
     {
         Host.Reset();
+        Random.InitState(1);
         PlayerPrefs.path = Path.Combine(Path.GetTempPath(), "game-tests-" + System.Guid.NewGuid() + ".json");
         Scenes.Register();
         return PlayerPrefs.path;
