@@ -19,8 +19,8 @@ namespace Example
         public static void Register()
         {
             Host.RegisterScene(Name, Build);
-            var dagger = Asset(() => Add<SpriteRenderer>("p_dagger").gameObject.AddComponent<Shot>());
-            var arrow = Asset(() => Add<SpriteRenderer>("p_arrow").gameObject.AddComponent<Shot>());
+            var dagger = Thrown("p_dagger");
+            var arrow = Thrown("p_arrow");
             var aura = Asset(() => Add<SpriteRenderer>("p_aura").gameObject.AddComponent<SpriteEffect>());
             Host.AddResource(Knight, Pawn(Knight, "Knight", "A sword fighter. Free.", 0, 0, 20, new List<PawnSimple2D.Skill> {
                 Skill("Slash", "Cuts what is in front.", Act(new PawnSimple2D.Skill.Action.Melee(), "Attack", ("duration", 0.2f), ("knockBackForce", new Vector3(3, 3, 0)), ("buffType", BuffType.Hit), ("buffLv", 1)),
@@ -37,6 +37,9 @@ namespace Example
             ("duration", 0.3f), ("vel", new Vector2(12, 0)), ("defense", 50f), ("color", new Color(1, 1, 1, 0.5f)), ("isShowTrail", true))));
         static PawnSimple2D.Skill Throw(string title, Shot shot, float power) => Skill(title, "", Act(new PawnSimple2D.Skill.Action.Range(), "Throw",
             ("speed", 15f), ("shotP", shot), ("knockBackForce", new Vector3(1, 1, 0))), (StatType.Power, power), (StatType.KnockBack, 1));
+
+        // A thrown shot: flies at the throw's speed for its life (3 s) and hits the pawns' layers (8 and 9).
+        static Shot2D Thrown(string name) => Asset(() => Add<SpriteRenderer>(name).gameObject.AddComponent<Shot2D>().With(s => s.lmask_attackable = 1 << 8 | 1 << 9));
 
         static PawnSimple2D.Skill Skill(string title, string desc, PawnSimple2D.Skill.Action act, params (StatType t, float i)[] stats)
         {

@@ -35,7 +35,7 @@ namespace Example
         static readonly Dictionary<Text, string> shown = new Dictionary<Text, string>();
         static readonly Dictionary<Image, string> icons = new Dictionary<Image, string>();
 
-        static void Frames(int n) { for (int i = 0; i < n && !Host.quitRequested; i++) { Host.Step(); PrintScreen(); } }
+        static void Frames(int n) { for (int i = 0; i < n && !Host.quitRequested; i++) { Host.Step(); PrintScreen(); PrintShots(); } }
 
         // Each active UI text whose text changed since the last frame.
         static void PrintScreen()
@@ -64,6 +64,19 @@ namespace Example
             }
         }
         static readonly Dictionary<AudioSource, bool> playing = new Dictionary<AudioSource, bool>();
+
+        // Thrown 2D shots (a sprite each): where one comes out and where it is gone (hit or at the end of its life).
+        static void PrintShots()
+        {
+            foreach (var s in Object.FindObjectsOfType<Shot2D>())
+            {
+                if (!flying.ContainsKey(s)) Console.WriteLine("(shot " + s.name + " out at " + At(s.transform.position) + ")");
+                flying[s] = s.transform.position;
+            }
+            foreach (var s in flying.Keys.ToArray()) if (!s || !s.gameObject.activeInHierarchy) { Console.WriteLine("(shot " + s.name + " gone at " + At(flying[s]) + ")"); flying.Remove(s); }
+        }
+        static readonly Dictionary<Shot2D, Vector3> flying = new Dictionary<Shot2D, Vector3>();
+        static string At(Vector3 p) => p.x.ToString("0.0", CultureInfo.InvariantCulture) + "," + p.y.ToString("0.0", CultureInfo.InvariantCulture);
 
         static float F(string s) => float.Parse(s, CultureInfo.InvariantCulture);
 

@@ -201,9 +201,9 @@ public class Platformer2DTests
         Host.RunSeconds(0.5f);
         Assert.Equal(20f, Stat(me, "defense").c);
 
-        Do(Example.Player.Press("Skill 3") && Example.Player.Release("Skill 3"));   // Throw dagger (Range): a Shot from the pool
+        Do(Example.Player.Press("Skill 3") && Example.Player.Release("Skill 3"));   // Throw dagger (Range): a Shot2D from the pool
         Host.RunSeconds(0.2f);
-        Assert.Contains(Object.FindObjectsOfType<Shot>(), s => s.name.StartsWith("p_dagger"));
+        Assert.Equal(100 - (30 + 15) * 0.8f, rival.hp.c, 2);
 
         Do(Example.Player.Press("Skill 4"));                            // Guard while held
         Host.RunSeconds(0.3f);
@@ -222,6 +222,27 @@ public class Platformer2DTests
         Assert.Equal(5f, Stat(me, "speed").c);
         Assert.Empty(me.buffs);
         Assert.False(aura.gameObject.activeSelf);
+        Assert.Equal(0, Host.errorCount);
+    }
+
+    [Fact]
+    public void AThrownDaggerFliesHitsTheRivalInItsWayAndIsGoneAfterItsLife()
+    {
+        var (me, rival) = Duel();                                       // facing the rival, 8 m off
+        System.Func<Shot2D> thrown = () => { Do(Example.Player.Press("Skill 3") && Example.Player.Release("Skill 3")); Host.RunSeconds(0.1f); return Object.FindObjectOfType<Shot2D>(); };
+        var dagger = thrown();
+        float x = dagger.transform.position.x;
+        Host.RunSeconds(0.1f);
+        Near(x - 1.5f, dagger.transform.position.x);                    // along the thrower's facing at 15 m/s
+        Assert.True(Host.RunUntil(() => !dagger.gameObject.activeSelf, 1));
+        Assert.Equal(100 - 15 * 0.8f, rival.hp.c, 2);                  // the rival's defense 20 takes a fifth off
+        Assert.True(rival.t_NoControl > 0 && rival.gameObject.layer == 13);   // knocked back, blinking
+        Assert.Same(dagger, thrown());                                  // from the pool again; the blinking rival is not hit
+        Host.RunSeconds(2.7f);
+        Assert.True(dagger.gameObject.activeSelf && dagger.transform.position.x < -30);
+        Host.RunSeconds(0.3f);
+        Assert.False(dagger.gameObject.activeSelf);                     // its life (3 s) is over
+        Assert.Equal(100 - 15 * 0.8f, rival.hp.c, 2);
         Assert.Equal(0, Host.errorCount);
     }
 
