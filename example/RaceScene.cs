@@ -40,6 +40,10 @@ namespace Example
             var canvas = Ui("RaceCanvas", null).transform;
             Waiting(canvas);
             Ranking(canvas);
+            var clear = Add<UiStageClear>("UiStageClear", canvas, false);     // the record list, once a rider has finished
+            Set(clear, "panel", Ui("panel", clear.transform));
+            Set(clear, "txt_records", Text("txt_records", clear.transform.Find("panel")));
+            clear.gameObject.SetActive(true);
         }
 
         // The waiting room: its own camera, the stage title, the countdown, the start button (hidden until the master may
@@ -75,7 +79,8 @@ namespace Example
             rk.gameObject.SetActive(true);
         }
 
-        // The race stage: a long straight track along +x, four lanes wide.
+        // The race stage: a long straight track along +x, four lanes wide, its finish (the last checkpoint) at x 900 and a
+        // wall at its end (x 990) that stops a ride.
         static Stage StagePrefab() => Asset(() =>
         {
             var st = MatchScene.NewStage("Race", Stage.Mode.Race, Path, Name, new JLang.Data("Hill race", "언덕 레이스"));
@@ -89,6 +94,11 @@ namespace Example
             var track = Go("track", st.transform).AddComponent<BoxCollider>();
             track.size = new Vector3(1000, 1, 20);
             track.center = new Vector3(490, -0.5f, -5);
+            st.checkPoints.Add(Go("finish", st.transform).transform);
+            st.checkPoints[0].localPosition = new Vector3(900, 0, 0);
+            var wall = Go("wall_end", st.transform).AddComponent<BoxCollider>();
+            wall.size = new Vector3(10, 10, 20);
+            wall.center = new Vector3(995, 4.5f, -5);
             Host.AddResource(Path, st.gameObject);
             return st;
         });

@@ -1126,6 +1126,7 @@ public class GameManager : SerializedMonoBehaviour
     protected virtual void Rpc_startPlaying()
     {
         state = State.Playing;
+        photonT = 0;                                    // 출발부터의 시간 (경주 기록)
         UiWaiting.ins.ToggleOff();
 
         List<Controllable> ctrls = FindObjectsOfType<Controllable>().ToList().FindAll(x => x.isExposeInPlayerList);

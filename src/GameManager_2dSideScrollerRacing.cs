@@ -47,8 +47,15 @@ public class GameManager_2dSideScrollerRacing : GameManager {
   }
 
   float t_update;
+  bool isFinished;
   protected override void Update() {
     base.Update();
+    // 결승선(마지막 체크포인트)을 지난 로컬 라이더는 출발부터의 시간을 한 번 기록한다
+    if (state == State.Playing && !isFinished && localCtrl && Stage.ins.checkPoints.Count > 0
+      && localCtrl.tr.position.x >= Stage.ins.checkPoints[Stage.ins.checkPoints.Count - 1].position.x) {
+      isFinished = true;
+      pView.RPC("Rpc_registRecord", PhotonTargets.MasterClient, Newtonsoft.Json.JsonConvert.SerializeObject(new Record { ownerPId = PhotonNetwork.player.ID, record = photonT }));
+    }
     t_update += Time.deltaTime;
     if (t_update > 0.5f) {
       t_update = 0f;

@@ -20,7 +20,7 @@ public class UiStageClear : MonoBehaviour {
         string str = string.Empty;
         for (int i = 0; i < records.Count; i++) {
             var ctrl = ctrls.Find(x => x && x.pView.owner != null && x.pView.owner.ID == records[i].ownerPId);
-            string name = ctrl ? ctrl.uiMarkCtrl.displayedName : "?";
+            string name = ctrl ? ctrl.pView.owner.NickName : "?";
             str += (i + 1) + ". " + name + "  " + JMethod.ToMinuteAndSecond(records[i].record) + "\n";
         }
         txt_records.text = str;

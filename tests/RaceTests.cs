@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 using static Play;
 
-// The 2D side-scroller race: the waiting room, the master's start, riding and the mini ranking.
+// The 2D side-scroller race: the waiting room, the master's start, riding, the mini ranking and the finish.
 public class RaceTests
 {
     // Quick start into the race, until the player's ride waits at its slot.
@@ -54,6 +54,28 @@ public class RaceTests
         Assert.Equal(2, GameManager.ins.GetExposedCtrls().Count);
         Assert.Contains(ride, GameManager.ins.GetExposedCtrls());
         Assert.True(Shows("Jay"));
+        Assert.Equal(0, Host.errorCount);
+    }
+
+    [Fact]
+    public void TheRiderPassingTheFinishRegistersItsTimeOnceTheRecordListShowsItAndTheRideStopsAtTheTracksEnd()
+    {
+        var ride = EnterRace();
+        Assert.True(Host.RunUntil(() => Shows("Start"), 15));
+        Host.RunSeconds(2);                                                     // the master waits a while first
+        Do(Player.Click("Start"));
+        float start = Time.time;
+        Input.SetAxis("Vertical", 1);
+        Assert.True(Host.RunUntil(() => GameManager.ins.records.Count > 0, 15));
+        var r = GameManager.ins.records[0];
+        Assert.Equal(PhotonNetwork.player.ID, r.ownerPId);
+        Assert.InRange(r.record, Time.time - start - 0.1f, Time.time - start + 0.1f);   // its time since the start
+        Assert.True(ride.tr.position.x >= 900);
+        Host.RunSeconds(3);
+        Assert.True(Shows("1. Jay  " + JMethod.ToMinuteAndSecond(r.record) + "\n"));
+        Assert.Single(GameManager.ins.records);                                 // once
+        Assert.InRange(ride.tr.position.x, 980, 990);                           // against the wall at the track's end
+        Assert.InRange(ride.tr.position.y, 0, 1);
         Assert.Equal(0, Host.errorCount);
     }
 
