@@ -67,7 +67,7 @@ namespace Example
 
         static float F(string s) => float.Parse(s, CultureInfo.InvariantCulture);
 
-        static void Run(string[] c)
+        public static void Run(string[] c)
         {
             try
             {
@@ -87,7 +87,7 @@ namespace Example
                         Frames(int.Parse(c[c.Length - 1])); Player.Release(button); Frames(1);
                         break;
                     case "slide": if (!Player.Slide(c[1], F(c[2]))) Console.WriteLine("? no slider on screen: " + c[1]); Frames(1); break;
-                    case "axis": Input.SetAxis(c[1], F(c[2])); Frames(1); break;
+                    case "axis": Input.SetAxis(string.Join(" ", c[1..^1]), F(c[^1])); Frames(1); break;   // the value is the last word: "Mouse X" has a space
                     case "mouse":
                         Input.SetMousePosition(new Vector3(F(c[1]), F(c[2])));
                         if (c.Length > 3) Input.SetMouseButton(0, c[3] == "down");

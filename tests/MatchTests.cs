@@ -125,4 +125,16 @@ public class MatchTests
         Assert.True(Vector3.Distance(start, pawn.transform.position) > 0.5f);
         Assert.True(Vector3.Angle(facing, pawn.transform.forward) > 5f);
     }
+
+    [Fact]
+    public void TheAxisCommandTakesMouseXSoTheMouseTurnsThePawnRightAndItWalksThatWay()
+    {
+        Start();
+        var pawn = EnterMatch("Death match");
+        var facing = pawn.transform.forward;
+        foreach (var c in new[] { "mouse 900 300 down", "axis Mouse X 1", "frames 8", "mouse 900 300 up", "axis Mouse X 0", "wait 1", "axis Vertical 1" }) Example.Program.Run(c.Split(' '));
+        var start = pawn.transform.position;
+        Host.RunSeconds(1);
+        Assert.InRange(Vector3.SignedAngle(facing, pawn.transform.position - start, Vector3.up), 45, 135);      // to the right
+    }
 }
