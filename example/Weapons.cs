@@ -209,7 +209,7 @@ namespace Example
             a.type = Thing.Type.Ammo;
             a.canStack = true;
             a.slotType = Slot.Type.Ammo;
-            a.statRs = new List<StatR>();
+            a.statRs = new List<StatR> { new StatR { t = StatType.Mass, i = 0.001f } };      // a gram a round
             a.s = NewS(path, a.statRs, 1, false);
             Host.AddResource(path, a.gameObject);
             return a;

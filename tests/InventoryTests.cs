@@ -28,7 +28,7 @@ public class InventoryTests
         var pawn = EnterMatch("Death match");
         Do(P.Click("Inventory"));
         Assert.True(Shows("4. Consumable") && Shows("5. Utility") && Shows("0G") && Shows("x3"));
-        Assert.True(Shows("9.75 / 10KG"));                                   // 3 grenades weigh 3 x 0.4
+        Assert.True(Shows("9.902 / 10KG"));                                  // 3 grenades weigh 3 x 0.4, 152 rounds 0.152
 
         Drag("icon_Bread", "4. Consumable");                                 // equip: the grenades go back to the bag
         Assert.IsType<Eatable>(pawn.slots[3].si);
@@ -55,7 +55,7 @@ public class InventoryTests
         Host.RunSeconds(0.2f);
         Assert.DoesNotContain(pawn.s.thingSs, x => x.path == Example.Items.BeaconPath);
         Assert.Contains(Object.FindObjectsOfType<Installable>(), x => x.transform.parent == null);   // dropped into the world
-        Assert.Equal(9.6f, pawn.curThingsMass, 3);
+        Assert.Equal(9.752f, pawn.curThingsMass, 3);
         Assert.Equal(0, Host.errorCount);
     }
 
@@ -72,7 +72,8 @@ public class InventoryTests
         Drag("uiSlot_inventory/icon_Shotgun", "uiSlot_others");
         Assert.True(Shows("Do you want to sell it at 70G?"));
         Yes();
-        Assert.True(Shows("70G") && Shows("430G") && Shows("6.75 / 10KG"));
+        Assert.True(Shows("70G") && Shows("430G"));
+        Assert.Equal(6.902f, pawn.curThingsMass, 3);
         Drag("uiSlot_others/icon_Rpg", "uiSlot_inventory");
         Yes();
         Assert.True(Shows("Too heavy."));
@@ -150,6 +151,22 @@ public class InventoryTests
         Assert.InRange(pawn.stamina.c, 60, 61);
         Do(P.Click("Second wind"));                                           // cooling down
         Assert.InRange(pawn.stamina.c, 60, 61);
+        Assert.Equal(0, Host.errorCount);
+    }
+
+    [Fact]
+    public void TheTraderBuysTheArrowsAndSellsRocketsByTheirWeight()
+    {
+        Start();
+        var pawn = EnterMatch("Death match");
+        InteractAhead(1);
+        Drag("uiSlot_inventory/icon_Arrows", "uiSlot_others");
+        Yes();
+        Drag("uiSlot_others/icon_Rockets", "uiSlot_inventory");
+        Yes();
+        Assert.True(Shows("40G") && Shows("9.895 / 10KG"));                  // 10 arrows out, 3 rockets in, a gram each
+        Assert.Equal(3, pawn.s.thingSs.Find(x => x.path == Example.Weapons.RocketsPath).GetQuantity());
+        Assert.DoesNotContain(pawn.s.thingSs, x => x.path == Example.Weapons.ArrowsPath);
         Assert.Equal(0, Host.errorCount);
     }
 }
