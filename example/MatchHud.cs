@@ -11,9 +11,7 @@ namespace Example
     {
         public static void Build(GameManager gm)
         {
-            var fm = Add<FactionManager>("FactionManager");
-            foreach (var f in new[] { Faction.A, Faction.R, Faction.H, Faction.None })
-                fm.factionInfos.Add(new FactionInfo { faction = f, color = f == Faction.R ? Color.red : Color.green, title = new JLang.Data("Team " + f, f + "팀") });
+            Factions();
             var sim = Add<SlotItemManager>("SlotItemManager");
             var slotTypes = new List<SlotItemManager.SlotTypeInfo>();
             foreach (global::Slot.Type t in System.Enum.GetValues(typeof(Slot.Type)))
@@ -46,6 +44,14 @@ namespace Example
             var buffs = Add<UiBuffManager>("UiBuffManager", canvas);
             Set(buffs, "root", buffs.transform);
             Set(buffs, "p_icon", Asset(() => { var icon = Add<UiBuffIcon>("UiBuffIcon"); Set(icon, "img_icon", Add<Image>("img_icon", icon.transform)); Set(icon, "img_timer", Add<Image>("img_timer", icon.transform)); return icon; }));
+        }
+
+        // The factions' colours and titles (the scoreboard's headers, the marks).
+        internal static void Factions()
+        {
+            var fm = Add<FactionManager>("FactionManager");
+            foreach (var f in new[] { Faction.A, Faction.R, Faction.H, Faction.None })
+                fm.factionInfos.Add(new FactionInfo { faction = f, color = f == Faction.R ? Color.red : Color.green, title = new JLang.Data("Team " + f, f + "팀") });
         }
 
         static UiControl Control(Transform canvas)
@@ -100,7 +106,7 @@ namespace Example
             Set(ch, "isOnMasterCanvas", true);
         }
 
-        static void PlayerList(Transform canvas)
+        internal static void PlayerList(Transform canvas)
         {
             var pl = Add<UiPlayerList>("UiPlayerList", canvas);
             var root = Ui("root", pl.transform);

@@ -181,6 +181,8 @@ namespace Example
             Set(marks, "root", marks.transform);
             Set(marks, "p_uiMark", MatchHud.MarkPrefab());
             Control(canvas);
+            MatchHud.Factions();
+            MatchHud.PlayerList(canvas);
             Set(gm, "pawnSelector", Selector(canvas));
         }
 
