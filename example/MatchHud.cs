@@ -106,7 +106,9 @@ namespace Example
             Set(ch, "isOnMasterCanvas", true);
         }
 
-        internal static void PlayerList(Transform canvas)
+        // The scoreboard (Escape); its Quit disconnects, and GameManager then saves and goes back to the title
+        // (GameManager_2dPlatformer does nothing on a disconnect, so its scene has no Quit).
+        internal static void PlayerList(Transform canvas, bool quit = true)
         {
             var pl = Add<UiPlayerList>("UiPlayerList", canvas);
             var root = Ui("root", pl.transform);
@@ -133,6 +135,7 @@ namespace Example
             Set(pl, "txt_rewardExp", Text("txt_rewardExp", result));
             Button("btn_close", popup, "Close", pl, "OnClick_close");
             Button("btn_globalRanking", popup, "Ranking", pl, "OnClick_globalRanking");
+            if (quit) Button("btn_quit", popup, "Quit", pl, "OnClick_quit");
         }
 
         static void Inventory(Transform canvas)

@@ -182,7 +182,7 @@ namespace Example
             Set(marks, "p_uiMark", MatchHud.MarkPrefab());
             Control(canvas);
             MatchHud.Factions();
-            MatchHud.PlayerList(canvas);
+            MatchHud.PlayerList(canvas, false);
             Set(gm, "pawnSelector", Selector(canvas));
         }
 

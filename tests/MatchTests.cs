@@ -137,4 +137,22 @@ public class MatchTests
         Host.RunSeconds(1);
         Assert.InRange(Vector3.SignedAngle(facing, pawn.transform.position - start, Vector3.up), 45, 135);      // to the right
     }
+
+    [Fact]
+    public void QuitOnTheScoreboardLandsOnTheTitleWithTheGoldOfAKillSavedForTheNextStart()
+    {
+        var prefs = Start();
+        EnterMatch("Death match");
+        User.ins.csd.gold += 3;                                // a kill's pay (PawnHuman.Rpc_onDie), saved on leaving
+        Input.SetKey(KeyCode.Escape, true);
+        Host.Step();
+        Do(Example.Player.Click("Quit"));
+        Do(Example.Player.Click("Yes"));
+        Assert.True(Host.RunUntil(() => Host.activeScene == Example.TitleScene.Name && Shows("3G"), 10));
+        Host.Reset();                                          // the next start, on the same saved progress
+        PlayerPrefs.path = prefs;
+        Example.Scenes.Register();
+        Title();
+        Assert.True(Shows("3G"));
+    }
 }
