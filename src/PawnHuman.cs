@@ -1140,6 +1140,7 @@ public class PawnHuman : Pawn
     protected override void ExitFromWater(Water _water)
     {
         water = null;
+        if (isOnSwim) { isOnSwim = false; SetState(State.Idle); }     // Swim reads water (ApplyInput, UpdateFpsBody): leave it now, not at the next FixedUpdate
     }
 
     public void SetupRagdoll()       // 실행 조건으로 스크립트나 그 하위의 rigidbody isKinematic 변경.
