@@ -47,8 +47,8 @@ namespace Example
             Set(poison, "lCnt", 5);
             var slow = new Buff.MultiplyStat { statType = StatType.StaminaRegen, val = 0.5f };
             bm.buffRs = new Dictionary<BuffType, BuffR> {
-                { BuffType.Hit, new BuffR { type = BuffType.Hit, buff = poison, color = Color.green, p_effect = Asset(() => Go("fx_poison").transform) } },
-                { BuffType.Slow, new BuffR { type = BuffType.Slow, buff = slow, color = Color.gray } },
+                { BuffType.Hit, new BuffR { type = BuffType.Hit, buff = poison, color = Color.green, p_effect = Asset(() => Go("fx_poison").transform), icon = new Sprite { name = "buff_poison" } } },
+                { BuffType.Slow, new BuffR { type = BuffType.Slow, buff = slow, color = Color.gray, icon = new Sprite { name = "buff_slow" } } },
             };
             return bm;
         }

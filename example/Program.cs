@@ -54,7 +54,11 @@ namespace Example
                 icons[i] = s;
                 if (s != null) Console.WriteLine("[" + i.transform.parent?.name + "/" + i.name + "] " + s);
             }
-            foreach (var i in icons.Keys.ToArray()) if (!i || !i.gameObject.activeInHierarchy) icons.Remove(i);
+            foreach (var i in icons.Keys.ToArray()) if (!i || !i.gameObject.activeInHierarchy)
+            {
+                if (!i && icons[i] != null) Console.WriteLine("(" + icons[i] + " gone)");     // destroyed, as a buff's icon when the buff ends
+                icons.Remove(i);
+            }
             foreach (var a in Object.FindObjectsOfType<AudioSource>())
             {
                 bool on = a.isPlaying && a.clip != null;
