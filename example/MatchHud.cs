@@ -99,6 +99,7 @@ namespace Example
             ch.crossHairR = Ui("R", t).GetComponent<RectTransform>();
             ch.crossHairL = Ui("L", t).GetComponent<RectTransform>();
             ch.img_hitMark = Add<Image>("img_hitMark", t);
+            ch.img_hitMark.color = new Color(1, 0, 0, 0);        // clear until a hit, as CrossHair leaves it after one
             ch.img_heatR = Add<Image>("img_heatR", t);
             ch.img_heatL = Add<Image>("img_heatL", t);
             ch.cr_scope = Ui("scope", t, false).AddComponent<CanvasRenderer>();

@@ -23,6 +23,7 @@ public class CombatTests
         Assert.True(Shows("12/36"));
 
         float gap = CrossHair.ins.crossHairT.anchoredPosition.y;
+        Assert.Equal(0f, CrossHair.ins.img_hitMark.color.a);
         Assert.True(Example.Player.Press("Fire"));     // the HUD's fire button, pressed and held
         Host.Step();
         Assert.Equal(Controllable.State.Aim, pawn.state);
@@ -31,12 +32,13 @@ public class CombatTests
         Host.RunSeconds(0.2f);
         Assert.Equal(11f, pistol.ammoInMag.val);
         Assert.Equal(80f, dummy.hp.c);
-        Assert.True(CrossHair.ins.img_hitMark.color.a > 0);
+        Assert.True(CrossHair.ins.img_hitMark.color.a > 0);                   // the hit mark shows, then fades
         Assert.True(CrossHair.ins.crossHairT.anchoredPosition.y > gap + 20);   // the spread opens, then closes again
         Assert.True(Shows("11/36"));
         Assert.Equal(Controllable.State.Idle, pawn.state);
         Host.RunSeconds(1);
         Assert.True(CrossHair.ins.crossHairT.anchoredPosition.y < gap + 5);
+        Assert.True(CrossHair.ins.img_hitMark.color.a <= 0);
         Assert.Equal(0, Host.errorCount);
     }
 
