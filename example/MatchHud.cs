@@ -11,9 +11,7 @@ namespace Example
     {
         public static void Build(GameManager gm)
         {
-            var fm = Add<FactionManager>("FactionManager");
-            foreach (var f in new[] { Faction.A, Faction.R, Faction.H, Faction.None })
-                fm.factionInfos.Add(new FactionInfo { faction = f, color = f == Faction.R ? Color.red : Color.green, title = new JLang.Data("Team " + f, f + "팀") });
+            Factions();
             var sim = Add<SlotItemManager>("SlotItemManager");
             var slotTypes = new List<SlotItemManager.SlotTypeInfo>();
             foreach (global::Slot.Type t in System.Enum.GetValues(typeof(Slot.Type)))
@@ -46,6 +44,14 @@ namespace Example
             var buffs = Add<UiBuffManager>("UiBuffManager", canvas);
             Set(buffs, "root", buffs.transform);
             Set(buffs, "p_icon", Asset(() => { var icon = Add<UiBuffIcon>("UiBuffIcon"); Set(icon, "img_icon", Add<Image>("img_icon", icon.transform)); Set(icon, "img_timer", Add<Image>("img_timer", icon.transform)); return icon; }));
+        }
+
+        // The factions' colours and titles (the scoreboard's headers, the marks).
+        internal static void Factions()
+        {
+            var fm = Add<FactionManager>("FactionManager");
+            foreach (var f in new[] { Faction.A, Faction.R, Faction.H, Faction.None })
+                fm.factionInfos.Add(new FactionInfo { faction = f, color = f == Faction.R ? Color.red : Color.green, title = new JLang.Data("Team " + f, f + "팀") });
         }
 
         static UiControl Control(Transform canvas)
@@ -93,6 +99,7 @@ namespace Example
             ch.crossHairR = Ui("R", t).GetComponent<RectTransform>();
             ch.crossHairL = Ui("L", t).GetComponent<RectTransform>();
             ch.img_hitMark = Add<Image>("img_hitMark", t);
+            ch.img_hitMark.color = new Color(1, 0, 0, 0);        // clear until a hit, as CrossHair leaves it after one
             ch.img_heatR = Add<Image>("img_heatR", t);
             ch.img_heatL = Add<Image>("img_heatL", t);
             ch.cr_scope = Ui("scope", t, false).AddComponent<CanvasRenderer>();
@@ -100,7 +107,9 @@ namespace Example
             Set(ch, "isOnMasterCanvas", true);
         }
 
-        static void PlayerList(Transform canvas)
+        // The scoreboard (Escape); its Quit disconnects, and GameManager then saves and goes back to the title
+        // (GameManager_2dPlatformer does nothing on a disconnect, so its scene has no Quit).
+        internal static void PlayerList(Transform canvas, bool quit = true)
         {
             var pl = Add<UiPlayerList>("UiPlayerList", canvas);
             var root = Ui("root", pl.transform);
@@ -127,6 +136,7 @@ namespace Example
             Set(pl, "txt_rewardExp", Text("txt_rewardExp", result));
             Button("btn_close", popup, "Close", pl, "OnClick_close");
             Button("btn_globalRanking", popup, "Ranking", pl, "OnClick_globalRanking");
+            if (quit) Button("btn_quit", popup, "Quit", pl, "OnClick_quit");
         }
 
         static void Inventory(Transform canvas)

@@ -54,7 +54,11 @@ namespace Example
                 icons[i] = s;
                 if (s != null) Console.WriteLine("[" + i.transform.parent?.name + "/" + i.name + "] " + s);
             }
-            foreach (var i in icons.Keys.ToArray()) if (!i || !i.gameObject.activeInHierarchy) icons.Remove(i);
+            foreach (var i in icons.Keys.ToArray()) if (!i || !i.gameObject.activeInHierarchy)
+            {
+                if (!i && icons[i] != null) Console.WriteLine("(" + icons[i] + " gone)");     // destroyed, as a buff's icon when the buff ends
+                icons.Remove(i);
+            }
             foreach (var a in Object.FindObjectsOfType<AudioSource>())
             {
                 bool on = a.isPlaying && a.clip != null;
@@ -80,7 +84,7 @@ namespace Example
 
         static float F(string s) => float.Parse(s, CultureInfo.InvariantCulture);
 
-        static void Run(string[] c)
+        public static void Run(string[] c)
         {
             try
             {
@@ -100,7 +104,7 @@ namespace Example
                         Frames(int.Parse(c[c.Length - 1])); Player.Release(button); Frames(1);
                         break;
                     case "slide": if (!Player.Slide(c[1], F(c[2]))) Console.WriteLine("? no slider on screen: " + c[1]); Frames(1); break;
-                    case "axis": Input.SetAxis(c[1], F(c[2])); Frames(1); break;
+                    case "axis": Input.SetAxis(string.Join(" ", c[1..^1]), F(c[^1])); Frames(1); break;   // the value is the last word: "Mouse X" has a space
                     case "mouse":
                         Input.SetMousePosition(new Vector3(F(c[1]), F(c[2])));
                         if (c.Length > 3) Input.SetMouseButton(0, c[3] == "down");
