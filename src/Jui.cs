@@ -263,7 +263,8 @@ public class Jui : MonoBehaviour {
 					UiControl.ins.isUpdateLocalInput = true;
 			});
 			_button.onClick.AddListener (acts [i]);
-			selectLis.Add (_selectGo);
+			if (!isDuplicate)
+				selectLis.Add (_selectGo);
 		}
 
 		return popupRt.gameObject;

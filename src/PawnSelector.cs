@@ -31,7 +31,7 @@ public class PawnSelector : MonoBehaviour
             acts.Add(() => Select(pawnS));
         }
 
-        Jui.ins.Show_selectPopup(JLang.Get("Select a character.", "캐릭터를 선택하세요."), names, isEnableds, acts);
+        Jui.ins.Show_selectPopup(JLang.Get("Select a character.", "캐릭터를 선택하세요."), names, isEnableds, acts, 600, true);
     }
 
     void Select(PawnS _pawnS)

@@ -280,7 +280,7 @@ public class TitleManagerSimple : MonoBehaviour {
                                                    l_btnName,
                                                    l_isButtonInteractable,
                                                    l_uea,
-                 600
+                 600, true
                 );
 
                 break;

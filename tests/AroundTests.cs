@@ -47,7 +47,7 @@ public class AroundTests
     }
 
     [Fact]
-    public void TheCharacterChangeMovesTheChosenOwnedPawnToTheFrontAndSavesIt()
+    public void TheCharacterChangeMovesTheChosenOwnedPawnToTheFrontAndSavesItAndTheGameModesStay()
     {
         Start();
         Click("Character");
@@ -58,6 +58,8 @@ public class AroundTests
         Click("Character");
         Click("Player Lv.1");
         Assert.Equal("Player", User.ins.s.pawnSs[0].name);
+        Assert.False(Shows("Scout Lv.3"));
+        EnterMatch("Death match");
     }
 
     [Fact]
