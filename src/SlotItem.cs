@@ -66,6 +66,9 @@ public class SlotItemS : System.ICloneable
                     case StatType.Stamina:
                     case StatType.Condition:
                         break;
+                    case StatType.CoolTime:
+                        s.c = 0;
+                        break;
                     default:
                         s.c = s.m;
                         break;

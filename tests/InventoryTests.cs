@@ -38,12 +38,13 @@ public class InventoryTests
         Drag("icon_Beacon", "4. Consumable");                                // a Utility thing does not go there
         Assert.True(Shows("It can't be equipped here."));
 
-        Host.RunSeconds(3);                                                   // the bread's cool time runs down on the shortcut bar
         pawn.hp.c = 50;
         Do(P.Click("4. Consumable/icon_Bread"));
-        Do(P.Click("Use"));
+        Do(P.Click("Use"));                                                   // food starts ready
         Assert.InRange(pawn.hp.c, 80, 80.5f);                                // 30 healed (and the regen)
-        Assert.True(Shows("x2"));
+        Assert.True(Shows("x2") && Shows("9.7 / 10KG"));
+        Do(P.Click("Use"));                                                   // cooling down: not eaten
+        Assert.InRange(pawn.hp.c, 80, 80.5f);
 
         Do(P.Click("icon_Beacon"));
         Assert.True(Shows("Beacon Lv.1"));
