@@ -1116,6 +1116,7 @@ public class GameManager : SerializedMonoBehaviour
         Jui.ins.HideMainMsg();
         Jui.ins.HideSubMsg();
         UiPlayerList.ins.ToggleOff();
+        UiPlayerList.ins.localReward = null;
 
         actIdx = 0;
         photonT = -1;

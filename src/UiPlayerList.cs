@@ -35,7 +35,7 @@ public class UiPlayerList : SerializedMonoBehaviour
     public Dictionary<Faction, Transform> playerLiRoots = new Dictionary<Faction, Transform>();
     private List<Controllable> exposedCtrls;
     private List<GameObject> uiPlayerLis = new List<GameObject>();
-    private Reward localReward;         // 끝났을 때 한 번만 지급
+    [System.NonSerialized] public Reward localReward;   // 라운드마다 한 번만 지급 (GameManager.Rpc_resetRound가 비운다)
     private int listCnt;               // 레벨 진장 수에 따라 팝업 목록 테두리 크기 조절
     private float[] popupWidths = new float[3] { 550,850,954 };
 
@@ -170,7 +170,6 @@ public class UiPlayerList : SerializedMonoBehaviour
     public void Update_()
     {
         if (this.enabled == false) { return;}
-        if (GameManager.ins.state != GameManager.State.Finish) { localReward = null; }
         
         JMethod.DestroyAndClear(uiPlayerLis);
 

@@ -50,6 +50,8 @@ public class BotTests
         Do(Player.Click("Next player"));
         Assert.NotSame(first, Watched());
         Assert.Contains(Bots(), b => b.body.tr == Watched());
+        for (int i = 0; i < 3; i++) { Input.SetKey(KeyCode.Escape, true); Host.Step(); Input.SetKey(KeyCode.Escape, false); Host.Step(); }
+        Assert.Equal(20f, User.ins.csd.gold);                      // the scoreboard opened twice pays the round's reward once
     }
 
     [Fact]
