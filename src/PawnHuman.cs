@@ -775,7 +775,7 @@ public class PawnHuman : Pawn
                 else
                     tempRot = tr.rotation;
 
-                if (movingPlatform)
+                if (movingPlatform && posY < 0.2f)
                 {
                     float delS = 5 * moveSpeedFactor * moveSpeedFactor_byEquiped * _delT;
                     Vector3 dir = rg.rotation * new Vector3(moveX * delS, 0, moveY * delS);

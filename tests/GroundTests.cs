@@ -107,6 +107,8 @@ public class GroundTests
             Assert.True(Vector3.Distance(expected, sliding.transform.position) < 0.01f, expected + " " + sliding.transform.position);
             Host.RunSeconds(1.3f);
         }
+        Input.SetAxis("Vertical", 1);                                                // walked off the turning deck: down on the floor
+        Assert.True(Host.RunUntil(() => pawn.transform.position.y < 0.05f, 3));
         Assert.Equal(0, Host.errorCount);
     }
 
