@@ -61,5 +61,8 @@ public class DetectorOnlyDistance : Detector
             caller.SendMessage("OnTargetLost", target);
             target = null;
         }
+
+        if (target == null)
+            ToggleUpdate(true);
     }
 }

@@ -106,6 +106,7 @@ public class BotTests
         Assert.Equal(Color.green, light.color);
 
         Put(pawn, sentry.transform.position + new Vector3(0, 0, 8), Vector3.back);
+        Assert.True(Host.RunUntil(() => sentry.target == pawn.transform, 2));   // back in range: searched for and found again
         Shoot(pawn, 2);                                            // 50 hp, 20 a shot
         Assert.Equal(10f, sentry.hp.c);
         Shoot(pawn, 1);                                            // the killing shot brings it down
