@@ -155,6 +155,7 @@ namespace Example
             p.icon = new Sprite { name = "icon_human" };
             p.path = Path;
             p.centerOffset = new Vector3(0, 1, 0);
+            p.pickupPosOffset = new Vector3(0, 0.2f, 1);    // an installable (UiPlayer.Use) is held there, on the floor in front, until placed
             p.isExposeInPlayerList = true;
             p.state = Controllable.State.Idle;
             p.statRs = PawnStatRs();

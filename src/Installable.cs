@@ -1,9 +1,9 @@
 using UnityEngine;
 
-//설치할 수 있는 아이템. 놓을 때까지 폰 앞에 들고 있다.
+//설치할 수 있는 아이템. 놓을 때까지(Fire, PawnHuman.ToggleBtnSlotItem) 폰 앞에 들고 있고, 놓으면 가방에서 빠진다.
 public class Installable : SlotItem
 {
-    bool isHeld;
+    public bool isHeld;
 
     public void Hold()
     {
@@ -17,6 +17,9 @@ public class Installable : SlotItem
         {
             isHeld = false;
             tr.SetParent(null);
+            _ctrl.TryRemoveSiFromSlotByUiPlayer(s);
+            if (_ctrl.GetSiSs().Remove(s))
+                _ctrl.TryAddMass(-s.GetMass());
         }
         return this;
     }

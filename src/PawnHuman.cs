@@ -380,6 +380,10 @@ public class PawnHuman : Pawn
 
     public override SlotItem ToggleBtnSlotItem(int index, bool _isOn, Actor _targetActor = null, int _optIdx = 0)
     {
+        Installable installable = GetComponentInChildren<Installable>();
+        if (installable != null && installable.isHeld)
+            return installable.Use(this, _isOn);
+
         if (holdingItr != null)
         {
             if(_isOn)

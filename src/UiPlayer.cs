@@ -265,7 +265,7 @@ public class UiPlayer : SerializedMonoBehaviour
     public void Use()
     {
         SlotItem sltIte = selectedUSI.siS.p;
-        if (sltIte is Installable)
+        if (sltIte is Installable && !(selectedUSI.siS.ins is Installable held && held.isHeld))
         {
             Installable inst = Instantiate((Installable)sltIte, User.ins.pawn.tr.position + User.ins.pawn.tr.rotation * User.ins.pawn.pickupPosOffset, User.ins.pawn.tr.rotation);
             inst.InitInstance(User.ins.pawn, selectedUSI.siS);

@@ -39,10 +39,12 @@ public class InventoryTests
         Assert.True(Shows("It can't be equipped here."));
 
         pawn.hp.c = 50;
+        float mass = pawn.curThingsMass;
         Do(P.Click("4. Consumable/icon_Bread"));
         Do(P.Click("Use"));                                                   // food starts ready
         Assert.InRange(pawn.hp.c, 80, 80.5f);                                // 30 healed (and the regen)
-        Assert.True(Shows("x2") && Shows("9.7 / 10KG"));
+        Assert.True(Shows("x2"));
+        Assert.Equal(mass - 0.05f, pawn.curThingsMass, 3);
         Do(P.Click("Use"));                                                   // cooling down: not eaten
         Assert.InRange(pawn.hp.c, 80, 80.5f);
 
@@ -57,6 +59,25 @@ public class InventoryTests
         Assert.DoesNotContain(pawn.s.thingSs, x => x.path == Example.Items.BeaconPath);
         Assert.Contains(Object.FindObjectsOfType<Installable>(), x => x.transform.parent == null);   // dropped into the world
         Assert.Equal(9.6f, pawn.curThingsMass, 3);
+        Assert.Equal(0, Host.errorCount);
+    }
+
+    [Fact]
+    public void TheBeaconTakenFromTheBagIsHeldAndFireInstallsItOutOfTheBag()
+    {
+        Start();
+        var pawn = EnterMatch("Death match");
+        float mass = pawn.curThingsMass;
+        Do(P.Click("Inventory"));
+        Do(P.Click("icon_Beacon"));
+        Do(P.Click("Use"));
+        Do(P.Click("Use"));                                                   // already in hand: not a second one
+        Do(P.Click("Close"));
+        var beacon = Object.FindObjectsOfType<Installable>().Single(x => x.transform.parent == pawn.transform);
+        Do(P.Click("Fire"));
+        Assert.Null(beacon.transform.parent);                                 // placed where it was held
+        Assert.DoesNotContain(pawn.s.thingSs, x => x.path == Example.Items.BeaconPath);
+        Assert.Equal(mass - 0.1f, pawn.curThingsMass, 3);
         Assert.Equal(0, Host.errorCount);
     }
 
