@@ -82,7 +82,12 @@ namespace Example
                 var seeder = Add<SceneReseter>("SceneReseter", st.transform, false);
                 Set(seeder, "thingInfos", new List<ThingInfo> { new ThingInfo { thing = HumanPrefab.Hand, quantity = 2, quantityDivide = 1 } });
                 Set(st, "sceneReseter", seeder);
-                for (int i = 0; i < 2; i++) Add<Container>("box" + i, st.transform).transform.localPosition = new Vector3(5 + i * 5, 0, 5);
+                for (int i = 0; i < 2; i++)
+                {
+                    var box = Add<Container>("box" + i, st.transform).transform;
+                    box.localPosition = new Vector3(5 + i * 5, 0, 5);
+                    Shop.Counter("interact", box, Vector3.zero, UiPlayer.Type.Safe);     // the wood box: Interact opens its Safe view
+                }
             }
             if (mode == Stage.Mode.Tutorial || mode == Stage.Mode.BattleRoyal)
             {

@@ -51,7 +51,7 @@ namespace Example
             return s;
         }
 
-        static void Counter(string name, Transform parent, Vector3 pos, UiPlayer.Type type)
+        internal static void Counter(string name, Transform parent, Vector3 pos, UiPlayer.Type type)
         {
             var col = Add<BoxCollider>(name, parent);
             col.transform.localPosition = pos;

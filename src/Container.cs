@@ -2,8 +2,8 @@ using System.Collections.Generic;
 using UnityEngine;
 using Newtonsoft.Json;
 
-//네트워크 상의 상자. SceneReseter가 채우고 AI가 비운다.
-public class Container : MonoBehaviour {
+//네트워크 상의 상자. SceneReseter가 채우고 AI가 비운다. 플레이어는 Interaction.Transaction(Safe)으로 연다.
+public class Container : MonoBehaviour, ITransactable {
     [HideInInspector]
     public Transform tr;
     public bool isResetBySceneSetter = true;
@@ -20,6 +20,15 @@ public class Container : MonoBehaviour {
     public void AddSiS(SlotItemS _siS) {
         thingSs.Add(_siS);
     }
+
+    public List<SlotItemS> GetSiSs() {
+        SlotItemStatic.LinkPrefab(thingSs, null);        //채우거나 동기화된 것은 프리팹이 없다
+        return thingSs;
+    }
+    public string GetName() { return name; }
+    public string GetGold() { return string.Empty; }
+    public string GetMass() { return string.Empty; }
+    public bool TryAddMass(float m) { return true; }     //상자는 무게 한도가 없다
 
     //다른 클라이언트에 내용물을 맞춘다
     public void Sync_things() {

@@ -89,7 +89,7 @@ public abstract class Interaction
         public override void Start(Interactable _interactable, Controllable _ctrl)
         {
             base.Start(_interactable, _ctrl);
-            UiPlayer.ins.ToggleOn(type, _interactable.actor as ITransactable);
+            UiPlayer.ins.ToggleOn(type, _interactable.actor as ITransactable ?? _interactable.GetComponentInParent<Container>());
         }
 
         public override string GetName()

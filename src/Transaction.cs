@@ -93,7 +93,7 @@ public static class Transaction
                 info.siSToBeRemained = siSOfFrom;
             }
 
-            info.siSToBeMoved.owner = (Actor)_to;
+            info.siSToBeMoved.owner = _to as Actor;
 
             if (_from is Controllable && ((Controllable)_from).isLocal)
                 QuestManager.ins.OnThingGathered(info.siSToBeMoved, _qunatity, (Controllable)_from);

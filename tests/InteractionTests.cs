@@ -187,6 +187,32 @@ public class InteractionTests
         Assert.Equal(Thing.Type.Hand, pawn.btnThings[0].type);
     }
 
+    [Fact]
+    public void AtAWoodBoxInteractShowsItsItemsAndOneDraggedIntoTheBagLeavesItWithinTheMassLimit()
+    {
+        Start();
+        QuickStart(MatchScene.BattleRoyal);
+        Assert.True(Host.RunUntil(() => Stage.ins, 10));
+        Stage.ins.isSpawnBots = false;                       // no bots looting it first
+        Assert.True(Host.RunUntil(() => GameManager.ins && GameManager.ins.localCtrl && GameManager.ins.localCtrl.btnThings[0], 30));
+        var pawn = (PawnHuman)GameManager.ins.localCtrl;
+        var box = Object.FindObjectsOfType<Container>().First(b => b.thingSs.Any(t => t.path == Weapons.PistolPath));
+        int n = box.thingSs.Count;
+        At(pawn, box.transform.localPosition);
+        Interact();
+        Assert.True(Host.RunUntil(() => Shows(box.name), 3));
+        pawn.massCapa = pawn.curThingsMass + 0.5f;
+        Do(Example.Player.Drag("uiSlot_others/icon_Pistol", "uiSlot_inventory"));
+        Assert.True(Shows("Too heavy."));                    // a pistol weighs 1
+        pawn.massCapa = 10;
+        Do(Example.Player.Drag("uiSlot_others/icon_Pistol", "uiSlot_inventory"));
+        Assert.Equal(n - 1, box.thingSs.Count);
+        Assert.Contains(pawn.s.thingSs, t => t.path == Weapons.PistolPath);
+        Do(Example.Player.Drag("uiSlot_inventory/icon_Pistol", "uiSlot_others"));    // and put back
+        Assert.Equal(n, box.thingSs.Count);
+        Assert.Equal(0, Host.errorCount);
+    }
+
     // Stands the pawn (and its body, which leads it by root motion) 1.5 m south of a stage position and lets UiControl find what is near.
     static void At(PawnHuman pawn, Vector3 pos)
     {
