@@ -125,7 +125,7 @@ public class UiPlayer : SerializedMonoBehaviour
                 for (int i = 0; i < usis.Count; i++)
                     usis[i].gameObject.SetActive(!(usis[i].siS.p is Skill));
                 for (int i = 0; i < uiSlotLis.Count; i++)
-                    uiSlotLis[i].gameObject.SetActive(!(uiSlotLis[i].slot.type == Slot.Type.WeaponA || uiSlotLis[i].slot.type == Slot.Type.WeaponB || uiSlotLis[i].slot.type == Slot.Type.PassiveSkill));
+                    uiSlotLis[i].gameObject.SetActive(!(uiSlotLis[i].slot.type == Slot.Type.PassiveSkill));
 
                 r.sr_uiSlotLis.verticalNormalizedPosition = 1;
                 ToggleSubPopup(false, true, false, false, true, false, false);

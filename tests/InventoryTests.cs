@@ -82,6 +82,23 @@ public class InventoryTests
     }
 
     [Fact]
+    public void TheBowDraggedFromTheBagOntoTheWeaponARowIsOnTheShortcutBarAndShootsAnArrow()
+    {
+        Start();
+        var pawn = EnterMatch("Death match");
+        Do(P.Click("Inventory"));
+        Drag("icon_Bow", "2. WeaponA");
+        Do(P.Click("Close"));
+        Assert.True(Host.RunUntil(() => pawn.canChangeSI, 3));
+        Do(P.Click("Bow"));
+        Assert.True(Host.RunUntil(() => pawn.btnThings[0].type == Thing.Type.Bow && pawn.canChangeSI, 3));
+        Do(P.Press("Fire"));
+        Do(P.Release("Fire"));
+        Assert.Contains(Object.FindObjectsOfType<ThrowableNonPhysics>(), x => x.name.StartsWith("Arrow"));
+        Assert.Equal(0, Host.errorCount);
+    }
+
+    [Fact]
     public void TheTraderBuysAndSellsForThePawnsGoldAndTheAnvilUpgrades()
     {
         Start();
