@@ -380,6 +380,10 @@ public class PawnHuman : Pawn
 
     public override SlotItem ToggleBtnSlotItem(int index, bool _isOn, Actor _targetActor = null, int _optIdx = 0)
     {
+        Installable installable = GetComponentInChildren<Installable>();
+        if (installable != null && installable.isHeld)
+            return installable.Use(this, _isOn);
+
         if (holdingItr != null)
         {
             if(_isOn)
@@ -775,7 +779,7 @@ public class PawnHuman : Pawn
                 else
                     tempRot = tr.rotation;
 
-                if (movingPlatform)
+                if (movingPlatform && posY < 0.2f)
                 {
                     float delS = 5 * moveSpeedFactor * moveSpeedFactor_byEquiped * _delT;
                     Vector3 dir = rg.rotation * new Vector3(moveX * delS, 0, moveY * delS);

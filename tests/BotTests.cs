@@ -50,6 +50,8 @@ public class BotTests
         Do(Player.Click("Next player"));
         Assert.NotSame(first, Watched());
         Assert.Contains(Bots(), b => b.body.tr == Watched());
+        for (int i = 0; i < 3; i++) { Input.SetKey(KeyCode.Escape, true); Host.Step(); Input.SetKey(KeyCode.Escape, false); Host.Step(); }
+        Assert.Equal(20f, User.ins.csd.gold);                      // the scoreboard opened twice pays the round's reward once
     }
 
     [Fact]
@@ -104,6 +106,7 @@ public class BotTests
         Assert.Equal(Color.green, light.color);
 
         Put(pawn, sentry.transform.position + new Vector3(0, 0, 8), Vector3.back);
+        Assert.True(Host.RunUntil(() => sentry.target == pawn.transform, 2));   // back in range: searched for and found again
         Shoot(pawn, 2);                                            // 50 hp, 20 a shot
         Assert.Equal(10f, sentry.hp.c);
         Shoot(pawn, 1);                                            // the killing shot brings it down

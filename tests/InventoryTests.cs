@@ -38,12 +38,15 @@ public class InventoryTests
         Drag("icon_Beacon", "4. Consumable");                                // a Utility thing does not go there
         Assert.True(Shows("It can't be equipped here."));
 
-        Host.RunSeconds(3);                                                   // the bread's cool time runs down on the shortcut bar
         pawn.hp.c = 50;
+        float mass = pawn.curThingsMass;
         Do(P.Click("4. Consumable/icon_Bread"));
-        Do(P.Click("Use"));
+        Do(P.Click("Use"));                                                   // food starts ready
         Assert.InRange(pawn.hp.c, 80, 80.5f);                                // 30 healed (and the regen)
         Assert.True(Shows("x2"));
+        Assert.Equal(mass - 0.05f, pawn.curThingsMass, 3);
+        Do(P.Click("Use"));                                                   // cooling down: not eaten
+        Assert.InRange(pawn.hp.c, 80, 80.5f);
 
         Do(P.Click("icon_Beacon"));
         Assert.True(Shows("Beacon Lv.1"));
@@ -56,6 +59,42 @@ public class InventoryTests
         Assert.DoesNotContain(pawn.s.thingSs, x => x.path == Example.Items.BeaconPath);
         Assert.Contains(Object.FindObjectsOfType<Installable>(), x => x.transform.parent == null);   // dropped into the world
         Assert.Equal(9.752f, pawn.curThingsMass, 3);
+        Assert.Equal(0, Host.errorCount);
+    }
+
+    [Fact]
+    public void TheBeaconTakenFromTheBagIsHeldAndFireInstallsItOutOfTheBag()
+    {
+        Start();
+        var pawn = EnterMatch("Death match");
+        float mass = pawn.curThingsMass;
+        Do(P.Click("Inventory"));
+        Do(P.Click("icon_Beacon"));
+        Do(P.Click("Use"));
+        Do(P.Click("Use"));                                                   // already in hand: not a second one
+        Do(P.Click("Close"));
+        var beacon = Object.FindObjectsOfType<Installable>().Single(x => x.transform.parent == pawn.transform);
+        Do(P.Click("Fire"));
+        Assert.Null(beacon.transform.parent);                                 // placed where it was held
+        Assert.DoesNotContain(pawn.s.thingSs, x => x.path == Example.Items.BeaconPath);
+        Assert.Equal(mass - 0.1f, pawn.curThingsMass, 3);
+        Assert.Equal(0, Host.errorCount);
+    }
+
+    [Fact]
+    public void TheBowDraggedFromTheBagOntoTheWeaponARowIsOnTheShortcutBarAndShootsAnArrow()
+    {
+        Start();
+        var pawn = EnterMatch("Death match");
+        Do(P.Click("Inventory"));
+        Drag("icon_Bow", "2. WeaponA");
+        Do(P.Click("Close"));
+        Assert.True(Host.RunUntil(() => pawn.canChangeSI, 3));
+        Do(P.Click("Bow"));
+        Assert.True(Host.RunUntil(() => pawn.btnThings[0].type == Thing.Type.Bow && pawn.canChangeSI, 3));
+        Do(P.Press("Fire"));
+        Do(P.Release("Fire"));
+        Assert.Contains(Object.FindObjectsOfType<ThrowableNonPhysics>(), x => x.name.StartsWith("Arrow"));
         Assert.Equal(0, Host.errorCount);
     }
 
