@@ -19,6 +19,7 @@ namespace Example
             lobby.sceneName = Name;
             MatchScene.Stages.Add(lobby);
             lobby.allowedLv = new MinMax(1, 99);                         // the other stages' order and levels: TitleExtras
+            lobby.spawnRoots[Faction.A][0].localPosition = new Vector3(0, 0, -12);   // the pawn stands before the showroom ride at the origin
         }
 
         static void Build()

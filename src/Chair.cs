@@ -33,6 +33,7 @@ public class Chair : Interactable
     {
         human.enabled = false;
         human.control.enabled = false;
+        human.rg.isKinematic = true;        // 앉은 채 점프(Space)로 떠오르지 않게
 
         ride.control = human.control;
         ride.control.curCam = human.control.curCam;

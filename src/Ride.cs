@@ -37,6 +37,7 @@ public class Ride : Controllable {
         if (_rider.isLocal) {
             enabled = true;
             print("fix");
+            GetComponentInChildren<UiControl>().curCam.camRoot.gameObject.SetActive(true);     // GetOut이 끈 카메라
             _rider.control.HandOver(GetComponentInChildren<UiControl>(), this);
             rg.isKinematic = false;
         }

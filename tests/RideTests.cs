@@ -55,6 +55,8 @@ public class RideTests
         Assert.Equal(car.transform.TransformPoint(new Vector3(-2, 0, 0)).x, pawn.transform.position.x, 1);
         Assert.Same(pawn, GameManager.ins.localCtrl);
         Assert.True(UiControl.ins.enabled && Shows("Fire") && !Shows("Get out"));
+        RidePark.Board(pawn, car);                              // boarded again: its camera is on again
+        Assert.True(car.control.curCam.camRoot.gameObject.activeSelf);
         Assert.Equal(0, Host.errorCount);
     }
 }
@@ -116,6 +118,8 @@ public class LobbyTests
         Do(Example.Player.Click("Next ride"));
         Assert.Equal("Flight", lm.selectedRide.fullName.en);
         Assert.False(car.gameObject.activeSelf);
+        Host.RunSeconds(1);
+        Assert.Equal(0, GameManager.ins.localCtrl.transform.position.y, 1);   // the pawn stands clear of the shown ride
         Do(Example.Player.Click("Next ride"));                  // already the last
         Do(Example.Player.Click("Prev ride"));
         Assert.Same(car, lm.selectedRide);
@@ -161,6 +165,10 @@ public class SeatTests
         Assert.Same(turret.GetComponentInChildren<Chair>().rootOnSit, pawn.transform.parent);
         Assert.False(pawn.enabled || UiControl.ins.enabled);
         Assert.Same(pawn.control, turret.control);
+        Input.SetKey(KeyCode.Space, true);                      // seated, Space does not lift the pawn off the seat
+        Host.Step();
+        Input.SetKey(KeyCode.Space, false);
+        Host.RunSeconds(1);
 
         Input.SetAxis("Horizontal", 1);
         Host.RunSeconds(0.5f);
