@@ -20,7 +20,7 @@ namespace Example
     {
         public const string CarPath = "Rides/Car", FlightPath = "Rides/Flight", HoverPath = "Rides/Hovercraft", SpiderPath = "Rides/HovercraftSpider";
         public const string GunPath = "Things/VehicleGun", LauncherPath = "Things/VehicleMissile", MissilePath = "Shots/GuidedMissile";
-        public static readonly Vector3 CarPos = new Vector3(-50, 0, -40), FlightPos = new Vector3(60, 0, -100), DronePos = new Vector3(60, 0, 0),
+        public static readonly Vector3 CarPos = new Vector3(-50, 0, -40), FlightPos = new Vector3(60, 2, -102.5f), DronePos = new Vector3(60, -30, -650),
             HoverPos = new Vector3(20, 0, -20), SpiderPos = new Vector3(30, 0, -20), TurretPos = new Vector3(-30, 0, -20);
 
         public static RideCar Car { get; private set; }
@@ -47,13 +47,14 @@ namespace Example
             thingSs = new List<SlotItemS>(things), buffSs = new List<BuffS>(),
         };
 
-        // The ride park south of the spawn roots: a car, a flight in the air with an enemy drone ahead of it, two
+        // The ride park south of the spawn roots: a car, a flight hanging nose down over the floor's south edge (boarded, it
+        // drops and gathers the speed its thrust and controls need) with an enemy drone ahead of it out over the drop, two
         // hovercrafts and a turret seat. The match's Jui gets the progress bar interactions run through.
         public static void AddTo(Stage st)
         {
             var t = st.transform;
             Place(Car, t, CarPos, Quaternion.identity);
-            Place(Flight, t, FlightPos, Quaternion.identity);
+            Place(Flight, t, FlightPos, Quaternion.Euler(60, 180, 0));
             var drone = Place(Flight, t, DronePos, Quaternion.identity);
             drone.name = "drone";
             drone.gameObject.tag = "R";
@@ -250,7 +251,7 @@ namespace Example
             var m = Add<Rigidbody>("GuidedMissile").gameObject.AddComponent<Missile>();
             m.lmask_attackable = Weapons.Attackable;
             m.speed = 80; m.life = 6;
-            m.p_hit = Asset(() => Go("fx_missileHit").transform);
+            m.p_hit = Asset(() => Add<Explosion>("fx_missileHit").transform);
             Set(m, "mesh", Go("mesh", m.transform));
             Set(m, "ptc_afterBurner", Add<ParticleSystem>("afterBurner", m.transform));
             Set(m, "isGuided", true);

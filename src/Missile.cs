@@ -70,7 +70,7 @@ public class Missile : Shot {
                 bool isExploded = false;
                 for (int i = 0; i < cols.Length; i++) {
                     if (!cols[i].CompareTag(d.from.tag) || cols[i].CompareTag("H")) {
-                        PoolManager.ins.GetObjectFromPool(p_hit, tr.position, tr.rotation);
+                        PoolManager.ins.GetObjectFromPool(p_hit, tr.position, tr.rotation).SendMessage("Init", d, SendMessageOptions.DontRequireReceiver);
                         print("?");
                         isExploded = true;
                         break;

@@ -52,6 +52,35 @@ public class RideFlight : Ride {
         }
         body.tr.SetParent(null);
     }
+    // 씬에 놓인 비행기를 로컬 폰이 타면 자기 비행기처럼: HUD, 무기의 열과 탄창. 내리면 멈춘다.
+    public override void GetIn(Pawn _rider) {
+        base.GetIn(_rider);
+        if (_rider.isLocal) {
+            ToggleLocal(true);
+        }
+    }
+    public override void GetOut() {
+        if (rider.isLocal) {
+            ToggleLocal(false);
+        }
+        base.GetOut();
+    }
+    void ToggleLocal(bool _isOn) {
+        isLocal = _isOn;
+        StopCoroutine("IEnum_checkLockedOn");
+        StopCoroutine("IEnum_updateHud");
+        if (_isOn) {
+            StartCoroutine("IEnum_checkLockedOn");
+            StartCoroutine("IEnum_updateHud");
+        }
+        for (int i = 0; i < btnThings.Count; i++) {
+            if (btnThings[i]) {
+                btnThings[i].StopAllCoroutines();
+                btnThings[i].InitInstance(this, btnThings[i].s);
+            }
+        }
+        UiShortCutManager.ins.InitAllShortcuts(_isOn ? this : (Controllable)rider);
+    }
     float t;
     private void FixedUpdate() {
         float deltaT = Time.fixedDeltaTime;
@@ -146,7 +175,7 @@ public class RideFlight : Ride {
         lockedOnShots.Remove(_shot);
     }
     IEnumerator IEnum_checkLockedOn() {
-        bool isLocal = IsLocal();
+        bool isLocal = this.isLocal;
         WaitForSeconds wait = isLocal ? new WaitForSeconds(0.2f) : new WaitForSeconds(0.4f);
         while (true) {
             Shot closestShot = null;
@@ -171,7 +200,7 @@ public class RideFlight : Ride {
         }
     }
     IEnumerator IEnum_updateHud() {
-        if (IsLocal()) {
+        if (isLocal) {
             WaitForSeconds wait = new WaitForSeconds(0.2f);
             while (true) {
                 hud.txt_speed.text = relVel.z.ToString("0");
@@ -205,7 +234,7 @@ public class RideFlight : Ride {
         }
         hp.c -= d.dmg;
         if (hp.c > 0) {
-            if (control.enabled) {
+            if (isLocal && control.enabled) {
                 control.curCam.DoHitShake(this, 3,2.5f, false);
             }
             if (state == State.Hitted) {
@@ -233,7 +262,7 @@ public class RideFlight : Ride {
         state = State.Fly;
     }
     IEnumerator IEnum_onDead() {
-        control.enabled = false;
+        if (isLocal) control.enabled = false;
         enabled = false;
         float t = 0;
         float t0 = 0;
@@ -252,8 +281,8 @@ public class RideFlight : Ride {
             bodyAngleZ += Time.deltaTime * bodyRotSpeed * bodyRotDir;
             additionalBodyAngZForHit = curve_hit.Evaluate(t0) * bodyRotDir * 30;
             body.tr.localRotation = Quaternion.Euler(0, 0, bodyAngleZ + additionalBodyAngZForHit);
-            control.curCam.SetShake(0.12f + t1 * 5, 1 + t1 * 10);
-            control.curCam.UpdateCam(false, Vector2.zero, Vector2.zero, Time.deltaTime);
+            if (isLocal) control.curCam.SetShake(0.12f + t1 * 5, 1 + t1 * 10);
+            if (isLocal) control.curCam.UpdateCam(false, Vector2.zero, Vector2.zero, Time.deltaTime);
             if (t > 0.9f) {
                 print("boom!");
                 break;

@@ -65,9 +65,9 @@ public class UiMarkManager : MonoBehaviour {
             }
             mark.UpdateUi(screenPos, isOn);
 
-            //락온 대상: 카메라 앞의 적 마크 (나와 같은 편 제외)
+            //락온 대상: 카메라 앞의 적 마크 (나와 같은 편, 내가 탄 탈것 제외)
             Controllable ctrl = mark.uiMarkCtrl.actor as Controllable;
-            bool isAlly = ctrl && local && (ctrl == local || ctrl.faction == local.faction);
+            bool isAlly = ctrl && local && (ctrl == local || ctrl.faction == local.faction || ctrl is Ride && ((Ride)ctrl).rider == local);
             if (screenPos.z > 0f && mark.type == UiMark.Type.Normal && !isAlly) {
                 LockOnMark.uiMark_enemies.Add(mark);
             }

@@ -10,13 +10,31 @@ public static class RidePark
     public static T Ride<T>(string name) where T : Component => Stage.ins.transform.Find(name).GetComponent<T>();
 
     // In the Death match the pawn walks up to a ride's seat (or a chair) and presses Interact: Board sends Rpc_rideIn.
-    public static void Board(PawnHuman pawn, Component ride)
+    public static void Board(PawnHuman pawn, Component ride, Vector3? at = null)
     {
-        pawn.rg.position = ride.transform.position + new Vector3(-1.5f, 0, 0);
+        pawn.rg.position = at ?? ride.transform.position + new Vector3(-1.5f, 0, 0);
         pawn.rg.velocity = Vector3.zero;
         Assert.True(Host.RunUntil(() => Shows("Interact"), 2));
         Do(Example.Player.Click("Interact"));
         Host.RunSeconds(0.2f);
+    }
+
+    // The flight hangs nose down over the floor's south edge: boarded from the edge, it drops and gathers speed.
+    public static RideFlight BoardFlight(PawnHuman pawn)
+    {
+        var flight = Ride<RideFlight>("Flight");
+        Board(pawn, flight, new Vector3(Rides.FlightPos.x, 0, -98.6f));
+        return flight;
+    }
+
+    // Boost held through the dive, then the stick pulls it up into a climb (toward the drone).
+    public static void DiveAndPullUp()
+    {
+        Assert.True(Example.Player.Press("Boost"));
+        Host.RunSeconds(2);
+        Input.SetAxis("Vertical", 1);
+        Host.RunSeconds(0.7f);
+        Input.SetAxis("Vertical", 0);
     }
 }
 
@@ -68,20 +86,20 @@ public class FlightTests
     {
         Start();
         var pawn = EnterMatch("Death match");
-        var flight = RidePark.Ride<RideFlight>("Flight");
+        var flight = RidePark.BoardFlight(pawn);
         var drone = RidePark.Ride<RideFlight>("drone");
-        RidePark.Board(pawn, flight);
         Assert.True(Shows("Get out") && flight.enabled && flight.state == Controllable.State.Fly);
 
-        // the drone ahead comes into the lock-on cone and is locked on; the guided missile flies to it and explodes there
+        // out of the dive the drone ahead comes into the lock-on cone and is locked on; the guided missile flies to it and
+        // explodes beside it, and the explosion hurts it
+        RidePark.DiveAndPullUp();
         Assert.True(Host.RunUntil(() => Shows("Locked On"), 8));
         Assert.Same(drone, LockOnMark.lockedOnActor);
         Do(Example.Player.Press("Missile"));
         Example.Player.Release("Missile");
-        Assert.True(Host.RunUntil(() => Object.FindObjectsOfType<Transform>().Any(t => t.name.StartsWith("fx_missileHit") && Vector3.Distance(t.position, drone.transform.position) < 12), 5));
+        Assert.True(Host.RunUntil(() => Object.FindObjectsOfType<Transform>().Any(t => t.name.StartsWith("fx_missileHit") && Vector3.Distance(t.position, drone.transform.position) < 12), 8));
+        Assert.Equal(50, drone.hp.c);
 
-        Do(Example.Player.Click("Evade"));
-        Assert.Equal(Controllable.State.Evade, flight.state);
         var cam = (CamFlightTps)UiControl.ins.curCam;
         flight.SendMessage("OnHit", new DmgInfo { dmg = 60 });
         Host.RunSeconds(0.3f);
@@ -90,6 +108,48 @@ public class FlightTests
         Host.Step();
         Assert.True(flight.state == Controllable.State.Dead && !flight.enabled && !UiControl.ins.enabled);
         Host.RunSeconds(10);                                     // it spins down and blows up
+        Assert.Equal(0, Host.errorCount);
+    }
+
+    [Fact]
+    public void TheParkFlightDropsOffTheEdgeGathersSpeedPullsUpClimbsAndTurnsByTheStick()
+    {
+        Start();
+        var flight = RidePark.BoardFlight(EnterMatch("Death match"));
+        RidePark.DiveAndPullUp();
+        Assert.True(flight.relVel.z > 10 && flight.accelForce > 150);      // the dive and Boost got it going
+        Host.RunSeconds(2);
+        var y = flight.transform.position.y;
+        Host.RunSeconds(2);
+        Assert.True(flight.transform.position.y > y + 5);                  // climbing
+        Input.SetAxis("Horizontal", 1);
+        Host.RunSeconds(0.3f);
+        Input.SetAxis("Horizontal", 0);
+        Assert.InRange(flight.transform.eulerAngles.y, 200f, 300f);        // it headed south (180): turned right
+        Do(Example.Player.Click("Evade"));
+        Assert.Equal(Controllable.State.Evade, flight.state);
+        Assert.Equal(0, Host.errorCount);
+    }
+
+    // Boarded by the player's pawn, the park flight does what the player's own flight does; left, it stops.
+    [Fact]
+    public void TheBoardedParkFlightShowsItsHudHeatsItsGunReloadsItsMissilesAndStopsWhenLeft()
+    {
+        Start();
+        var flight = RidePark.BoardFlight(EnterMatch("Death match"));
+        Host.RunSeconds(0.5f);
+        Assert.True(flight.isLocal && float.Parse(flight.hud.txt_speed.text) > 0);
+        Assert.True(Example.Player.Press("Fire"));
+        Assert.True(Host.RunUntil(() => CrossHair.ins.txt_ammo.text == "H", 5));
+        Example.Player.Release("Fire");
+        for (int i = 0; i < 3; i++) { Do(Example.Player.Press("Missile")); Example.Player.Release("Missile"); }
+        Assert.Equal(2, Object.FindObjectsOfType<Missile>().Count(m => m.gameObject.activeSelf));   // the third refused: reloading
+        Assert.Equal("R", CrossHair.ins.txt_ammo.text);
+
+        Do(Example.Player.Click("Get out"));
+        var speed = flight.hud.txt_speed.text;
+        Host.RunSeconds(3);
+        Assert.True(!flight.isLocal && flight.hud.txt_speed.text == speed && CrossHair.ins.txt_ammo.text != "2");   // no HUD, no reload
         Assert.Equal(0, Host.errorCount);
     }
 }
