@@ -263,7 +263,7 @@ namespace Example
             return m;
         });
 
-        public static PawnS HoverS(string path) => new PawnS { path = path, faction = Faction.R, statSs = new List<StatS> { new StatS { t = StatType.Hp, m = 100, c = 100 } },
+        public static PawnS HoverS(string path) => new PawnS { path = path, name = path.Substring(6), lv = 1, faction = Faction.R, statSs = new List<StatS> { new StatS { t = StatType.Hp, m = 100, c = 100 } },
             thingSs = new List<SlotItemS>(), rideSs = new List<RideS>(), skillSs = new List<SlotItemS>(), buffSs = new List<BuffS>() };
 
         // The hovercrafts are pawns driven like rides: a ride's control with the hovercraft's cockpit cam.

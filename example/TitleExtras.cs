@@ -6,9 +6,9 @@ using static Example.Build;
 namespace Example
 {
     // Around the match, on the title: the skin shop (SkinChanger and its preview light), the character change
-    // (PawnSelector), the ranking and preferences buttons (UiPreference with its three sliders), a second owned pawn, more
-    // skins in the skin DB, and "0_title_stages": the same title with TitleManagerSimple choosing a stage (UiStageSelect
-    // with UiPortalLi rows).
+    // (PawnSelector), the ranking and preferences buttons (UiPreference with its three sliders), more owned pawns (a scout,
+    // the hovercrafts), more skins in the skin DB, and "0_title_stages": the same title with TitleManagerSimple choosing a
+    // stage (UiStageSelect with UiPortalLi rows).
     public static class TitleExtras
     {
         public const string StagesTitle = "0_title_stages";
@@ -36,7 +36,7 @@ namespace Example
             st.allowedLv = new MinMax(minLv, maxLv);
         }
 
-        // The App's ads settings; the user's inspector values: a second owned pawn, and the preferences' defaults.
+        // The App's ads settings; the user's inspector values: more owned pawns, and the preferences' defaults.
         public static void AddTo(User user)
         {
             var app = user.GetComponent<App>();          // the ads: AdMob banner, interstitial and rewarded video, Unity Ads
@@ -47,6 +47,7 @@ namespace Example
             scout.name = "Scout";
             scout.lv = 3;
             user.s.pawnSs.Add(scout);
+            foreach (var path in new[] { Rides.HoverPath, Rides.SpiderPath }) user.s.pawnSs.Add(Rides.HoverS(path));   // the hovercrafts, owned from the first start
             user.s.preferences[Preference.Type.LookSense] = 0.5f;
             user.s.preferences[Preference.Type.LookZoomSense] = 0.5f;
             user.s.preferences[Preference.Type.MoveSense] = 0.5f;

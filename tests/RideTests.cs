@@ -245,14 +245,20 @@ public class SeatTests
 
 public class HovercraftTests
 {
-    // The user's first pawn is a hovercraft: it spawns in the match as the local pawn and takes its own control.
+    // The hovercrafts are owned from the first start: picked by the title's Character, the next start's match spawns it as
+    // the local pawn, which takes its own control.
     [Theory]
-    [InlineData(Rides.HoverPath)]
-    [InlineData(Rides.SpiderPath)]
-    public void TheHovercraftHoversThrustsAndSteersAndItsCockpitCamLeansIntoTheTurn(string path)
+    [InlineData("Hovercraft Lv.1", Rides.HoverPath)]
+    [InlineData("HovercraftSpider Lv.1", Rides.SpiderPath)]
+    public void TheHovercraftHoversThrustsAndSteersAndItsCockpitCamLeansIntoTheTurn(string pick, string path)
     {
-        Start();
-        User.ins.s.pawnSs[0] = Rides.HoverS(path);
+        var prefs = Start();
+        Do(Example.Player.Click("Character"));
+        Do(Example.Player.Click(pick));
+        Host.Reset();                                           // the next start, with the saved choice
+        PlayerPrefs.path = prefs;
+        Scenes.Register();
+        Title();
         Do(Example.Player.Click("Death match"));
         Assert.True(Host.RunUntil(() => GameManager.ins && GameManager.ins.localCtrl, 30));
         var h = (Pawn)GameManager.ins.localCtrl;
