@@ -10,13 +10,31 @@ public static class RidePark
     public static T Ride<T>(string name) where T : Component => Stage.ins.transform.Find(name).GetComponent<T>();
 
     // In the Death match the pawn walks up to a ride's seat (or a chair) and presses Interact: Board sends Rpc_rideIn.
-    public static void Board(PawnHuman pawn, Component ride)
+    public static void Board(PawnHuman pawn, Component ride, Vector3? at = null)
     {
-        pawn.rg.position = ride.transform.position + new Vector3(-1.5f, 0, 0);
+        pawn.rg.position = at ?? ride.transform.position + new Vector3(-1.5f, 0, 0);
         pawn.rg.velocity = Vector3.zero;
         Assert.True(Host.RunUntil(() => Shows("Interact"), 2));
         Do(Example.Player.Click("Interact"));
         Host.RunSeconds(0.2f);
+    }
+
+    // The flight hangs nose down over the floor's south edge: boarded from the edge, it drops and gathers speed.
+    public static RideFlight BoardFlight(PawnHuman pawn)
+    {
+        var flight = Ride<RideFlight>("Flight");
+        Board(pawn, flight, new Vector3(Rides.FlightPos.x, 0, -98.6f));
+        return flight;
+    }
+
+    // Boost held through the dive, then the stick pulls it up into a climb (toward the drone).
+    public static void DiveAndPullUp()
+    {
+        Assert.True(Example.Player.Press("Boost"));
+        Host.RunSeconds(2);
+        Input.SetAxis("Vertical", 1);
+        Host.RunSeconds(0.7f);
+        Input.SetAxis("Vertical", 0);
     }
 }
 
@@ -55,6 +73,8 @@ public class RideTests
         Assert.Equal(car.transform.TransformPoint(new Vector3(-2, 0, 0)).x, pawn.transform.position.x, 1);
         Assert.Same(pawn, GameManager.ins.localCtrl);
         Assert.True(UiControl.ins.enabled && Shows("Fire") && !Shows("Get out"));
+        RidePark.Board(pawn, car);                              // boarded again: its camera is on again
+        Assert.True(car.control.curCam.camRoot.gameObject.activeSelf);
         Assert.Equal(0, Host.errorCount);
     }
 }
@@ -66,20 +86,20 @@ public class FlightTests
     {
         Start();
         var pawn = EnterMatch("Death match");
-        var flight = RidePark.Ride<RideFlight>("Flight");
+        var flight = RidePark.BoardFlight(pawn);
         var drone = RidePark.Ride<RideFlight>("drone");
-        RidePark.Board(pawn, flight);
         Assert.True(Shows("Get out") && flight.enabled && flight.state == Controllable.State.Fly);
 
-        // the drone ahead comes into the lock-on cone and is locked on; the guided missile flies to it and explodes there
+        // out of the dive the drone ahead comes into the lock-on cone and is locked on; the guided missile flies to it and
+        // explodes beside it, and the explosion hurts it
+        RidePark.DiveAndPullUp();
         Assert.True(Host.RunUntil(() => Shows("Locked On"), 8));
         Assert.Same(drone, LockOnMark.lockedOnActor);
         Do(Example.Player.Press("Missile"));
         Example.Player.Release("Missile");
-        Assert.True(Host.RunUntil(() => Object.FindObjectsOfType<Transform>().Any(t => t.name.StartsWith("fx_missileHit") && Vector3.Distance(t.position, drone.transform.position) < 12), 5));
+        Assert.True(Host.RunUntil(() => Object.FindObjectsOfType<Transform>().Any(t => t.name.StartsWith("fx_missileHit") && Vector3.Distance(t.position, drone.transform.position) < 12), 8));
+        Assert.Equal(50, drone.hp.c);
 
-        Do(Example.Player.Click("Evade"));
-        Assert.Equal(Controllable.State.Evade, flight.state);
         var cam = (CamFlightTps)UiControl.ins.curCam;
         flight.SendMessage("OnHit", new DmgInfo { dmg = 60 });
         Host.RunSeconds(0.3f);
@@ -88,6 +108,48 @@ public class FlightTests
         Host.Step();
         Assert.True(flight.state == Controllable.State.Dead && !flight.enabled && !UiControl.ins.enabled);
         Host.RunSeconds(10);                                     // it spins down and blows up
+        Assert.Equal(0, Host.errorCount);
+    }
+
+    [Fact]
+    public void TheParkFlightDropsOffTheEdgeGathersSpeedPullsUpClimbsAndTurnsByTheStick()
+    {
+        Start();
+        var flight = RidePark.BoardFlight(EnterMatch("Death match"));
+        RidePark.DiveAndPullUp();
+        Assert.True(flight.relVel.z > 10 && flight.accelForce > 150);      // the dive and Boost got it going
+        Host.RunSeconds(2);
+        var y = flight.transform.position.y;
+        Host.RunSeconds(2);
+        Assert.True(flight.transform.position.y > y + 5);                  // climbing
+        Input.SetAxis("Horizontal", 1);
+        Host.RunSeconds(0.3f);
+        Input.SetAxis("Horizontal", 0);
+        Assert.InRange(flight.transform.eulerAngles.y, 200f, 300f);        // it headed south (180): turned right
+        Do(Example.Player.Click("Evade"));
+        Assert.Equal(Controllable.State.Evade, flight.state);
+        Assert.Equal(0, Host.errorCount);
+    }
+
+    // Boarded by the player's pawn, the park flight does what the player's own flight does; left, it stops.
+    [Fact]
+    public void TheBoardedParkFlightShowsItsHudHeatsItsGunReloadsItsMissilesAndStopsWhenLeft()
+    {
+        Start();
+        var flight = RidePark.BoardFlight(EnterMatch("Death match"));
+        Host.RunSeconds(0.5f);
+        Assert.True(flight.isLocal && float.Parse(flight.hud.txt_speed.text) > 0);
+        Assert.True(Example.Player.Press("Fire"));
+        Assert.True(Host.RunUntil(() => CrossHair.ins.txt_ammo.text == "H", 5));
+        Example.Player.Release("Fire");
+        for (int i = 0; i < 3; i++) { Do(Example.Player.Press("Missile")); Example.Player.Release("Missile"); }
+        Assert.Equal(2, Object.FindObjectsOfType<Missile>().Count(m => m.gameObject.activeSelf));   // the third refused: reloading
+        Assert.Equal("R", CrossHair.ins.txt_ammo.text);
+
+        Do(Example.Player.Click("Get out"));
+        var speed = flight.hud.txt_speed.text;
+        Host.RunSeconds(3);
+        Assert.True(!flight.isLocal && flight.hud.txt_speed.text == speed && CrossHair.ins.txt_ammo.text != "2");   // no HUD, no reload
         Assert.Equal(0, Host.errorCount);
     }
 }
@@ -116,6 +178,8 @@ public class LobbyTests
         Do(Example.Player.Click("Next ride"));
         Assert.Equal("Flight", lm.selectedRide.fullName.en);
         Assert.False(car.gameObject.activeSelf);
+        Host.RunSeconds(1);
+        Assert.Equal(0, GameManager.ins.localCtrl.transform.position.y, 1);   // the pawn stands clear of the shown ride
         Do(Example.Player.Click("Next ride"));                  // already the last
         Do(Example.Player.Click("Prev ride"));
         Assert.Same(car, lm.selectedRide);
@@ -161,6 +225,10 @@ public class SeatTests
         Assert.Same(turret.GetComponentInChildren<Chair>().rootOnSit, pawn.transform.parent);
         Assert.False(pawn.enabled || UiControl.ins.enabled);
         Assert.Same(pawn.control, turret.control);
+        Input.SetKey(KeyCode.Space, true);                      // seated, Space does not lift the pawn off the seat
+        Host.Step();
+        Input.SetKey(KeyCode.Space, false);
+        Host.RunSeconds(1);
 
         Input.SetAxis("Horizontal", 1);
         Host.RunSeconds(0.5f);
@@ -177,14 +245,20 @@ public class SeatTests
 
 public class HovercraftTests
 {
-    // The user's first pawn is a hovercraft: it spawns in the match as the local pawn and takes its own control.
+    // The hovercrafts are owned from the first start: picked by the title's Character, the next start's match spawns it as
+    // the local pawn, which takes its own control.
     [Theory]
-    [InlineData(Rides.HoverPath)]
-    [InlineData(Rides.SpiderPath)]
-    public void TheHovercraftHoversThrustsAndSteersAndItsCockpitCamLeansIntoTheTurn(string path)
+    [InlineData("Hovercraft Lv.1", Rides.HoverPath)]
+    [InlineData("HovercraftSpider Lv.1", Rides.SpiderPath)]
+    public void TheHovercraftHoversThrustsAndSteersAndItsCockpitCamLeansIntoTheTurn(string pick, string path)
     {
-        Start();
-        User.ins.s.pawnSs[0] = Rides.HoverS(path);
+        var prefs = Start();
+        Do(Example.Player.Click("Character"));
+        Do(Example.Player.Click(pick));
+        Host.Reset();                                           // the next start, with the saved choice
+        PlayerPrefs.path = prefs;
+        Scenes.Register();
+        Title();
         Do(Example.Player.Click("Death match"));
         Assert.True(Host.RunUntil(() => GameManager.ins && GameManager.ins.localCtrl, 30));
         var h = (Pawn)GameManager.ins.localCtrl;
