@@ -272,6 +272,7 @@ namespace Example
             var h = HoverPawn<RideHovercraft>("Hovercraft");
             Set(h, "meshRoot", Go("mesh", h.transform).transform);
             h.hoverHeight = 2;
+            h.GetComponent<Rigidbody>().angularDrag = 3;       // the spider sets its own (angDragOnControl); this one keeps the prefab's
             return h;
         });
 

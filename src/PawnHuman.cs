@@ -1489,7 +1489,7 @@ public class PawnHuman : Pawn
                     ai.enabled = false;
                     yield return new WaitForSeconds(7);     // 봇도 플레이어처럼 리스폰.
                     Respawn();
-                    btnThings[0] = null;                    // 해제된 무기 대신 AI가 다시 장착한다.
+                    pView.RPC(nameof(Rpc_equip), PhotonTargets.All, ai.GetBestWeapon().path, -1);     // 해제된 무기 대신 AI처럼 가장 좋은 무기를 다시 장착한다.
                     ai.enabled = true;
                     ai.StartCoroutine("IEnum_fsm");
                     ai.StartCoroutine("IEnum_engage");

@@ -73,9 +73,11 @@ public class BotTests
         Assert.Contains(Player.Texts(), x => x.StartsWith("You killed " + bot.s.name));
         Assert.Equal(3f, User.ins.csd.gold);
         Assert.Equal((1, 1), (me.kills, bot.deaths));
+        GameManager.ins.state = GameManager.State.Finish;          // the round is over while it is dead: its AI will wait
         Assert.True(Host.RunUntil(() => bot.hp.c > 0, 12));        // back at a spawn root, its AI on again
         Assert.True(bot.ai.enabled && bot.enabled);
-        Assert.True(Host.RunUntil(() => bot.btnThings[0] && bot.btnThings[0].gameObject.activeSelf, 5));   // armed again by its AI
+        Assert.True(bot.btnThings[0] && bot.btnThings[0].gameObject.activeSelf);   // armed in its respawn, as its AI arms
+        bot.OnHit(new DmgInfo { dmg = 1 });                        // so a hit before its AI runs finds the weapon
         Assert.Equal(Faction.H, bot.faction);
         Assert.Contains(Stage.ins.spawnRoots[Faction.H], x => Vector3.Distance(x.position, bot.transform.position) < 0.5f);
         Assert.Equal(0, Host.errorCount);

@@ -274,6 +274,10 @@ public class HovercraftTests
         Input.SetAxis("Vertical", 0);
         Input.SetAxis("Horizontal", 0);
         Assert.True(Vector3.Distance(start, h.transform.position) > 1f && h.transform.eulerAngles.y > 5f);
+        Host.RunSeconds(2);
+        var heading = h.transform.eulerAngles.y;
+        Host.RunSeconds(1);
+        Assert.InRange(Mathf.DeltaAngle(heading, h.transform.eulerAngles.y), -3f, 3f);   // the stick let go, it stops turning
         Assert.Equal(0, Host.errorCount);
     }
 }
