@@ -22,9 +22,6 @@ public class Destroyable : Actor, IDestroyable
 
     private UiMarkController uiMarkCtrl;
 
-    private Transform[] trs = new Transform[3];
-    private Rigidbody[] rgs = new Rigidbody[3];
-
     protected override void Awake()
     {
         base.Awake();
@@ -45,7 +42,7 @@ public class Destroyable : Actor, IDestroyable
     {
         if (_hp.c <= 0) return;
 
-        if (_d.from.isLocal)
+        if (_d.from && _d.from.isLocal)     // 함정, 지뢰의 폭발은 from이 없음
         {
             CrossHair.ins.ShowHitMark();
             uiMarkCtrl.uiMark.OnHit();
@@ -89,6 +86,8 @@ public class Destroyable : Actor, IDestroyable
 
     private IEnumerator IEnum_burstDebris()
     {
+        Transform[] trs = new Transform[3];     // 버스트마다 따로: 3초 안에 다음 버스트가 와도 덮어쓰지 않게
+        Rigidbody[] rgs = new Rigidbody[3];
         for (int i = 0; i < 3; i++)
         {
             trs[i] = PoolManager.ins.GetObjectFromPool(p_onHit.transform, tr.position + Vector3.up, Quaternion.identity);

@@ -83,6 +83,7 @@ public class Interactable : SerializedMonoBehaviour
     // 어떠한 Interactable이 실행이 되었다
     public virtual void OnInteract(Controllable _ctrl)
     {
+        ctrl = _ctrl;       // IEnum_hold가 따라 도는 것
         if (interactions == null)
         {
             return;

@@ -506,6 +506,7 @@ public class PawnHuman : Pawn
             case State.Swim:
                 if (isLocal) UiControl.ins.Toggle(false);
                 StopAllCoroutines();
+                canChangeSI = true;     // 멈춘 무기 교체(IEnum_useSlotItem)가 되돌리지 못한 것
                 animMoveSpeed = 1.0f;
                 lastVelYOnAir = 0;
                 rg.drag = 5f;
@@ -1207,14 +1208,12 @@ public class PawnHuman : Pawn
     [PunRPC]
     private void Rpc_requestSync(PhotonPlayer _requester)
     {
+        pView.RPC(nameof(Rpc_syncFaction), _requester, (int)faction);
+        pView.RPC(nameof(Rpc_syncWeight1), _requester, layer1Weight);
+        pView.RPC(nameof(Rpc_syncSkin), _requester, s.appliedSkins[0]);
         if (btnThings[0])
-        {
-            pView.RPC(nameof(Rpc_syncFaction), _requester, (int)faction);
-            pView.RPC(nameof(Rpc_syncWeight1), _requester, layer1Weight);
-            pView.RPC(nameof(Rpc_syncSkin), _requester, s.appliedSkins[0]);
             pView.RPC(nameof(Rpc_equip), _requester, btnThings[0].s.path, -1);
-            pView.RPC(nameof(Rpc_syncHp), _requester, hp.c, hp.m);
-        }
+        pView.RPC(nameof(Rpc_syncHp), _requester, hp.c, hp.m);
     }
 
     [PunRPC]
@@ -1526,8 +1525,9 @@ public class PawnHuman : Pawn
                     {
                         if (PhotonNetwork.isMasterClient)
                         {
-                            PhotonView newMaster = GameManager.ins.GetAliveCtrls().Find(x => x.pView != pView && x.pView.isSceneView == false).pView;        // server master change
-                            PhotonNetwork.SetMasterClient(newMaster.owner);
+                            Controllable newMaster = GameManager.ins.GetAliveCtrls().Find(x => x.pView != pView && x.pView.isSceneView == false);        // server master change
+                            if (newMaster != null)      // 살아 있는 다른 플레이어가 없으면 그대로 master
+                                PhotonNetwork.SetMasterClient(newMaster.pView.owner);
                         }
                         App.ins.ShowFullScreenAd();
                     }

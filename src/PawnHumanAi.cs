@@ -82,6 +82,7 @@ public class PawnHumanAi : Ai
                         case Thing.Type.FpsMelee:
                         case Thing.Type.FpsKnife:
                         case Thing.Type.Hand:
+                        case Thing.Type.Melee:
                         case Thing.Type.Knife:
                             if (isContainerSearchActive || target == null)
                             {

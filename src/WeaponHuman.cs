@@ -307,7 +307,7 @@ public class WeaponHuman : WeaponBase {
         gameObject.SetActive(false);
     }
     public override SlotItem Use(Controllable _ctrl, bool _isOn, Actor _to = null, int _idx = 0) {
-        isOnUse = _isOn;
+        if (_idx == 0) isOnUse = _isOn;     // 장전 뒤 다시 쏘는 것은 발사 버튼(0)을 누르고 있을 때만
         if (_isOn) {
             switch (type) {
                 case Type.Hand:
@@ -776,7 +776,7 @@ public class WeaponHuman : WeaponBase {
             shot = PoolManager.ins.GetShot(p_shot, _pos, _rot * Quaternion.Euler(UnityEngine.Random.insideUnitSphere * _randAngOffset));
             shot.Init(d);
         }
-        muzzlePtc.Play();
+        if (muzzlePtc) muzzlePtc.Play();
         aSource_shot.PlayOneShot(ac_fire);
     }
 }

@@ -138,6 +138,10 @@ public class CombatTests
         var pawn = ToTheRange(EnterMatch("Death match"));
         var dummy = Dummy(pawn, 10, 1000);
         var rifle = Switch(pawn, 1);
+        Tap(1);                                              // the reload button on a full magazine: no reload, no firing
+        Host.RunSeconds(0.5f);
+        Assert.True(Shows("Mag is full"));
+        Assert.Equal(30f, rifle.ammoInMag.val);
 
         UiControl.ins.OnClick_btn0Down(0);
         Host.RunSeconds(0.5f);                               // one round each 0.1 s
@@ -357,6 +361,22 @@ public class CombatTests
     }
 
     [Fact]
+    public void TwoStagesBrokenWithinTheDebrisTimeSendBothBurstsBackToThePool()
+    {
+        Start();
+        var pawn = EnterMatch("Death match");
+        var crate = Host.Find<Destroyable>("crate_destroyable");
+        crate.SendMessage("OnHit", new DmgInfo { from = pawn, dmg = 40 });   // 50 of 90: cracked, a burst
+        Host.RunSeconds(1);
+        crate.SendMessage("OnHit", new DmgInfo { from = pawn, dmg = 30 });   // 20 of 90: wrecked, a burst while the first is out
+        Host.Step();
+        var debris = PoolManager.ins.GetComponentsInChildren<Rigidbody>().Where(r => r.name.StartsWith("debris")).ToArray();
+        Assert.Equal(6, debris.Length);
+        Host.RunSeconds(3.1f);
+        Assert.All(debris, d => Assert.False(d.gameObject.activeSelf));
+    }
+
+    [Fact]
     public void WalkingIntoTheSpikedWallHurtsThePawnAndPushesItBack()
     {
         var pawn = WalkUntilHurt(Playground.TrapPos + new Vector3(0, 0.05f, -3));
@@ -388,6 +408,20 @@ public class CombatTests
         Assert.NotNull(blast);
         Host.RunSeconds(2.5f);
         Assert.False(blast.gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void TheMinesBlastAlsoBreaksACrateBesideIt()
+    {
+        Start();
+        var pawn = EnterMatch("Death match");
+        var crate = Host.Find<Destroyable>("crate_destroyable");
+        var mine = Host.Find<TrapMine>("trap_mine").transform.position;
+        crate.transform.position = mine + Vector3.right * 3;                 // a crate put beside the mine
+        pawn.rg.position = mine + new Vector3(0, 0.05f, 0);
+        Assert.True(Host.RunUntil(() => pawn.hp.c < 100, 1));
+        Assert.True(crate.transform.Find("cracked").gameObject.activeSelf);   // 60 of 90: the blast has no attacker
+        Assert.Equal(0, Host.errorCount);
     }
 
     // Into the death match, then walks forward from there until something hurts the pawn.

@@ -60,6 +60,21 @@ public class GroundTests
     }
 
     [Fact]
+    public void AWeaponSwitchCutShortByThePoolLeavesTheNextSwitchOpen()
+    {
+        IntoDeathMatch();
+        Assert.True(Host.RunUntil(() => pawn.canChangeSI, 3));
+        Do(Player.Click("btn_shortcut2"));                                           // the pistol, and into the water before it is in hand
+        Put(Playground.PoolPos + new Vector3(-2, 1, 0));
+        Assert.True(Host.RunUntil(() => pawn.state == Controllable.State.Swim, 0.5f));
+        Put(Playground.PoolPos + new Vector3(-2, 0, 6));
+        Assert.True(Host.RunUntil(() => pawn.state == Controllable.State.Idle, 1));
+        var rifle = UiShortCutManager.ins.shortCutBtns[1].si;
+        Do(Player.Click("btn_shortcut1"));
+        Assert.True(Host.RunUntil(() => pawn.btnThings[0] == rifle, 3));
+    }
+
+    [Fact]
     public void TheCrateDroppedInThePoolFloatsBelowItsSurfaceAndFallsOnceOutOfIt()
     {
         IntoDeathMatch();                                                            // the crate fell in when the stage loaded

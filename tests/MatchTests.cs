@@ -139,6 +139,18 @@ public class MatchTests
     }
 
     [Fact]
+    public void WithoutTheAdRewardTheMasterAloneDyingIsHiddenAfterItsFall()
+    {
+        Start();
+        Object.Destroy(AdRewardManager.ins);                   // an app built with no ad reward
+        var pawn = EnterMatch("Death match");
+        pawn.OnHit(new DmgInfo { dmg = 1000 });                // no other player to take the master
+        Host.RunSeconds(9);
+        Assert.False(pawn.bodyHuman.gameObject.activeSelf);
+        Assert.Equal(0, Host.errorCount);
+    }
+
+    [Fact]
     public void QuitOnTheScoreboardLandsOnTheTitleWithTheGoldOfAKillSavedForTheNextStart()
     {
         var prefs = Start();
