@@ -100,7 +100,8 @@ public class Turret2Axis : Controllable
     {
         target = _actor.tr;
         StopCoroutine("IEnum_shot");
-        StartCoroutine("IEnum_shot");
+        if (enabled)
+            StartCoroutine("IEnum_shot");
 
         spotLight.color = color_activated;
 
@@ -128,7 +129,7 @@ public class Turret2Axis : Controllable
     {
         base.OnHit(d);
 
-        if (d.from.isLocal)
+        if (d.from && d.from.isLocal)
         {
             uiMarkCtrl.uiMark.OnHit();
             CrossHair.ins.ShowHitMark();
@@ -147,12 +148,19 @@ public class Turret2Axis : Controllable
     {
         print("on!");
         enabled = true;
+        if (target)
+        {
+            StopCoroutine("IEnum_shot");
+            StartCoroutine("IEnum_shot");
+        }
     }
 
     public void Deactivate()
     {
         print("offfffff!");
         enabled = false;
+        StopCoroutine("IEnum_shot");
+        weapon.Use(this, false);
     }
 
     [System.Serializable]

@@ -116,6 +116,34 @@ public class BotTests
         Assert.Equal(0, Host.errorCount);
     }
 
+    // Turned off while it fires at the player, the sentry stops firing, also when it finds him again, till it is turned on;
+    // a hit with no attacker (a trap's, an explosion's) hurts it.
+    [Fact]
+    public void TheSentryTurnedOffStopsFiringTillTurnedOnAndAHitWithNoAttackerHurtsIt()
+    {
+        Start();
+        var pawn = EnterMatch("Death match");
+        var sentry = Object.FindObjectOfType<Turret2Axis>();
+        // hit within the seconds: hp drops from one frame to the next (it heals between hits)
+        bool Hurt(float seconds) { float last = pawn.hp.c; return Host.RunUntil(() => { bool hit = pawn.hp.c < last; last = pawn.hp.c; return hit; }, seconds); }
+        Put(pawn, sentry.transform.position + new Vector3(0, 0, 6), Vector3.back);
+        Assert.True(Hurt(3));
+        sentry.Deactivate();
+        Host.RunSeconds(0.5f);
+        Assert.False(Hurt(7));
+        Put(pawn, sentry.transform.position + new Vector3(0, 0, 20), Vector3.back);
+        Assert.True(Host.RunUntil(() => sentry.target == null, 2));
+        Put(pawn, sentry.transform.position + new Vector3(0, 0, 6), Vector3.back);
+        Assert.True(Host.RunUntil(() => sentry.target == pawn.transform, 2));
+        Assert.False(Hurt(4));
+        sentry.Activate();
+        Assert.True(Hurt(3));
+
+        sentry.SendMessage("OnHit", new DmgInfo { dmg = 10 });
+        Assert.Equal(40f, sentry.hp.c);
+        Assert.Equal(0, Host.errorCount);
+    }
+
     [Fact]
     public void TheSpawnerPutsTheTurretUpAgainAtAFreeRootWithALevelInItsRange()
     {
