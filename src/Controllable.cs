@@ -82,6 +82,7 @@ public class Controllable : Actor, IDestroyable, ITransactable
 
     protected Interactable holdingItr;
     protected Coroutine holdingCoroutine;
+    protected int holdingItrLayer;
 
     protected List<Shot> lockedOnShots = new List<Shot>();
 
@@ -307,6 +308,7 @@ public class Controllable : Actor, IDestroyable, ITransactable
         var itrRg = _itr.GetComponent<Rigidbody>();
         var rotDif = Quaternion.LookRotation(Quaternion.FromToRotation(tr.forward, _itr.tr.forward) * Vector3.forward, Vector3.up);
 
+        holdingItrLayer = _itr.gameObject.layer;
          _itr.gameObject.layer = 10;
         itrRg.drag = 5;
         itrRg.angularDrag = 5;
@@ -362,6 +364,8 @@ public class Controllable : Actor, IDestroyable, ITransactable
     public virtual void ThrowHoldingItr(Vector3 _force)
     {
         StopCoroutine(holdingCoroutine);
+        control.curInput.isLookEnable = true;
+        holdingItr.gameObject.layer = holdingItrLayer;
 
         var itrRg = holdingItr.GetComponent<Rigidbody>();
         itrRg.drag = 0.2f;

@@ -75,16 +75,24 @@ public class InteractionTests
         Input.SetAxis("Mouse X", 1);
         Host.RunFrames(5);
         Input.SetAxis("Mouse X", 0);
-        Input.SetMouseButton(0, false);
         Host.Step();
         Assert.True(Quaternion.Angle(rot, crate.transform.rotation) > 10);     // the crate turns, not the pawn's look
         Assert.True(Quaternion.Angle(pawnRot, pawn.transform.rotation) < 1);
 
-        Assert.True(Example.Player.Press("Fire")); Host.Step();
+        Assert.True(Example.Player.Press("Fire")); Host.Step();                // thrown while the mouse still turns it
         float held = Vector3.Distance(crate.transform.position, pawn.transform.position);
         Assert.True(Example.Player.Release("Fire")); Host.RunSeconds(1);
+        Input.SetMouseButton(0, false);
+        Host.Step();
         Assert.True(crate.GetComponent<Rigidbody>().useGravity);
         Assert.True(Vector3.Distance(crate.transform.position, pawn.transform.position) > held + 1);
+        Input.SetMouseButton(0, true);                                         // the look is back: dragging turns the pawn
+        Host.Step();
+        Input.SetAxis("Mouse X", 1);
+        Host.RunFrames(10);
+        Input.SetAxis("Mouse X", 0);
+        Input.SetMouseButton(0, false);
+        Assert.True(Quaternion.Angle(pawnRot, pawn.transform.rotation) > 5);
     }
 
     [Fact]
