@@ -51,6 +51,7 @@ public class WeaponVehicle : WeaponBase {
             switch (type) {
                 case Thing.Type.AutomaticRifle:
                     isOnShot = true;
+                    StopCoroutine("IEnum_automaticFire");
                     StartCoroutine("IEnum_automaticFire");
                     break;
                 case Thing.Type.Missile:
@@ -87,9 +88,9 @@ public class WeaponVehicle : WeaponBase {
         if (isLocalCtrl) {
             if (ammoInMag != null) {
                 if (ammoInMag.val >= fireRoots.Length) {
-                    CrossHair.ins.txt_ammo.text = ammoInMag.val.ToString();
                     CrossHair.ins.Shot(28);
                     ammoInMag.val -= fireRoots.Length;
+                    CrossHair.ins.txt_ammo.text = ammoInMag.val.ToString();
                     SingleFireShot(_to);
                 }
                 if (ammoInMag.val < fireRoots.Length) {

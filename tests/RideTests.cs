@@ -305,7 +305,12 @@ public class OwnFlightTests
         Example.Player.Release("Boost");
         Assert.True(float.Parse(flight.hud.txt_accel.text) >= 25);
 
-        Assert.True(Example.Player.Press("Fire"));                   // heats while held, overheats ("H"), cools down
+        Assert.True(Example.Player.Press("Fire"));                   // let go and pressed again at once: one stream of fire
+        Host.Step();
+        Example.Player.Release("Fire");
+        Example.Player.Press("Fire");
+        Host.RunSeconds(1.2f);
+        Assert.NotEqual("H", CrossHair.ins.txt_ammo.text);           // heats while held, overheats ("H"), cools down
         Assert.True(Host.RunUntil(() => CrossHair.ins.txt_ammo.text == "H", 5));
         Example.Player.Release("Fire");
         Assert.True(Host.RunUntil(() => CrossHair.ins.txt_ammo.text == "", 3));
