@@ -23,7 +23,7 @@ public class RideFlight : Ride {
         state = State.Fly;
         maxSpeed /= 3.6f;
         if (s.thingSs == null) {
-            return;
+            s.thingSs = new System.Collections.Generic.List<SlotItemS>();
         }
         SlotItemStatic.LinkPrefab(s.thingSs, this);
         for (int a = 0; a < s.thingSs.Count; a++) {
