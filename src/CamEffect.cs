@@ -61,7 +61,7 @@ public class CamEffect : MonoBehaviour {
         }
         tr.localPosition = Vector3.Lerp(tr.localPosition, randPos * shakePosFactor, _delT * shakeLerpDamp);
         tr.localRotation = Quaternion.Lerp(tr.localRotation, Quaternion.Euler(randAng * shakeAngFactor), _delT * shakeLerpDamp);
-        cam.fieldOfView = Mathf.Lerp(cam.fieldOfView, fov, Time.fixedDeltaTime * fovDamp);
+        cam.fieldOfView = Mathf.Lerp(cam.fieldOfView, fov, _delT * fovDamp);
     }
 
     public void DoHitShake(float _shakePosFactor, float _shakeAngFactor, float _duration, float _randPosAngInterval = 0.02f, float _shakeLerpDamp = 30f) {

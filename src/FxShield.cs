@@ -11,6 +11,7 @@ public class FxShield : MonoBehaviour {
         var fxShield = Instantiate(Resources.Load<FxShield>("fxs/shield"));
         if (isLocal) {
             fxShield.GetComponent<Renderer>().enabled = false;
+            Destroy(fxShield.gameObject, duration);
             return;
         }
 

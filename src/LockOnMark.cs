@@ -147,7 +147,7 @@ public class LockOnMark : MonoBehaviour
 			UiMark uiMark_losMin = null;
 			for(int i = 0; i < uiMark_enemies.Count; i++)
 			{
-				if(uiMark_enemies[i].losAng < 15f)
+				if(uiMark_enemies[i].losAng < 15f && (uiMark_losMin == null || uiMark_enemies[i].losAng < uiMark_losMin.losAng))
 				{
 					uiMark_losMin = uiMark_enemies[i];
 				}

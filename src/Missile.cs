@@ -60,7 +60,7 @@ public class Missile : Shot {
                             isPassThroughTarget = true;
                             d.to.SendMessage("OnEnemyShotMissed", this, SendMessageOptions.DontRequireReceiver);
                         } else {
-                            tr.rotation = Quaternion.Lerp(tr.rotation, Quaternion.LookRotation(d.to.rg.position - tr.position), Time.deltaTime * rotSpeedFactor);
+                            tr.rotation = Quaternion.Lerp(tr.rotation, Quaternion.LookRotation(d.to.rg.position - tr.position), delT * rotSpeedFactor);
                         }
                     }
                 }

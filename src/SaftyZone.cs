@@ -61,6 +61,8 @@ public class SaftyZone : MonoBehaviour {
 	}
 	
 	public void ToggleOff() {
+		uiCompass.Toggle(false);
+		isOn = false;
 		Awake();
 	}
 	

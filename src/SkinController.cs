@@ -40,7 +40,7 @@ public class SkinController : SerializedMonoBehaviour
             var rds = renderers[skin.type];
             for (int i = 0; i < rds.Count; i++)
             {
-                var newMats = new Material[rds[i].materials.Length];
+                var newMats = new Material[rds[i].sharedMaterials.Length];
                 for (int j = 0; j < newMats.Length; j++)
                 {
                     if (i >= minLodLvForShaderOpt)

@@ -18,7 +18,9 @@ public class WeatherFx : MonoBehaviour {
 			tr.rotation = Quaternion.Euler(0f, camTr.eulerAngles.y, 0f);
 		}
 		else {
-			camTr = FindObjectOfType<Camera>().transform;
+			Camera cam = FindObjectOfType<Camera>();
+			if (cam)
+				camTr = cam.transform;
 		}
 	}
 }

@@ -14,6 +14,7 @@ namespace UnityEngine
         static readonly List<GameObject> pending = new List<GameObject>();
         static readonly List<Behaviour> startQueue = new List<Behaviour>();
         static readonly List<Object> destroyQueue = new List<Object>();
+        static readonly List<(Object o, float at)> timedDestroys = new List<(Object o, float at)>();
         static readonly Dictionary<string, Action> scenes = new Dictionary<string, Action>();
         internal static readonly Dictionary<string, Object> resources = new Dictionary<string, Object>();
         static string pendingScene;
@@ -92,6 +93,7 @@ namespace UnityEngine
             Each("LateUpdate");
             lateStep?.Invoke();
             Coroutines.Run(Coroutines.Phase.EndOfFrame);
+            foreach (var d in timedDestroys.ToArray()) if (Time.time >= d.at) { timedDestroys.Remove(d); QueueDestroy(d.o); }
             foreach (var o in destroyQueue.ToArray()) DestroyNow(o);
             destroyQueue.Clear();
             Input.EndFrame();
@@ -109,7 +111,7 @@ namespace UnityEngine
         public static void Reset()
         {
             foreach (var go in live.ToArray()) if (go && go.transform.parent == null) DestroyNow(go);
-            live.Clear(); pending.Clear(); startQueue.Clear(); destroyQueue.Clear(); scenes.Clear(); resources.Clear();
+            live.Clear(); pending.Clear(); startQueue.Clear(); destroyQueue.Clear(); timedDestroys.Clear(); scenes.Clear(); resources.Clear();
             Coroutines.all.Clear();
             pendingScene = null; activeScene = ""; fixedAcc = 0; errorCount = 0; quitRequested = false; sceneLoaded = null;
             Time.time = 0; Time.frameCount = 0; Time.deltaTime = frameTime;
@@ -201,6 +203,7 @@ namespace UnityEngine
         }
 
         internal static void QueueDestroy(Object o) { if (!destroyQueue.Contains(o)) destroyQueue.Add(o); }
+        internal static void QueueDestroy(Object o, float at) => timedDestroys.Add((o, at));
 
         internal static void DestroyNow(Object o)
         {

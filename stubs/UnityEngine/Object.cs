@@ -38,6 +38,7 @@ namespace UnityEngine
             => (T)Serialization.Clone(original, parent, true, position, rotation);
 
         public static void Destroy(Object obj) { if (obj) Host.QueueDestroy(obj); }
+        public static void Destroy(Object obj, float t) { if (obj) Host.QueueDestroy(obj, Time.time + t); }
 
         public static void DontDestroyOnLoad(Object target)
         {

@@ -42,6 +42,8 @@ namespace UnityEngine
             set { Slot0(); shared[0] = value; owned[0] = false; }
         }
 
+        public Material[] sharedMaterials => (Material[])shared.Clone();
+
         // As in Unity, reading material(s) first gives this renderer its own copies of the shared materials.
         public Material material
         {
