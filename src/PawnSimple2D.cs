@@ -646,7 +646,7 @@ public class PawnSimple2D : Pawn {
 
                 public override IEnumerator IEnum_act(Skill _skill, PawnSimple2D _pawn, bool _isOn, Vector3 _launchPos) {
                     yield return new WaitForSeconds(delay); 
-					if (_pawn.isOnGround){
+					if (_isOn ? _pawn.isOnGround : _pawn.speedFactor < 1){
                         if (_isOn) {
                             initDefense = _pawn.defense.c;
                             _pawn.anim.SetInteger(AnimParam.type, (int)AnimParam.Type.Guard);
@@ -719,7 +719,7 @@ public class PawnSimple2D : Pawn {
 		float f = (100 - defense.c) / 100;
 		_dmg *= f;
         _force *= f;
-        if (f >= 1) {
+        if (f <= 0) {
             if (_force.magnitude > 0) {
                 t_NoControl = 1;
                 t_onGround = 0;

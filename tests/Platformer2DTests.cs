@@ -201,9 +201,10 @@ public class Platformer2DTests
         Host.RunSeconds(0.5f);
         Assert.Equal(20f, Stat(me, "defense").c);
 
+        Stat(rival, "defense").c = 0;                                   // an undefended rival takes the whole power
         Do(Example.Player.Press("Skill 3") && Example.Player.Release("Skill 3"));   // Throw dagger (Range): a Shot2D from the pool
         Host.RunSeconds(0.2f);
-        Assert.Equal(100 - (30 + 15) * 0.8f, rival.hp.c, 2);
+        Assert.Equal(100 - 30 * 0.8f - 15, rival.hp.c, 2);
 
         Do(Example.Player.Press("Skill 4"));                            // Guard while held
         Host.RunSeconds(0.3f);
@@ -211,6 +212,15 @@ public class Platformer2DTests
         Do(Example.Player.Release("Skill 4"));
         Host.RunSeconds(0.3f);
         Assert.Equal(20f, Stat(me, "defense").c);
+        Do(Example.Player.Press("Skill 4"));                            // guarding, jumps and lets go in the air
+        Host.RunSeconds(0.3f);
+        Press(KeyCode.Space);
+        Host.RunSeconds(0.1f);
+        Do(Example.Player.Release("Skill 4"));
+        Host.RunSeconds(0.1f);
+        Assert.Equal(20f, Stat(me, "defense").c);
+        Assert.Equal(1f, (float)Inspector.Get(me, "speedFactor"));
+        Host.RunSeconds(1);
 
         Do(Example.Player.Press("Skill 5") && Example.Player.Release("Skill 5"));   // Iron stance: the Slow buff from BuffManager
         Host.RunSeconds(0.2f);
