@@ -78,10 +78,11 @@ public class UiRaceRankingMini : MonoBehaviour
             return;
         t = 0;
 
-        float posXMax = 0;
+        lis.Sort((a, b) => a.ctrl.tr.position.x.CompareTo(b.ctrl.tr.position.x));
+        float posXMax = float.MinValue;
         for (int i = 0; i < lis.Count; i++)
         {
-            if (lis[i].ctrl.tr.position.x > posXMax)
+            if (lis[i].ctrl.tr.position.x >= posXMax)
             {
                 posXMax = lis[i].ctrl.tr.position.x;
                 lis[i].rootTr.SetAsFirstSibling();

@@ -84,10 +84,12 @@ public class RaceTests
     {
         var ride = EnterRace();
         var other = AddRider();
+        var third = AddRider();
         Assert.True(Host.RunUntil(() => Shows("Start"), 15));
         Do(Player.Click("Start"));
         var rows = (Transform)Inspector.Get(UiRaceRankingMini.ins, "liRoot");
-        string First() => rows.GetChild(0).Find("txt_name").GetComponent<UnityEngine.UI.Text>().text;
+        string Row(int i) => rows.GetChild(i).Find("txt_name").GetComponent<UnityEngine.UI.Text>().text;
+        string First() => Row(0);
         Input.SetAxis("Vertical", -1);                                          // backwards: the other rider leads
         Host.RunSeconds(0.2f);
         Input.SetAxis("Vertical", 0);
@@ -100,6 +102,12 @@ public class RaceTests
         Assert.True(ride.tr.position.x > other.tr.position.x + 5 && Mathf.Abs(ride.tr.position.z) < 0.1f, "the ride is at " + ride.tr.position);
         Host.RunSeconds(0.5f);
         Assert.Equal("Jay", First());
+        other.ApplyInput(Vector2.up, Vector2.zero, 0);                          // the others drive past the ride, the second rider first
+        Host.RunSeconds(0.2f);
+        third.ApplyInput(Vector2.up, Vector2.zero, 0);
+        Assert.True(Host.RunUntil(() => third.tr.position.x > ride.tr.position.x + 1, 5));
+        Host.RunSeconds(0.5f);
+        Assert.Equal("Jay", Row(2));
         Assert.Equal(0, Host.errorCount);
     }
 }
