@@ -140,7 +140,7 @@ namespace Example
             var fpsMeshRoot = Go("fpsMeshRoot", camGo.transform).transform;
             var headScreen = Go("headScreen", t).transform;
             headScreen.localPosition = head.localPosition + spine.localPosition;
-            var shield = Add<BoxCollider>("shield", t);
+            var shield = Add<BoxCollider>("shield", t, false);              // saved off: on while a weapon guards (WeaponHuman.isOnDefense)
             shield.gameObject.layer = 8;
             shield.center = new Vector3(0, 1.2f, 0.5f);
             shield.size = new Vector3(1, 1.6f, 0.2f);

@@ -27,6 +27,7 @@ public class AroundTests
         var rot = preview.transform.rotation;
         Host.RunSeconds(0.5f);
         Assert.NotEqual(rot, preview.transform.rotation);            // spinning
+        Assert.False(preview.shieldBoxCol.gameObject.activeSelf);    // not guarding: its shield off
         Assert.True(Shows("Applied"));
         Click("Next");
         Assert.True(Shows("Buy") && Shows("100"));
