@@ -134,6 +134,8 @@ public class PawnSelector_2d : MonoBehaviour {
     if (isMysteryPawn) {
       r.txt_name.text = "???";
       r.go_comingSoon.SetActive(true);
+      r.btn_select.gameObject.SetActive(false);
+      r.btn_buy.gameObject.SetActive(false);
       return;
     }
 
