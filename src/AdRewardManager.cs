@@ -49,6 +49,7 @@ public class AdRewardManager : SerializedMonoBehaviour {
         }
         foreach (KeyValuePair<StatType, float> p in statBoostTargets) {
             dsc_ko += "\n" + JLang.ToStr(StatStatic.GetRef(p.Key).title) + " : " + p.Value*100 + "%";
+            dsc_en += "\n" + JLang.ToStr(StatStatic.GetRef(p.Key).title) + " : " + p.Value*100 + "%";
         }
 
         Jui.ins.ShowPopupYesNo(JLang.Get(dsc_en, dsc_ko), delegate {

@@ -437,8 +437,14 @@ public class App : MonoBehaviour
     {
         isUnityAdsWatchingEnd = false;
         var options = new UnityEngine.Advertisements.ShowOptions { resultCallback = AdCallbackhandler };
+        float giveUpTime = Time.time + 5;
         while (!UnityEngine.Advertisements.Advertisement.IsReady("rewardedVideo"))
         {
+            if (Time.time > giveUpTime)     // 초기화되지 않았거나 보여줄 광고가 없다
+            {
+                AdCallbackhandler(UnityEngine.Advertisements.ShowResult.Failed);
+                yield break;
+            }
             yield return null;
         }
         UnityEngine.Advertisements.Advertisement.Show("rewardedVideo", options);

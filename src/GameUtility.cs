@@ -43,7 +43,7 @@ public class GameUtility : SerializedMonoBehaviour
                 siSclone.lv = toSiS.lv;
                 siSclone.uiSlotIdx = toSiS.uiSlotIdx;
 
-                if(siSclone.datas.Get( ActorData.Type.BtnIdx ) != null)
+                if(siSclone.datas.Get( ActorData.Type.BtnIdx ) != null && toSiS.datas.Get( ActorData.Type.BtnIdx ) != null)
                     siSclone.datas.Get(ActorData.Type.BtnIdx).val = toSiS.datas.Get(ActorData.Type.BtnIdx).val;
                 _toSiSs[_toSiSs.IndexOf(toSiS)] = siSclone;
             }

@@ -181,6 +181,7 @@ public class Jui : MonoBehaviour {
 		LeanTween.cancel (ui.cg_toast.gameObject);
 		ui.img_screen.gameObject.SetActive (false);
 		ui.cg_toast.gameObject.SetActive (false);
+		isShownToast = false;
 	}
 	#endregion
 
@@ -334,11 +335,12 @@ public class Jui : MonoBehaviour {
 		int i = 0;
 		while (i < dials.Count && isDialogIng) {
 			JLang.LongData dial = dials [i];
+			int n = i;
 			System.Action _onComplete = () => {
 				i++;
 			};
 			cor_dialog = StartCoroutine(ins.IEnum_showDialog (JLang.ToStr (dial), _onComplete, _typingSpeed));
-			yield return cor_dialog;
+			yield return new WaitUntil (() => i != n || !isDialogIng);	// Stop_dialog로 멈춘 코루틴은 끝나지 않는다
 		}
 		if (onComplete != null)
 			onComplete ();

@@ -131,7 +131,10 @@ public class QuestManager : MonoBehaviour
             }
 
             if (siS.GetQuantity() > data.targetCnt)
+            {
+                pawn.curThingsMass -= siS.GetMass() / siS.GetQuantity() * data.targetCnt;
                 siS.AddQuantity(-data.targetCnt);
+            }
             else
             {
                 pawn.s.thingSs.Remove(siS);     // 건네줌 (DumpSiS는 땅에 떨어뜨린다)

@@ -6,7 +6,7 @@ public static class SlotStatic
 {
     public static bool HasFlag(this Slot.Type a, Slot.Type _type)
     {
-        return (a | _type) == a;
+        return a == _type;
     }
 
     public static void MoveTo(this SlotItem _slotItem, Slot _to)

@@ -320,7 +320,7 @@ public class UiPlayer : SerializedMonoBehaviour
                     selectedUSI = usis.Find(x => x.siS.p is Skill);
                     break;
                 case Type.Transaction:
-                    selectedUSI = usis[0];
+                    selectedUSI = usis.Count > 0 ? usis[0] : null;
                     break;
             }
         }

@@ -99,7 +99,7 @@ public class UiQuest : MonoBehaviour
             if (step_sendTo.datas[0].stage == null)
                 step_sendTo.datas[0].stage = QuestManager.ins.GetComponent<Stage>();
             Interactable interactable = step_sendTo.datas[0].stage.interactables.Find(x => x.name == step_sendTo.datas[0].to);
-            QuestManager.ins.StartCheckQuestSendTo(_quest, step_sendTo, interactable, _pawn);
+            QuestManager.ins.StartCheckQuestSendTo(quest, step_sendTo, interactable, _pawn);
             StartCoroutine(IEnum_showStepIntro(_pawn, quest.steps[_stepIdx].title.ToStr(), "에게 전달해라.", null));
         }
     }
@@ -242,7 +242,7 @@ public class UiQuest : MonoBehaviour
                 _questReceiver.s.gold += reward.gold;
                 _questReceiver.AddExp(reward.exp);
 
-                for (int i = 0; i < r.iconTr_things.Length; i++)
+                for (int i = 0; i < reward.thingInfos.Count; i++)
                 {
                     if (i < reward.thingInfos.Count)
                     {

@@ -56,6 +56,8 @@ public class UiShortCutBtn : MonoBehaviour
             txt_ammo.gameObject.SetActive(false);
             ToggleSelectMark(-1);
             enabled = false;
+            si = null;
+            slotItemThing = null;
         }
         else
         {

@@ -19,7 +19,8 @@ public class UiSkillLiSlot : MonoBehaviour, IDropHandler, IBeginDragHandler, IDr
 	RectTransform rt_icon;
 
 
-	public SlotItemS siS;
+	[System.NonSerialized]
+	public SlotItemS siS;		// 빈 소켓은 null (직렬화되면 빈 SlotItemS가 생긴다)
 
 	Vector2 dragStartPos;
 	Transform dragStartRoot;
@@ -69,6 +70,7 @@ public class UiSkillLiSlot : MonoBehaviour, IDropHandler, IBeginDragHandler, IDr
 			if (uiSkillLi.selectedSlot)
 			{
 				Init(uiSkillLi.selectedSlot.siS, uiSkillSlotIdx);
+				if (siS == null && uiSkillLi.si) uiSkillLi.si.s.socketeds[uiSkillSlotIdx] = string.Empty;
 			}
 			
 			for (int i = 0; i < uiSkillLi.slots.Count; i++) {

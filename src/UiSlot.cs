@@ -93,9 +93,6 @@ public class UiSlot : MonoBehaviour, IDropHandler
         UiSlot to = this;
         SlotItemS siS = _usi.siS;
 
-        if (siS.uiSlotIdx < 1000 && from.ctrl != null)
-            from.ctrl.TryRemoveSiFromSlotByUiPlayer(siS);
-
         TransactionInfo info = from.uiSlotOwner is Controllable
             ? ((Controllable)from.uiSlotOwner).Transact(uiSlotOwner, siS, siS.GetQuantity())
             : Transaction.Transact(from.uiSlotOwner, uiSlotOwner, siS, siS.GetQuantity());
@@ -106,6 +103,9 @@ public class UiSlot : MonoBehaviour, IDropHandler
             _usi.Init(siS, from);
             return false;
         }
+
+        if (siS.uiSlotIdx < 1000 && from.ctrl != null)      // 넘겨준 뒤에 장착 해제 (거절되면 그대로 장착)
+            from.ctrl.TryRemoveSiFromSlotByUiPlayer(siS);
 
         if (info.siSToBeStacked != null)
         {

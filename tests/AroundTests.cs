@@ -150,6 +150,21 @@ public class AroundTests
     }
 
     [Fact]
+    public void AFullScreenAdWithUnityAdsNotInitializedGivesUpAndHidesItsOverlay()
+    {
+        Fresh();
+        Host.LoadScene(Scenes.Start);
+        Inspector.Set(App.ins, "unityAdsGameId", "");                      // an app without a Unity Ads game id
+        Host.RunSeconds(2);
+        int seed = 0;
+        do Random.InitState(++seed); while (Random.Range(0f, 1f) <= 0.3f);  // the Unity ad, not AdMob's interstitial
+        Random.InitState(seed);
+        App.ins.ShowFullScreenAd();
+        Assert.True(Host.RunUntil(() => !SceneControl.ins.r.go_loadingUiMini.activeSelf, 6));
+        Assert.Equal(0, Host.errorCount);
+    }
+
+    [Fact]
     public void BillingConnectsButTheStoreAnswersUnpaidAndTheGameLogsTheFailedPurchase()
     {
         var logs = new List<string>();

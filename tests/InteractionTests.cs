@@ -148,12 +148,17 @@ public class InteractionTests
         }
         Assert.True(Host.RunUntil(() => Shows("Bring the herbs"), 5));
 
+        var herb4 = Resources.Load<Thing>(Interactables.HerbPath).s.Duplicate();     // a fourth herb carried: 3 of the 4 delivered
+        herb4.p = Resources.Load<Thing>(Interactables.HerbPath);
+        pawn.AddSiS(herb4);
+        float mass = pawn.curThingsMass;
         At(pawn, Interactables.HerbalistPos);
         Interact();
         Do(Example.Player.Click("Deliver"));
         Assert.True(Host.RunUntil(() => Shows("Errand done"), 10));
         Assert.True(Shows("The herbalist thanks you."));
-        Assert.DoesNotContain(pawn.s.thingSs, s => s.path == Interactables.HerbPath);
+        Assert.Equal(1, pawn.s.thingSs.Single(s => s.path == Interactables.HerbPath).GetQuantity());
+        Assert.Equal(mass - 3 * 0.02f + 2 * 0.02f, pawn.curThingsMass, 3);  // 3 herbs given, 2 gems got
         Assert.Equal(2, pawn.s.thingSs.Single(s => s.path == Interactables.GemPath).GetQuantity());
         Assert.Equal(1, Resources.Load<Thing>(Interactables.GemPath).s.GetQuantity());    // the prefab's own stays
         Assert.Equal(50f, pawn.s.gold);

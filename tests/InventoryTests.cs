@@ -121,6 +121,12 @@ public class InventoryTests
         Yes();
         Assert.Equal(55, pawn.s.gold);
         Assert.Equal(8, pawn.s.thingSs.Find(x => x.path == Example.Items.BreadPath).GetQuantity());   // stacked onto the 3 carried
+        foreach (var t in Stage.ins.GetComponentsInChildren<Pawn>().Where(x => x.name == "Trader"))
+            t.massCapa = t.curThingsMass;                                    // the traders can carry no more
+        Drag("uiSlot_inventory/icon_Knife", "uiSlot_others");
+        Yes();
+        Assert.True(Shows("Too heavy."));
+        Assert.NotNull(pawn.slots[4].si);                                    // refused: the knife stays equipped
 
         Do(P.Click("Close"));
         InteractAhead(-1);
@@ -177,6 +183,9 @@ public class InventoryTests
         Drag("icon_SecondWind", "Automatic rifle/socket0");
         Assert.Equal(Example.Items.SecondWindPath, rifle.socketeds[0]);
         Drag("Automatic rifle/socket0", "nowhere");                          // dragged out: the socket is empty again
+        Assert.Equal("", rifle.socketeds[0]);
+        Drag("icon_SecondWind", "Automatic rifle/socket0");
+        Drag("Automatic rifle/socket1", "Automatic rifle/socket0");          // an empty socket dropped on it empties it
         Assert.Equal("", rifle.socketeds[0]);
         Drag("icon_SecondWind", "Automatic rifle/socket1");
         Do(P.Click("Close"));

@@ -139,6 +139,7 @@ public class FlightTests
         var flight = RidePark.BoardFlight(EnterMatch("Death match"));
         Host.RunSeconds(0.5f);
         Assert.True(flight.isLocal && float.Parse(flight.hud.txt_speed.text) > 0);
+        Do(Example.Player.Click("btn_shortcut3"));                          // empty in the flight: the pawn's grenade is not used
         Assert.True(Example.Player.Press("Fire"));
         Assert.True(Host.RunUntil(() => CrossHair.ins.txt_ammo.text == "H", 5));
         Example.Player.Release("Fire");
