@@ -110,8 +110,6 @@ public class BodyFlight : Body
     {
         for(int i = 0; i < trails.Length; i++)
         {
-            var a = trails[i].trail.startColor;
-            var b = trails[i].trail.endColor;
             trails[i].trail.startColor = new Color(_startColor.r, _startColor.g, _startColor.b, trails[i].trail.startColor.a);
             trails[i].trail.endColor = new Color(_endColor.r, _endColor.g, _endColor.b, trails[i].trail.endColor.a);
         }
