@@ -86,7 +86,7 @@ public abstract class Buff : System.ICloneable
 
 
             var targetStatS = StatStatic.Get(((Pawn)_to).s.statSs, statType);
-            var isDmgBuff = (_to.isLocal && targetStatS.t == StatType.Hp && delV < 0) ? true : false;
+            var isDmgBuff = _to.isLocal && targetStatS.t == StatType.Hp && delV < 0;
 
             float lTime = interval * lCnt;
             if (_to.isLocal)
