@@ -367,7 +367,7 @@ public class GameManager : SerializedMonoBehaviour
         if (_ctrl.hp.c > 0)
         {
             // 살아있다면 생존수에 따라서 분배한다.
-            float cnt = (float)aliveCtrls.Count;
+            float cnt = aliveCtrls.Count;
             reward.gold = (80.0f / cnt);
             reward.exp = (80.0f / cnt);
             reward.equation_gold = "80 / " + cnt + "(생존자수) = " + reward.gold + "G";
@@ -376,7 +376,7 @@ public class GameManager : SerializedMonoBehaviour
         else
         {
             // 죽었다면 죽은자 수에 따라서 분배한다.
-            float cnt = (float)(exposedCtrls.Count - aliveCtrls.Count);
+            float cnt = exposedCtrls.Count - aliveCtrls.Count;
             reward.gold = (20.0f / cnt);
             reward.exp = (20.0f / cnt);
             reward.equation_gold = "20 / " + cnt + "(사망자수) = " + reward.gold + "G";
@@ -573,7 +573,7 @@ public class GameManager : SerializedMonoBehaviour
                 float t = endTime - photonT;
                 int cnt = Stage.ins.maxPlayerCnt - exposedCtrls.Count;
 
-                if (t < (float)cnt)
+                if (t < cnt)
                 {
                     Controllable ai = SpawnAiCtrl("survivor", Faction.A);
                     ai.pView.RPC("Rpc_syncKillDeathRecord1", PhotonTargets.All, 0, 0, 9999999f);
