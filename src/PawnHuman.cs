@@ -140,7 +140,7 @@ public class PawnHuman : Pawn
             isLocal = IsLocal();
             bodyHuman.ToggleLod(true);
 
-            s = (PawnS)JsonConvert.DeserializeObject<PawnS>((string)pView.instantiationData[0]);
+            s = JsonConvert.DeserializeObject<PawnS>((string)pView.instantiationData[0]);
 
             if (isLocal)
             {
