@@ -19,7 +19,7 @@ public class WeaponVehicle : WeaponBase {
         if (p_muzzlePtc) {
             muzzlePtcs = new ParticleSystem[fireRoots.Length];
             for (int i = 0; i < fireRoots.Length; i++) {
-                muzzlePtcs[i] = Instantiate(p_muzzlePtc) as ParticleSystem;
+                muzzlePtcs[i] = Instantiate(p_muzzlePtc);
                 JMethod.AttachTo(muzzlePtcs[i].gameObject, fireRoots[i], Vector3.zero, Vector3.zero, Vector3.one);
             }
         }
