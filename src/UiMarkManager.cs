@@ -10,15 +10,15 @@ public class UiMarkManager : MonoBehaviour {
 
     List<UiMark> marks = new List<UiMark>();
     Camera cam;
-    int n;              //한 번에 보여줄 마크 수 (가까운 순)
+    int maxShownCnt;    //한 번에 보여줄 마크 수 (가까운 순)
 
     void Awake() {
         ins = this;
     }
 
-    public void OnLocalCtrlSpawned(Camera _cam, int _n) {
+    public void OnLocalCtrlSpawned(Camera _cam, int _maxShownCnt) {
         cam = _cam;
-        n = _n;
+        maxShownCnt = _maxShownCnt;
     }
 
     public UiMark AddUiMark(UiMarkController _owner, UiMark.Type _type) {
@@ -59,7 +59,7 @@ public class UiMarkManager : MonoBehaviour {
             Vector3 screenPos = cam.WorldToScreenPoint(mark.targetTr.position);
             mark.losAng = Vector3.Angle(camTr.forward, mark.targetTr.position - camPos);
 
-            bool isOn = screenPos.z > 0f && shownCnt < n;
+            bool isOn = screenPos.z > 0f && shownCnt < maxShownCnt;
             if (isOn) {
                 shownCnt++;
             }
