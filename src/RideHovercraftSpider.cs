@@ -26,13 +26,13 @@ public class RideHovercraftSpider : Pawn {
         float leaningFactor = 0;
         float distFactor = 0;
         for (int i = 0; i < hoverPoints.Length; i++) {
-            Transform hp = hoverPoints[i];
-            if (Physics.Raycast(hp.position, -hp.up, out hit, 10, 1)) 
+            Transform hoverPoint = hoverPoints[i];
+            if (Physics.Raycast(hoverPoint.position, -hoverPoint.up, out hit, 10, 1)) 
             {
-                if (Vector3.Distance(hp.position, hit.point) < 5) {
+                if (Vector3.Distance(hoverPoint.position, hit.point) < 5) {
                     leaningFactor += 1;
                     leveling += hit.normal;
-                    distFactor += Vector3.Distance(hp.position, hit.point);
+                    distFactor += Vector3.Distance(hoverPoint.position, hit.point);
                 }
             }
         }
