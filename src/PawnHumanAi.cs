@@ -58,7 +58,6 @@ public class PawnHumanAi : Ai
     private IEnumerator IEnum_fsm()
     {
         NavMeshPath path = new NavMeshPath();
-        Vector3 p1 = tr.position;
         containersToBeSearched = Object.FindObjectsOfType<Container>().ToList();
         while (true)
         {
