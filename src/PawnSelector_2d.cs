@@ -75,9 +75,9 @@ public class PawnSelector_2d : MonoBehaviour {
       ChatManager.ins.gameObject.SetActive(false);
       CreatePawnList();
       PawnSimple2D initSelectedPawn = null;
-      var _isneswPawnPath = User.ins.s.pawnSs[0].path;
+      var _selectedPawnPath = User.ins.s.pawnSs[0].path;
       foreach (var item in pawnInss) {
-        if(item.Key.s.path == _isneswPawnPath) {
+        if(item.Key.s.path == _selectedPawnPath) {
           initSelectedPawn = item.Key;
           break;
         }
@@ -108,8 +108,8 @@ public class PawnSelector_2d : MonoBehaviour {
       ghPawn.SetParent(r.pawnsRoot);
       _pawnIns.transform.localPosition = new Vector3(pawnsRootUiPos.x + (_idx * offset.x), pawnsRootUiPos.y - (_groupIdx * offset.y));
       _pawnIns.transform.localScale = Vector3.one * 2f;
-      var isNaviPawn = User.ins.s.pawnSs.Exists(x => x.path == _pawnIns.s.path);
-      if (isNaviPawn) {
+      var isOwnedPawn = User.ins.s.pawnSs.Exists(x => x.path == _pawnIns.s.path);
+      if (isOwnedPawn) {
       } else {
         if(_pawnIns.statRs == null || _pawnIns.statRs.Count < 3) {
           _pawnIns.SetColor(Color.black);
@@ -118,7 +118,7 @@ public class PawnSelector_2d : MonoBehaviour {
         }
       }
 
-      pawnInss.Add(_pawnIns, isNaviPawn);
+      pawnInss.Add(_pawnIns, isOwnedPawn);
     }
     pawnsRootPosYLimit = new Vector2(0f, (pawns.Count / 5) * 0.75f);
   }
