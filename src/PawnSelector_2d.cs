@@ -104,8 +104,7 @@ public class PawnSelector_2d : MonoBehaviour {
 
       int _groupIdx = i / 5;
       int _idx = i % 5;
-      var ghPawn = _pawnIns.transform;
-      ghPawn.SetParent(r.pawnsRoot);
+      _pawnIns.transform.SetParent(r.pawnsRoot);
       _pawnIns.transform.localPosition = new Vector3(pawnsRootUiPos.x + (_idx * offset.x), pawnsRootUiPos.y - (_groupIdx * offset.y));
       _pawnIns.transform.localScale = Vector3.one * 2f;
       var isOwnedPawn = User.ins.s.pawnSs.Exists(x => x.path == _pawnIns.s.path);
