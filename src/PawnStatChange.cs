@@ -8,7 +8,7 @@ public class PawnStatChange : Option {
     foreach (var weight in weights) {
       var statS = _stats.Find(x => x.t == weight.Key);
       if(statS != null) {
-        statS.m += (int)((float)statS.m * weight.Value);
+        statS.m += (int)(statS.m * weight.Value);
       }
     }
   }
