@@ -114,7 +114,7 @@ public class Interactable : SerializedMonoBehaviour
         UiControl.ins.r.btn_interact.SetActive(false);
 
         // 한개 있으면 
-        bool b = interactions.Count == 1 ? true : false;
+        bool b = interactions.Count == 1;
         for (int i = 0; i < interactions.Count; i++)
         {
             var itr = interactions[i];
