@@ -26,7 +26,7 @@ public class SceneReseter : MonoBehaviour {
 			thingInfos_.Add(if_t);
 		}
 		
-		List<Container> containers = FindObjectsOfType<Container>().ToList<Container>();
+		List<Container> containers = FindObjectsOfType<Container>().ToList();
 		containers = containers.FindAll(x => x.isResetBySceneSetter);
 		
 		for (int i = 0; i < containers.Count; i++) {
