@@ -83,9 +83,9 @@ public class LobbyManager : MonoBehaviour {
     var idx = pawn_ridesShop.s.rideSs.FindIndex(x => x.p.fullName.en == selectedRide.s.p.fullName.en);
     if(idx < pawn_ridesShop.s.rideSs.Count - 1) {
       selectedRide.gameObject.SetActive(false);
-      var ride = rides.Find(x => x.fullName.en == pawn_ridesShop.s.rideSs[(idx + 1)].p.fullName.en);
+      var ride = rides.Find(x => x.fullName.en == pawn_ridesShop.s.rideSs[idx + 1].p.fullName.en);
       if (ride == null) {
-        selectedRide = Instantiate(pawn_ridesShop.s.rideSs[(idx + 1)].p);
+        selectedRide = Instantiate(pawn_ridesShop.s.rideSs[idx + 1].p);
         rides.Add(selectedRide);
         selectedRide.s.p = Resources.Load<Ride>(selectedRide.s.path);
       } else {
@@ -103,9 +103,9 @@ public class LobbyManager : MonoBehaviour {
     var idx = pawn_ridesShop.s.rideSs.FindIndex(x => x.p.fullName.en == selectedRide.s.p.fullName.en);
     if (idx > 0) {
       selectedRide.gameObject.SetActive(false);
-      var ride = rides.Find(x => x.fullName.en == pawn_ridesShop.s.rideSs[(idx - 1)].p.fullName.en);
+      var ride = rides.Find(x => x.fullName.en == pawn_ridesShop.s.rideSs[idx - 1].p.fullName.en);
       if (ride == null) {
-        selectedRide = Instantiate(pawn_ridesShop.s.rideSs[(idx - 1)].p);
+        selectedRide = Instantiate(pawn_ridesShop.s.rideSs[idx - 1].p);
         rides.Add(selectedRide);
         selectedRide.s.p = Resources.Load<Ride>(selectedRide.s.path);
       } else {
