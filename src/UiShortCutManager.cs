@@ -94,10 +94,9 @@ public class UiShortCutManager : MonoBehaviour
         if (ctrl.slots[_idx].shortCutBtn) ctrl.slots[_idx].shortCutBtn.Init(ctrl.slots[_idx]);
     }
 
-    static Predicate<Slot> np = x =>
+    static Predicate<Slot> hasShortcut = x =>
     {
-        bool iwa = true;
-        return SlotItemManager.slotTypes[x.type].isShortcutAvailable == iwa;
+        return SlotItemManager.slotTypes[x.type].isShortcutAvailable;
     };
 
     public void OnClick_shortCut(int _idx)
