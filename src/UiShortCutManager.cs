@@ -35,8 +35,7 @@ public class UiShortCutManager : MonoBehaviour
 
         List<Slot> slots = ctrl.slots.FindAll(x =>
         {
-            bool shortcutAvailable = SlotItemManager.slotTypes[x.type].isShortcutAvailable;
-            return shortcutAvailable == true;
+            return SlotItemManager.slotTypes[x.type].isShortcutAvailable;
         });
 
         bool isNeedRightBtn = slots.Count > 6;
