@@ -162,7 +162,7 @@ public class UiPlayer : SerializedMonoBehaviour
                 ToggleSubPopup(false, false, false, false, false, true, true);
                 SetSubPopup_stat(((Pawn)player).s.statSs);
                 SetSubPopup_journal((Pawn)player);
-                UiSlotItemDetail.ins.UpdateUi((Controllable)(Pawn)player);
+                UiSlotItemDetail.ins.UpdateUi((Pawn)player);
                 break;
             case Type.Learn:
                 canDragUSI = true;
@@ -395,7 +395,7 @@ public class UiPlayer : SerializedMonoBehaviour
             txt += "\n" + price + "G";
             Jui.ins.ShowPopupYesNo(txt, () => {
                 print("upgrade!");
-                PayGold((ITransactable)GameManager.ins.localCtrl, null, price);
+                PayGold(GameManager.ins.localCtrl, null, price);
                 selectedSlotItmeS.lv++;
                 StatStatic.InitStatSs(selectedSlotItmeS);
                 SelectUiSlotItem(selectedUSI);
