@@ -113,11 +113,11 @@ public class Slot
         if (!si) return;
 
 
-        StatS newDefense = si.s.stats.Get(StatType.Defense);
+        StatS oldDefense = si.s.stats.Get(StatType.Defense);
 
-        if (newDefense != null)
+        if (oldDefense != null)
         {
-            ctrl.totalDefense -= newDefense.c;
+            ctrl.totalDefense -= oldDefense.c;
             UnityEngine.Debug.Log(ctrl.totalDefense);
         }
 
