@@ -35,8 +35,7 @@ public class UiShortCutManager : MonoBehaviour
 
         List<Slot> slots = ctrl.slots.FindAll(x =>
         {
-            bool shortcutAvailable = SlotItemManager.slotTypes[x.type].isShortcutAvailable;
-            return shortcutAvailable == true;
+            return SlotItemManager.slotTypes[x.type].isShortcutAvailable;
         });
 
         bool isNeedRightBtn = slots.Count > 6;
@@ -94,10 +93,9 @@ public class UiShortCutManager : MonoBehaviour
         if (ctrl.slots[_idx].shortCutBtn) ctrl.slots[_idx].shortCutBtn.Init(ctrl.slots[_idx]);
     }
 
-    static Predicate<Slot> np = x =>
+    static Predicate<Slot> hasShortcut = x =>
     {
-        bool iwa = true;
-        return SlotItemManager.slotTypes[x.type].isShortcutAvailable == iwa;
+        return SlotItemManager.slotTypes[x.type].isShortcutAvailable;
     };
 
     public void OnClick_shortCut(int _idx)
