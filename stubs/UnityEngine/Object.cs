@@ -31,8 +31,7 @@ namespace UnityEngine
         public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Serialization.Clone(original, parent);
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
         {
-            var c = (T)Serialization.Clone(original, null, true, position, rotation);
-            return c;
+            return (T)Serialization.Clone(original, null, true, position, rotation);
         }
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object
             => (T)Serialization.Clone(original, parent, true, position, rotation);
