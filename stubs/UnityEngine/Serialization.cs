@@ -168,10 +168,9 @@ namespace UnityEngine
         {
             var t = v.GetType();
             if (t.Assembly == engine || t.Namespace == "System") return v;
-            object boxed = v;
             foreach (var f in t.GetFields(Flags))
-                if (!f.FieldType.IsPrimitive && !f.FieldType.IsEnum) f.SetValue(boxed, Copy(f.GetValue(v), map, false, odin));
-            return boxed;
+                if (!f.FieldType.IsPrimitive && !f.FieldType.IsEnum) f.SetValue(v, Copy(f.GetValue(v), map, false, odin));
+            return v;
         }
     }
 }
