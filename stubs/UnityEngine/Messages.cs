@@ -26,8 +26,6 @@ namespace UnityEngine
             return cache[(type, name)] = found;
         }
 
-        internal static bool Has(Type type, string name) => Find(type, name).Length > 0;
-
         // Every frame's Update/FixedUpdate/LateUpdate goes through here: the parameters are read once per method.
         static readonly Dictionary<MethodInfo, ParameterInfo[]> parameters = new Dictionary<MethodInfo, ParameterInfo[]>();
         static ParameterInfo[] Params(MethodInfo m) => parameters.TryGetValue(m, out var ps) ? ps : parameters[m] = m.GetParameters();

@@ -30,8 +30,6 @@ namespace UnityEngine
         [NonSerialized] internal Vector3 movePos;
         [NonSerialized] internal Quaternion moveRot;
 
-        internal bool Dynamic => !isKinematic && !destroyed && gameObject && gameObject.activeInHierarchy;
-
         public void AddForce(Vector3 f) => AddForce(f, ForceMode.Force);
         public void AddForce(Vector3 f, ForceMode mode)
         {
