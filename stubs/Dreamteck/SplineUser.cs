@@ -7,6 +7,7 @@ namespace Dreamteck.Splines
 {
     public class SplineUser : MonoBehaviour
     {
+        // Not Dreamteck API (Dreamteck's SplineUser reads its points from a SplineComputer): the spline's points, set by the host.
         public List<Vector3> points = new List<Vector3>();
 
         public Vector3 EvaluatePosition(double percent)
