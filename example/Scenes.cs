@@ -2,7 +2,7 @@ using UnityEngine;
 
 namespace Example
 {
-    // The scenes and prefabs the jobs use, built in code with the objects and inspector values the game reads,
+    // The scenes and prefabs the game uses, built in code with the objects and inspector values the game reads,
     // as the Unity editor would have saved them. Tests use the same builders.
     public static class Scenes
     {

@@ -9,7 +9,7 @@ using static Play;
 // at target dummies (a Destroyable on the pawns' layer) put in front of the pawn.
 public class CombatTests
 {
-    // ---- the job: aim, shoot on release, hit ----
+    // ---- aim, shoot on release, hit ----
 
     [Fact]
     public void APistolAimsOnPressShootsOnReleaseHitsTheDummyAndCountsDownTheAmmo()
