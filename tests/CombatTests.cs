@@ -331,7 +331,6 @@ public class CombatTests
         things.Find(x => x.path == ammo).datas.Get(ActorData.Type.Quantity).val = reserve;
     }
 
-    // A target dummy as a level designer puts one: a Destroyable on the pawns' layer (what shots and swings hit).
     [Fact]
     public void TheCrateBreaksInStagesAsItIsHitBurstsDebrisThatGoesBackToThePoolAndIsGoneAtZero()
     {
@@ -438,6 +437,7 @@ public class CombatTests
         return pawn;
     }
 
+    // A target dummy as a level designer puts one: a Destroyable on the pawns' layer (what shots and swings hit).
     static Target Dummy(PawnHuman pawn, float ahead, float hp = 100, float size = 1, bool facing = false)
     {
         var d = Dummy(pawn.transform.position + pawn.transform.forward * ahead, hp, size);
