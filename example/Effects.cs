@@ -105,7 +105,7 @@ namespace Example
             gate.transform.localPosition = new Vector3(10, 1, 6);
             var zone = Add<BoxCollider>("trigger_gate", t);
             zone.isTrigger = true;
-            zone.gameObject.layer = 2;      // Ignore Raycast: shots pass through
+            zone.gameObject.layer = Playground.IgnoreRaycast;      // shots pass through
             zone.transform.localPosition = new Vector3(10, 1, 3);
             zone.size = new Vector3(40, 2, 2);
             var trigger = zone.gameObject.AddComponent<Trigger>();

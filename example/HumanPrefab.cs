@@ -81,7 +81,7 @@ namespace Example
         {
             var h = Add<Rigidbody>("PawnHuman").gameObject;
             var t = h.transform;
-            h.layer = 8;                                    // pawns: the ground checks cast on layers 0 and 20, melee hits layer 8
+            h.layer = Playground.Pawns;                     // the ground checks cast on layers 0 and 20, melee hits layer 8
             // The body keeps Unity's default mass, 1: the swim forces (PawnHuman.ApplyInput) are written for it.
             var col = h.AddComponent<CapsuleCollider>();
             col.height = 1.8f; col.radius = 0.4f; col.center = new Vector3(0, 0.9f, 0);   // pivot at the feet, as JMethod.SetSize

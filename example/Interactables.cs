@@ -118,7 +118,7 @@ namespace Example
         static Interactable Spot(string name, Transform parent, Vector3 pos, Vector3 size, bool trigger)
         {
             var go = Go(name, parent);
-            go.layer = Playground.Platforms;
+            go.layer = Shop.Interactables;
             go.transform.localPosition = pos;
             Box(go, size, trigger);
             return go.AddComponent<Interactable>();
@@ -153,7 +153,7 @@ namespace Example
                 th.statRs = new List<StatR> { new StatR { t = StatType.Mass, i = mass } };
                 if (parent == null) Host.AddResource(path, th.gameObject);
                 th.s = Weapons.S(path, Weapons.Inventory);
-                th.gameObject.layer = Playground.Platforms;     // lying in the world it is taken by the interact button
+                th.gameObject.layer = Shop.Interactables;     // lying in the world it is taken by the interact button
                 Box(th.gameObject, new Vector3(0.5f, 0.5f, 0.5f), true);
                 var take = new Interaction.Take { requiredTime = 0.5f };
                 Set(take, "thing", th);
@@ -168,7 +168,7 @@ namespace Example
         static void Bench(Transform t)
         {
             var go = Go("bench", t);
-            go.layer = Playground.Platforms;
+            go.layer = Shop.Interactables;
             go.transform.localPosition = BenchPos;
             Box(go, new Vector3(2, 0.5f, 1), false);
             var chair = go.AddComponent<Chair>();

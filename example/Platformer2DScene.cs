@@ -111,7 +111,7 @@ namespace Example
             Box("ledge", t, new Vector2(-10, 2.75f), new Vector2(4, 0.5f));
             var ladder = Box("ladder", t, new Vector2(-8.5f, 1.75f), new Vector2(1, 3.5f)).gameObject.AddComponent<Ladder2D>();
             ladder.GetComponent<BoxCollider2D>().isTrigger = true;
-            ladder.gameObject.layer = 2;                // Ignore Raycast: the pawns' ground check (layer 0) must not stand on it
+            ladder.gameObject.layer = Playground.IgnoreRaycast;   // the pawns' ground check (layer 0) must not stand on it
             ladder.downPoint = Go("downPoint", ladder.transform).transform;
             ladder.downPoint.localPosition = new Vector3(0, -1.65f, 0);
             ladder.upPoint = Go("upPoint", ladder.transform).transform;

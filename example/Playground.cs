@@ -49,7 +49,7 @@ namespace Example
             col.size = new Vector3(4, 2, 0.5f);
             col.center = Vector3.up;
             var tc = trap.AddComponent<TrapCollision>();
-            Set(tc, "lMasks", (LayerMask)(1 << 8));
+            Set(tc, "lMasks", (LayerMask)(1 << Pawns));
             Set(tc, "dmg", 10f);
             Set(tc, "forceAmount", 8f);
         }
@@ -63,7 +63,7 @@ namespace Example
             var col = mine.AddComponent<BoxCollider>();
             col.isTrigger = true;
             col.size = new Vector3(1, 0.3f, 1);
-            mine.layer = 2;
+            mine.layer = IgnoreRaycast;
             var tm = mine.AddComponent<TrapMine>();
             tm.dmg = 30;
             tm.explosion = Asset(() => Add<Explosion>("p_explosion"));
@@ -74,7 +74,7 @@ namespace Example
         static void Crate(Transform t)
         {
             var crate = Go("crate_destroyable", t);
-            crate.layer = 8;
+            crate.layer = Pawns;
             crate.transform.localPosition = CratePosOnFloor;
             var col = crate.AddComponent<BoxCollider>();
             col.center = new Vector3(0, 0.5f, 0);

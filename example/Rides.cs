@@ -113,7 +113,7 @@ namespace Example
             Add<UiMarkController>("mark", go.transform).transform.localPosition = Vector3.up * size.y;
 
             var seat = Go("seat", go.transform);
-            seat.layer = 20;
+            seat.layer = Shop.Interactables;
             var seatCol = seat.AddComponent<BoxCollider>();
             seatCol.isTrigger = true; seatCol.size = size;
             seat.AddComponent<Interactable>().interactions = new List<Interaction> { Board(ride) };
@@ -332,7 +332,7 @@ namespace Example
             turret.s = S("turret", 300);
             Set(turret, "root_getOut", root.transform);
             var chairGo = Go("chair", root.transform);
-            chairGo.layer = 20;
+            chairGo.layer = Shop.Interactables;
             chairGo.AddComponent<BoxCollider>().isTrigger = true;
             var chair = chairGo.AddComponent<Chair>();
             chair.rootOnSit = Go("rootOnSit", chairGo.transform).transform;

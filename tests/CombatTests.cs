@@ -447,7 +447,7 @@ public class CombatTests
 
     static Target Dummy(Vector3 pos, float hp, float size = 1)
     {
-        var go = new GameObject("dummy") { layer = 8 };
+        var go = new GameObject("dummy") { layer = Playground.Pawns };
         go.SetActive(false);
         go.transform.position = pos;
         var col = go.AddComponent<BoxCollider>();
