@@ -238,7 +238,7 @@ namespace Example
             {
                 path = HandPath,
                 lv = 1,
-                uiSlotIdx = 1000,
+                uiSlotIdx = Weapons.Inventory,
                 subSiUiSlotIdxs = new List<int>(),
                 price = new StatS { t = StatType.Price, r = new StatR { t = StatType.Price, i = 0, f = 1 } },
                 stats = stats,

@@ -32,7 +32,7 @@ public class InventoryTests
 
         Drag("icon_Bread", "4. Consumable");                                 // equip: the grenades go back to the bag
         Assert.IsType<Eatable>(pawn.slots[3].si);
-        Assert.Equal(1000, pawn.s.thingSs.Find(x => x.path == Example.Weapons.GrenadePath).uiSlotIdx);
+        Assert.Equal(Example.Weapons.Inventory, pawn.s.thingSs.Find(x => x.path == Example.Weapons.GrenadePath).uiSlotIdx);
         Drag("icon_Knife", "uiSlot_inventory");                              // unequip
         Assert.Null(pawn.slots[4].si);
         Drag("icon_Beacon", "4. Consumable");                                // a Utility thing does not go there
