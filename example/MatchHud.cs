@@ -14,8 +14,8 @@ namespace Example
             Factions();
             var sim = Add<SlotItemManager>("SlotItemManager");
             var slotTypes = new List<SlotItemManager.SlotTypeInfo>();
-            foreach (global::Slot.Type t in System.Enum.GetValues(typeof(Slot.Type)))
-                slotTypes.Add(new SlotItemManager.SlotTypeInfo { type = t, isShortcutAvailable = t != global::Slot.Type.Amor && t != global::Slot.Type.Accesary && t != global::Slot.Type.PassiveSkill });
+            foreach (Slot.Type t in System.Enum.GetValues(typeof(Slot.Type)))
+                slotTypes.Add(new SlotItemManager.SlotTypeInfo { type = t, isShortcutAvailable = t != Slot.Type.Amor && t != Slot.Type.Accesary && t != Slot.Type.PassiveSkill });
             Set(sim, "slotTypeInfos", slotTypes);
             Add<PoolManager>("PoolManager");
             Set(Add<GameSoundManager>("GameSoundManager"), "aClips_shell", new[] { Clip("shell") });
