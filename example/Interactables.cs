@@ -32,7 +32,7 @@ namespace Example
             var t = st.transform;
             var herb = Item(HerbPath, "Herb", "약초", 0.02f, true, null);
             Item(GemPath, "Gem", "보석", 0.02f, true, null);
-            var anvil = Item(AnvilPath, "Anvil", "모루", 50, false, null);
+            Item(AnvilPath, "Anvil", "모루", 50, false, null);
             var herbalist = Npc("Herbalist", t, HerbalistPos, Talk(true, "Fine weather.", "Herbs heal, friend."));
             var villager = Npc("Villager", t, VillagerPos, Talk(false, "Hello there."), Talk(true, "Nice day.", "Mind the pool."));
             ((Interaction.Talk)villager.interactions[0]).overridedTitle = new JLang.Data("Chat", "잡담");

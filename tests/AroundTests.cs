@@ -89,7 +89,7 @@ public class AroundTests
         Click("Save");
         Assert.Contains("\"MoveSense\":0.8", Saved);
         Assert.False(Shows("Save"));
-        var pawn = EnterMatch("Death match");
+        EnterMatch("Death match");
         Assert.Equal(0.8f, UiControl.ins.curInput.moveSensitivity);
         Assert.Equal(0.3f, UiControl.ins.curInput.lookSensitivity);
     }

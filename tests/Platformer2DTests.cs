@@ -46,7 +46,6 @@ public class Platformer2DTests
     [Fact]
     public void EnteringMakesTheRoomPlaysTheBgmAndTheSelectShowsEveryPawnThenBuysAndSpawnsOne()
     {
-        var prefs = "";
         Enter(50);
         Assert.True(PhotonNetwork.inRoom);
         Assert.Equal("Platformer2D", PhotonNetwork.room.CustomProperties["stage"]);
@@ -64,7 +63,7 @@ public class Platformer2DTests
         Do(Example.Player.Click("Yes"));
         Assert.Equal(20f, User.ins.csd.gold);
         Assert.True(Shows("20G") && Shows("Select"));
-        prefs = PlayerPrefs.GetString("userS");
+        var prefs = PlayerPrefs.GetString("userS");
         Assert.Contains(Platformer2DScene.Archer, prefs);
 
         Do(Example.Player.Click("Select"));
