@@ -30,7 +30,6 @@ namespace Example
             MatchHud.Build(gm);
             Effects.AddToMatch();
             TitleExtras.Npc();
-            Rides.AddToMatch();
             // The battle royal round: waiting, ready, playing, finish (seconds each).
             gm.stateInfos[Stage.Mode.BattleRoyal] = new List<GameManager.StateInfo> {
                 new GameManager.StateInfo { state = GameManager.State.Waiting, duration = 5 },

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.EventSystems;
-using UnityEngine.UI;
 using static Example.Build;
 
 namespace Example
@@ -49,7 +48,7 @@ namespace Example
 
         // The ride park south of the spawn roots: a car, a flight hanging nose down over the floor's south edge (boarded, it
         // drops and gathers the speed its thrust and controls need) with an enemy drone ahead of it out over the drop, two
-        // hovercrafts and a turret seat. The match's Jui gets the progress bar interactions run through.
+        // hovercrafts and a turret seat.
         public static void AddTo(Stage st)
         {
             var t = st.transform;
@@ -61,16 +60,6 @@ namespace Example
             Place(Resources.Load<Pawn>(HoverPath), t, HoverPos, Quaternion.identity);
             Place(Resources.Load<Pawn>(SpiderPath), t, SpiderPos, Quaternion.identity);
             TurretSeat(t);
-        }
-
-        public static void AddToMatch()
-        {
-            var jui = Object.FindObjectOfType<Jui>();
-            var u = jui.ui;
-            if (u.cg_progress != null) return;
-            u.cg_progress = Group("cg_progress", jui.transform);
-            Text("Text_msg", u.cg_progress.transform);
-            Ui("slider", u.cg_progress.transform).AddComponent<Slider>();
         }
 
         static T Place<T>(T prefab, Transform parent, Vector3 pos, Quaternion rot) where T : Component
