@@ -30,7 +30,7 @@ public class PawnHumanAi : Ai
     WeaponHuman equip;
     Vector3 waitingPos;
 
-    private new void Awake()
+    private void Awake()
     {
         tr = transform;
         human = GetComponent<PawnHuman>();
@@ -43,7 +43,7 @@ public class PawnHumanAi : Ai
         StartCoroutine("IEnum_engage");
     }
 
-    private new void Update()
+    private void Update()
     {
         t += Time.deltaTime;
         if (t < 0.07f)
