@@ -33,10 +33,7 @@ public class UiShortCutManager : MonoBehaviour
             this.ctrl = _ctrl;
         }
 
-        List<Slot> slots = ctrl.slots.FindAll(x =>
-        {
-            return SlotItemManager.slotTypes[x.type].isShortcutAvailable;
-        });
+        List<Slot> slots = ctrl.slots.FindAll(hasShortcut);
 
         bool isNeedRightBtn = slots.Count > 6;
 
