@@ -79,14 +79,9 @@ public class UiRaceRankingMini : MonoBehaviour
         t = 0;
 
         lis.Sort((a, b) => a.ctrl.tr.position.x.CompareTo(b.ctrl.tr.position.x));
-        float posXMax = float.MinValue;
         for (int i = 0; i < lis.Count; i++)
         {
-            if (lis[i].ctrl.tr.position.x >= posXMax)
-            {
-                posXMax = lis[i].ctrl.tr.position.x;
-                lis[i].rootTr.SetAsFirstSibling();
-            }
+            lis[i].rootTr.SetAsFirstSibling();
         }
     }
 }
