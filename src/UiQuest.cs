@@ -244,16 +244,13 @@ public class UiQuest : MonoBehaviour
 
                 for (int i = 0; i < reward.thingInfos.Count; i++)
                 {
-                    if (i < reward.thingInfos.Count)
+                    SlotItemS s = reward.thingInfos[i].thing.s.Duplicate();
+                    s.p = reward.thingInfos[i].thing;
+                    if (ActorStatic.Get(s.datas, ActorData.Type.Quantity) != null)
                     {
-                        SlotItemS s = reward.thingInfos[i].thing.s.Duplicate();
-                        s.p = reward.thingInfos[i].thing;
-                        if (ActorStatic.Get(s.datas, ActorData.Type.Quantity) != null)
-                        {
-                            ActorStatic.Get(s.datas, ActorData.Type.Quantity).val = reward.thingInfos[i].quantity;
-                        }
-                        _questReceiver.AddSiS(s);
+                        ActorStatic.Get(s.datas, ActorData.Type.Quantity).val = reward.thingInfos[i].quantity;
                     }
+                    _questReceiver.AddSiS(s);
                 }
 
                 _questReceiver.s.stageIdx = Mathf.Max(_questReceiver.s.stageIdx, Stage.ins.idx + 1);
